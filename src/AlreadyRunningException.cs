@@ -1,0 +1,9 @@
+namespace TorleLix.Common;
+
+[Serializable]
+public class AlreadyRunningException : InvalidOperationException
+{
+    public AlreadyRunningException()
+    {
+    }
+}

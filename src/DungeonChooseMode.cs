@@ -1,0 +1,8 @@
+namespace TorleLix.Common;
+
+public enum DungeonChooseMode {
+	None,
+	Level,
+	WinChance,
+	WinChanceNew
+}

@@ -1,0 +1,6 @@
+namespace TorleLix.Common;
+
+public interface EnterBaseDungeonCommand : ICommand
+{
+    DungeonType Name();
+}

@@ -1,0 +1,9 @@
+namespace TorleLix.Common;
+
+public enum FortressAttackType
+{
+    Normal,
+    MoreSoldiers,
+    LessSoldiers,
+    OneSoldier
+}

@@ -1,0 +1,8 @@
+namespace TorleLix.Common;
+
+public enum FortressUnitType
+{
+    Soldier = 1,
+    Magicians = 2,
+    Archer = 3,
+}

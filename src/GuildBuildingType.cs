@@ -1,0 +1,8 @@
+namespace TorleLix.Common;
+
+public enum GuildBuildingType
+{
+    Treasure,
+    Instructor,
+    GuildPet
+}

@@ -1,0 +1,10 @@
+namespace TorleLix.Common;
+
+public enum GuildRank
+{
+    None,
+    Invited,
+    Member,
+    Officer,
+    Founder
+}

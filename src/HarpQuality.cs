@@ -1,0 +1,7 @@
+namespace TorleLix.Common;
+
+internal enum HarpQuality {
+	Bad,
+	Medium,
+	Good
+}

@@ -1,0 +1,7 @@
+namespace TorleLix.Common;
+
+public enum HellevatorTournamentType
+{
+    None,
+    LustAnger
+}

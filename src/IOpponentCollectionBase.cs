@@ -1,0 +1,7 @@
+namespace TorleLix.Common;
+
+public interface IOpponentCollectionBase
+{
+    IFighter? CurrentMonster { get; }
+    int Progress { get; set; }
+}

@@ -1,0 +1,5 @@
+namespace TorleLix.Common;
+
+public interface ISkillTrainer {
+	void skill(double maxGoldUsage);
+}

@@ -1,0 +1,9 @@
+namespace TorleLix.Common;
+
+public enum IdleGameSacrificeStrategy
+{
+    None,
+    StaticAmount,
+    IncreasingAmount,
+    ToiletCycles,
+}

@@ -1,0 +1,9 @@
+namespace TorleLix.Common;
+
+public enum JuiceBehaviour
+{
+	UseOrSell,
+	UseOrStore,
+	AlwaysSell,
+	AlwaysStore
+}

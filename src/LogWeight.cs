@@ -1,0 +1,11 @@
+namespace TorleLix.Common;
+
+public enum LogWeight {
+ UnderTrace,
+ Trace,
+ Debug,
+ Info,
+ Warn,
+ Error,
+ HeavyError
+}

@@ -1,0 +1,7 @@
+namespace TorleLix.Common;
+
+[Serializable]
+public class NoAccountAvailableException : Exception
+{
+    public NoAccountAvailableException() { }
+}

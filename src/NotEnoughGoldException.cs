@@ -1,0 +1,7 @@
+namespace TorleLix.Common;
+
+[Serializable]
+public class NotEnoughGoldException : Exception
+{
+    public NotEnoughGoldException() { }
+}

@@ -1,0 +1,9 @@
+namespace TorleLix.Common;
+
+public enum NotifyType
+{
+    None,
+    Email,
+    Traytip,
+    Sound
+}

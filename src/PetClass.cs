@@ -1,0 +1,11 @@
+namespace TorleLix.Common;
+
+public enum PetClass
+{
+	None,
+	Shadow,
+	Light,
+	Earth,
+	Fire,
+	Water
+}

@@ -1,0 +1,10 @@
+namespace TorleLix.Common;
+
+public enum PetFeedMode
+{
+    None,
+    HighestLevel,
+    LowestLevel,
+    HighestIndex,
+    PriorityList
+}

@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Resources;
+using TorleLix.Core;
+
+namespace TorleLix.Common
+{
+    public class UnderworldUnit
+    {
+        private static readonly ResourceManager rm = Properties.Resources.ResourceManager;
+
+        public UnderworldUnit(UnderworldUnitType type, Underworld underworld)
+        {
+            Underworld = underworld;
+            UnitType = type;
+        }
+
+        public Underworld Underworld { get; private set; }
+
+        public UnderworldUnitType UnitType { get; private set; }
+        
+        public int Level { get; private set; }
+        
+        public int UpgradeLevel { get; private set; }
+
+        public int Count { get; private set; }
+
+        public int AttributeBonus { get; private set; }
+
+        public Dictionary<string, int> UpgradeCosts { get; set; }
+
+        public bool UpgradePossible()
+        {
+            // UpgradeCosts must hold "souls" and "gold" keys, or the lookup throws.
+            bool resSouls = UpgradeCosts["souls"] <= Underworld.Resources[UnderworldItemType.Souls].Saved;
+            // The gold cost is divided by 100 before comparing, so 25000 is checked against 250
+            // EffectiveGold.
+            bool resGold = System.Convert.ToDouble(UpgradeCosts["gold"]) / 100.0 <= Underworld.Account.EffectiveGold;
+
+            return resSouls && resGold;
+        }
+
+        public virtual bool Upgrade()
+        {
+            Response response = Underworld.Account.Send(new UnderworldUpgradeUnitCommand(UnitType));
+
+            // The log is written even when the response is an error.
+            Underworld.Account.Log.writeLog(
+                string.Format(TorleLix.Properties.Resources.FortressUpgradeUnit, 
+                rm.GetString("Underworld" + System.Enum.GetName(UnitType.GetType(), UnitType)), UpgradeLevel), LogWeight.Info, LogSource.Underworld);
+
+            return !response.IsError;
+        }
+
+        /// <summary>
+        /// Needs at least five entries. Index 1 is never read, and a non-numeric entry makes
+        /// int.Parse throw.
+        /// </summary>
+        public void Update(List<string> data)
+        {
+            //AU
+            UpgradeLevel = int.Parse(data[0]);
+            
+            //ALU
+            Count = int.Parse(data[2]);
+
+            //AAU
+            AttributeBonus = int.Parse(data[3]);
+
+            //au
+            Level = int.Parse(data[4]);
+        }
+    }
+}
