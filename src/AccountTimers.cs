@@ -1,5 +1,5 @@
+using Timer = System.Timers.Timer;
 using TorleLix.Exceptions;
-using TorleLix.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 namespace TorleLix.Common;
-using Competition;
 using global::TorleLix.Properties;
 using global::TorleLix.Updater;
 

@@ -1,5 +1,3 @@
-using TorleLix.Classes;
-using TorleLix.Extensions;
 using System;
 using System.Linq;
 using System.Text.Json.Serialization;

@@ -2,7 +2,7 @@ using System.Net.Mail;
 using System.Text;
 using System.Threading;
 using static System.Math;
-using TorleLix.SSO;
+using TorleLix.ServerCommunication.SSO;
 using TorleLix.Utilities;
 
 using Thread = System.Threading.Thread;

@@ -1,7 +1,4 @@
-using TorleLix.AutoComplete;
 using TorleLix.Exceptions;
-using TorleLix.Extensions;
-using TorleLix.Messages;
 using System;
 using System.Linq;
 

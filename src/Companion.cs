@@ -1,5 +1,4 @@
 using System;
-using TorleLix.Common.Exceptions;
 using TorleLix.Properties;
 using System.ComponentModel;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TorleLix.Common.Exceptions;
 using TorleLix.Properties;
 
 namespace TorleLix.Common;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using TorleLix.Common.Commands;
 using TorleLix.Properties;
 
 namespace TorleLix.Common;

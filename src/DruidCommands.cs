@@ -1,4 +1,3 @@
-using TorleLix.Classes;
 
 namespace TorleLix.Common {
     /// <summary>

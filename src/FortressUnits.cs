@@ -1,5 +1,4 @@
 using System;
-using TorleLix.Common.Command.CommandClasses;
 using TorleLix.Properties;
 
 namespace TorleLix.Common;

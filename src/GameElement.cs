@@ -1,5 +1,4 @@
 using System;
-using TorleLix.Common.Command;
 
 namespace TorleLix.Common;
 

@@ -1,6 +1,4 @@
-using TorleLix.Classes;
 using TorleLix.Exceptions;
-using TorleLix.Extensions;
 
 namespace TorleLix.Common {
     /// <summary>

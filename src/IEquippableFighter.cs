@@ -1,7 +1,5 @@
 namespace TorleLix.Common;
 
-using Extensions;
-using TorleLix.Account.Components;
 
 
 public interface IEquippableFighter : IFighter

@@ -1,7 +1,6 @@
 namespace TorleLix.Common;
 
 using TorleLix.Common;
-using TorleLix.Event;
 using System;
 using System.Collections.Generic;
 

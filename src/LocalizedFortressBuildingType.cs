@@ -1,6 +1,5 @@
 using TorleLix.Common;
 
-using TorleLix.Common.Fortress;
 
 namespace TorleLix.Common;
 public class LocalizedFortressBuildingType(FortressBuildingType t)

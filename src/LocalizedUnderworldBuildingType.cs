@@ -1,6 +1,5 @@
 using TorleLix.Common;
 
-using TorleLix.Common.Underworld;
 
 namespace TorleLix.Common;
 public class LocalizedUnderworldBuildingType(UnderworldBuildingType t)

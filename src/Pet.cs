@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TorleLix.Pets;
 using TorleLix.Properties;
-using SimulatorTwo;
 
 // ReSharper disable InconsistentNaming
 namespace TorleLix.Common

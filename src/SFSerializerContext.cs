@@ -14,10 +14,10 @@ namespace TorleLix.Common;
 [JsonSerializable(typeof(JsonArray))]
 [JsonSerializable(typeof(ErrorReport))]
 [JsonSerializable(typeof(MailCredentials))]
-[JsonSerializable(typeof(TorleLix.SSO.SfAccountLoginResponse))]
-[JsonSerializable(typeof(TorleLix.SSO.SfAccountClientCharactersResponse))]
+[JsonSerializable(typeof(TorleLix.ServerCommunication.SSO.SFAccountLoginResponse))]
+[JsonSerializable(typeof(TorleLix.ServerCommunication.SSO.SFAccountClientCharactersResponse))]
 [JsonSerializable(typeof(TorleLix.Updater.ScrapBookAdviceArgs))]
 [JsonSerializable(typeof(List<TorleLix.Updater.ScrapBookAdvice>))]
-[JsonSerializable(typeof(TorleLix.SSO.SfAccountCredentials))]
+[JsonSerializable(typeof(TorleLix.ServerCommunication.SSO.SFAccountCredentials))]
 [JsonSerializable(typeof(WebShopRespone))]
 internal partial class SFSerializerContext : JsonSerializerContext;

@@ -1,5 +1,3 @@
-using TorleLix.Common.Enums;
-using TorleLix.Common.Structs;
 using TorleLix.Properties;
 
 namespace TorleLix.Common;

@@ -1,9 +1,6 @@
 using System.Runtime.CompilerServices;
-using Microsoft.EntityFrameworkCore;
-using TorleLix.Models.DB;
 using TorleLix.Properties;
 using static TorleLix.Common.Quest;
-using static TorleLix.Common.Savegame.Parser;
 
 
 namespace TorleLix.Common;
@@ -87,7 +84,7 @@ public sealed class TavernTasker : Tasker
                                 this.Error(Resources.Could_not_fight_expedition_boss + response.ErrorString);
                                 // The tavern is announced on error paths too, so bound views show
                                 // the current state.
-                                this.Account.NotifyPropertyChanged(nameof(Models.DB.Account.Tavern));
+                                this.Account.NotifyPropertyChanged(nameof(Account.Tavern));
                                 return;
                             }
 
@@ -96,7 +93,7 @@ public sealed class TavernTasker : Tasker
                                 this.HandleExpeditionWait(waitingStage);
                             }
 
-                            this.Account.NotifyPropertyChanged(nameof(Models.DB.Account.Tavern));
+                            this.Account.NotifyPropertyChanged(nameof(Account.Tavern));
                             return;
 
                         case ExpeditionWaitingStage expeditionWaitingStage:
@@ -110,7 +107,7 @@ public sealed class TavernTasker : Tasker
                             if (response2.IsError)
                             {
                                 this.Error(Resources.Could_not_finish_expedition + response2.ErrorString);
-                                this.Account.NotifyPropertyChanged(nameof(Models.DB.Account.Tavern));
+                                this.Account.NotifyPropertyChanged(nameof(Account.Tavern));
                                 return;
                             }
                             break;
@@ -293,7 +290,7 @@ public sealed class TavernTasker : Tasker
             this.Error("Could not start Expedition: " + resp.ErrorString);
         }
 
-        this.Account.NotifyPropertyChanged(nameof(Models.DB.Account.Tavern));
+        this.Account.NotifyPropertyChanged(nameof(Account.Tavern));
     }
 
     void PickExpeditionReward(ExpeditionRewardStage expeditionRewardStage)
@@ -319,7 +316,7 @@ public sealed class TavernTasker : Tasker
         if (response.IsError)
         {
             this.Error(Resources.ExpRewardFailure + response.ErrorString);
-            this.Account.NotifyPropertyChanged(nameof(Models.DB.Account.Tavern));
+            this.Account.NotifyPropertyChanged(nameof(Account.Tavern));
             return;
         }
 
@@ -330,7 +327,7 @@ public sealed class TavernTasker : Tasker
             this.HandleExpeditionWait(waitingStage);
         }
 
-        this.Account.NotifyPropertyChanged(nameof(Models.DB.Account.Tavern));
+        this.Account.NotifyPropertyChanged(nameof(Account.Tavern));
     }
 
     void PickExpeditionEncounter(Expedition active, ExpeditionEncounterStage encounterStage)
@@ -472,7 +469,7 @@ public sealed class TavernTasker : Tasker
             this.Error(Resources.Could_not_choose_expedition_encounter + response.ErrorString);
         }
 
-        this.Account.NotifyPropertyChanged(nameof(Models.DB.Account.Tavern));
+        this.Account.NotifyPropertyChanged(nameof(Account.Tavern));
     }
 
     void HandleExpeditionWait(ExpeditionWaitingStage ews)

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Resources;
-using TorleLix.Core;
 
 namespace TorleLix.Common
 {

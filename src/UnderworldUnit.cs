@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Resources;
-using TorleLix.Core;
 
 namespace TorleLix.Common
 {

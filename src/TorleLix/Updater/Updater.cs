@@ -16,29 +16,6 @@ using TorleLix.Utilities;
 
 namespace TorleLix.Updater
 {
-    public class StatusResponse
-    {
-        [JsonPropertyName("notice")]
-        public string? Notice { get; set; }
-        [JsonPropertyName("user_agent")]
-        public string? UserAgent { get; set; }
-        [JsonPropertyName("latest_version_release")]
-        public int LatestVersionRelease { get; set; }
-        [JsonPropertyName("latest_version_beta")]
-        public int LatestVersionBeta { get; set; }
-        [JsonPropertyName("latest_version_alpha")]
-        public int LatestVersionAlpha { get; set; }
-        [JsonPropertyName("latest_version_nightly")]
-        public int LatestVersionNightly { get; set; }
-        [JsonPropertyName("app_version")]
-        public long AppVersion { get; set; }
-        /// <summary>
-        /// Stays null when "news" is absent from the JSON, whatever the declared type says.
-        /// </summary>
-        [JsonPropertyName("news")]
-        public Dictionary<string, string> News { get; set; }
-    }
-    
     public class ErrorReport()
     {
         public string Stacktrace;
@@ -46,20 +23,6 @@ namespace TorleLix.Updater
         public long Version = Const.VERSION;
         public string? InstanceName;
         public string? User;
-    }
-
-    /// <summary>
-    /// The empty parameter list makes the initializers run on new ScrapBookAdviceArgs();
-    /// default(ScrapBookAdviceArgs) skips them and leaves both strings null.
-    /// </summary>
-    public struct ScrapBookAdviceArgs()
-    {
-        [JsonPropertyName("server")]
-        public string Server { get; set; } = string.Empty;
-        [JsonPropertyName("raw_scrapbook")]
-        public string Scrapbook { get; set; } = string.Empty;
-        [JsonPropertyName("max_attrs")]
-        public long MaxAttrs { get; set; } = 0L;
     }
 
     /// <summary>

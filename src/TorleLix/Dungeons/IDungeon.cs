@@ -1,0 +1,4 @@
+// STUB: declaration only, to be filled
+namespace TorleLix.Dungeons;
+
+public interface IDungeon { }

@@ -1,0 +1,4 @@
+// STUB: declaration only, to be filled
+namespace TorleLix.Common;
+
+public class UnderworldBuilding { }
