@@ -279,8 +279,8 @@ namespace TorleLix.Common {
                 // StartTimer's same-interval shortcut.
                 StopTimer(this.UnderworldTimer);
                 StartTimer(this.UnderworldTimer, false, Account.Settings.GatherUnderworldTime.TotalMilliseconds + Random.Shared.Next(lowerBound, upperBound));
-                if (this.Account.Underworld.ExpandFinishedAlready) {
-                    this.Account.Underworld.Buildings[this.Account.Underworld.ExpandBuilding].finishBuild();
+                if (this.Account.Underworld.IsUpgradeFinishable()) {
+                    this.Account.Underworld.Buildings[this.Account.Underworld.BuildingUpgrade].finishBuild();
                 }
                 foreach (UnderworldItemType fit in Account.Settings.GatherUnderworldItems.GetFlags().OfType<UnderworldItemType>()) {
                     if(fit == UnderworldItemType.None) {
@@ -293,11 +293,11 @@ namespace TorleLix.Common {
                         //If gold production building cannot expand, gather resource as usual
                         //or the only running building is not gold
                         //Otherwise, wait until gold finishes expanding
-                        if (Account.Underworld.ExpandBuilding == UnderworldBuildingType.None ||
-                            Account.Underworld.ExpandBuilding != building.BuildingType || //Selected resource is not in progress
+                        if (Account.Underworld.BuildingUpgrade == UnderworldBuildingType.None ||
+                            Account.Underworld.BuildingUpgrade != building.BuildingType || //Selected resource is not in progress
                             ((fit == UnderworldItemType.Gold) && (Account.Underworld.Buildings[UnderworldBuildingType.GoldPit].Level >= 25))) 
                         { //If gold cannot be expanded
-                            Account.Underworld.Resources[fit].Gather();
+                            Account.Underworld.Resources[Enum.Parse<UnderworldResourceType>(fit.ToString())].Gather();
                         }
                         
                     }

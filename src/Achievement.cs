@@ -1,4 +1,7 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public class Achievement { }
+public class Achievement
+{
+    public AchievementType Type { get; set; }
+    public bool Achieved { get; set; }
+}

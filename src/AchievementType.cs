@@ -1,4 +1,6 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum AchievementType { }
+public enum AchievementType
+{
+    StNicholas
+}

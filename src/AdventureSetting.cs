@@ -1,4 +1,8 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum AdventureSetting { }
+/// <summary>The server's tavern choice (usersettings field 4: "a" expeditions, "0"/"b" quests).</summary>
+public enum AdventureSetting
+{
+    Expedition,
+    Quest
+}

@@ -1,4 +1,8 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum AppType { }
+/// <summary>The kind of host that starts BaseProgram.</summary>
+public enum AppType
+{
+    WinForm,
+    Console
+}

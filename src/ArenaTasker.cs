@@ -12,6 +12,11 @@ public sealed class ArenaTasker : Tasker
     private DateTime NextArenaCheck;
     private Account account;
 
+    public ArenaTasker(Account acc) : base(acc, LogSource.Arena)
+    {
+        account = acc;
+    }
+
     public void DoArena()
     {
         // While city guard work is running, no fights start if this setting is on.
@@ -258,7 +263,7 @@ public sealed class ArenaTasker : Tasker
         if(!fightsWithFavs.IsEmpty())
           opponentList = fightsWithFavs;
 
-        var player = new BattleFighter(new(account));
+        var player = new BattleFighter(new UpgradeableFighter(account));
         // Filtered opponents yield null and rank below any rate. If all are filtered, the result
         // is null.
         var bestOpponent =
@@ -273,12 +278,13 @@ public sealed class ArenaTasker : Tasker
         return bestOpponent;
     }
 
-    private static (Player opponent, double winRate)? CalcWinRate(BattleFighter player, Player opponent, bool filterWorst)
+    private (Player opponent, double winRate)? CalcWinRate(BattleFighter player, Player opponent, bool filterWorst)
     {
-        var opponentFighter = new BattleFighter(new(opponent));
+        var opponentFighter = new BattleFighter(new UpgradeableFighter(opponent));
         // 10000 simulated fights. The fraction becomes a percentage, e.g. 0.42 gives 42, which is
         // compared with MinArenaChance.
         var winRate = new Battle(player, opponentFighter).CalcWinrate(10000).winRate*100;
+        Info($"Simulated win chance against {opponent.Name}: {winRate.Pretty()}%");
         if (filterWorst && winRate < GlobalSettings.Settings.MinArenaChance)
         {
             return null;

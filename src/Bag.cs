@@ -45,8 +45,8 @@ public class Bag : GameElement
         List<Item?> list = [];
         for (int i = 0; i < b.Count / ITEM_LENGTH; i++)
         {
-            Item c = Item.parseItem(b, ITEM_LENGTH * i, null);
-            list.Add(c.Position is ItemType.None ? null : c);
+            Item? c = Item.parseItem(b, ITEM_LENGTH * i, null);
+            list.Add(c?.Position is ItemType.None ? null : c);
         }
         bool z = false;
         lock (Items)
@@ -197,7 +197,7 @@ public class Bag : GameElement
                 return false;
         }
 
-        if (item.Enchantment is not EnchantmentType.None && Account.Settings.SellIgnoreEnchanted)
+        if (item.Enchantment is not Enchantment.None && Account.Settings.SellIgnoreEnchanted)
             return false;
 
         if (item is not Gem gem)

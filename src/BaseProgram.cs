@@ -59,7 +59,7 @@ public abstract class BaseProgram
             var hwid = GlobalSettings.Settings.HWID;
             if (string.IsNullOrEmpty(hwid) || hwid.Length > 37)
             {
-                GlobalSettings.Settings.HWID = TorleLix.Utilities.HWID.getHWID();
+                GlobalSettings.Settings.HWID = HWID.getHWID();
             }
 
             UpdateStatus(Resources.StartupBase, Resources.StartupLog, 13, true);
@@ -228,9 +228,9 @@ public abstract class BaseProgram
                 }
                 catch (Exception) { }
             }
-            else if (sync is null && Instance!.Invoker is not null)
+            else if (sync is null && Instance?.Invoker is not null)
             {
-                Instance!.Invoker(() => del(sender, value));
+                Instance.Invoker(() => del(sender, value));
             }
             else
             {

@@ -59,8 +59,8 @@ public class BattleReward
         if (GoldChange != 0 || showZero)
         {
             append(builder, Properties.Resources.Gold, Math.Abs((long) GoldChange).Pretty());
-            // Silver is the fractional part of GoldChange times 100, so 123.45 gives 45.
-            append(builder, Properties.Resources.Silber, Math.Floor((GoldChange - Math.Truncate(GoldChange)) * 100)
+            // Silver is the last two digits of the silver amount, so 123.45 gives 45.
+            append(builder, Properties.Resources.Silber, Math.Abs((long)Math.Round(GoldChange * 100) % 100)
                                                              .Pretty());
         }
 

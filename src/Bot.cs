@@ -150,16 +150,19 @@ public class Bot
             // Only sections named with the "SSO:" prefix hold sf-accounts.
             if (!IsIniBlockSsoBlock(iniSection))
                 continue;
+            // Sections already loaded are skipped, so a reload adds only new sf-accounts.
+            if (SfAccounts.Any(a => string.Equals(a.Settings.Block, iniSection.Name, StringComparison.OrdinalIgnoreCase)))
+                continue;
 
-            var creds = SfAccountCredentials.Parse(iniSection.GetKey("CREDENTIALS").Value);
+            var creds = SFAccountCredentials.Parse(iniSection.GetKey("CREDENTIALS")?.Value);
             // Unparsable credentials skip only this section.
             if (creds == null)
             {
-                Log.GeneralLog.Error("Ini file contained an invalid sf-account: " + iniSection.Name);
+                Log.GeneralLog.Error("Ini file contained an invalid sf-account: " + iniSection.Name, LogSource.Core);
                 continue;
             }
 
-            var sett = new SfAccountSettings(iniSection.GetKey("IDENTIFIER").Value, creds);
+            var sett = new SsoAccountSettings(iniSection.Name);
 
             var acc = new SfAccount(creds)
             {
@@ -210,7 +213,7 @@ public class Bot
         {
             // The ini key is taken from the SettingAttribute on Settings.Address, so renaming that
             // key needs no change here.
-            var atrAddress = typeof(Settings).GetProperty(nameof(Settings.Address))
+            var atrAddress = typeof(Settings).GetProperty(nameof(Common.Settings.Address))
                                              ?.GetCustomAttributes(false).OfType<SettingAttribute>()
                                              .FirstOrDefault()?.Key;
 

@@ -1,4 +1,10 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum BuyMountError { }
+/// <summary>Outcome of leasing a mount (MountTypeExtension.Lease).</summary>
+public enum BuyMountError
+{
+    None,
+    NotEnoughMushrooms,
+    NotEnoughGold,
+    Other
+}

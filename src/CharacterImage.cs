@@ -1,4 +1,7 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public class CharacterImage { }
+/// <summary>The look of a character (its portrait codes); nothing fills it yet.</summary>
+public class CharacterImage
+{
+    public List<int> Codes { get; } = new();
+}

@@ -1,4 +1,19 @@
-// STUB: declaration only, to be filled
+using TorleLix.Properties;
+
 namespace TorleLix.Common;
 
-public sealed class CharmStore : Shop { }
+/// <summary>The magic shop (reply key "storeitemsfidget").</summary>
+public sealed class CharmStore : Shop
+{
+    public CharmStore(Account acc) : base(acc)
+    {
+    }
+
+    public CharmStore(Account acc, List<string> data) : base(acc, data)
+    {
+    }
+
+    public override int ShopNumber => 4;
+
+    public override string ToString() => Resources.Zauberladen;
+}

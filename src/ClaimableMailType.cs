@@ -1,4 +1,9 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum ClaimableMailType { }
+public enum ClaimableMailType
+{
+    Coupon,
+    SupermanDelivery,
+    TwitchDrop,
+    GenericDelivery
+}

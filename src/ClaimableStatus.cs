@@ -1,4 +1,8 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum ClaimableStatus { }
+public enum ClaimableStatus
+{
+    Unread,
+    Read,
+    Claimed
+}

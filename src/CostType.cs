@@ -1,4 +1,14 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum CostType { }
+/// <summary>
+/// The kinds of price a fortress or underworld upgrade or training can have (keys of the cost maps).
+/// </summary>
+public enum CostType
+{
+    NextLevel,
+    Wood,
+    Stone,
+    Time,
+    Silver,
+    Souls
+}

@@ -1,4 +1,7 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum DailyQuestType { }
+public enum DailyQuestType
+{
+    None = 0,
+    Nothing = None
+}

@@ -1,4 +1,12 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum DeleteType { }
+public enum DeleteType
+{
+    All,
+    AllFights,
+    WonFights,
+    LostFights,
+    GuildInvites,
+    Read,
+    AllSF
+}

@@ -1,4 +1,9 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum DiceGameType { }
+/// <summary>How a dice game is paid (the numbers of RollDiceType); None: no game to play.</summary>
+public enum DiceGameType
+{
+    None = -1,
+    Free = 0,
+    Hourglass = 2
+}

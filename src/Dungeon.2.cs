@@ -16,7 +16,7 @@ internal struct DungeonGlobalInfo
     public int MaximumLevel { get; set; }
 }
 
-public class DungeonCollection(Account acc) : GameElement(acc)
+public class DungeonCollection(Account acc) : GameElement("DungeonCollection", acc, LogSource.Dungeon)
 {
     /// <summary>
     /// Built on first access from the shared data. If that data failed to load, this stays an empty

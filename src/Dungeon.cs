@@ -17,6 +17,13 @@ public sealed class Dungeon : GameElement, TorleLix.Dungeons.IDungeon, IOpponent
 
     #endregion
 
+    public Dungeon(Account acc, DungeonType type, List<Monster> monsters, int maxLevel) : base("Dungeon", acc, LogSource.Dungeon) {
+        this.acc = acc;
+        Type = type;
+        Monsters = monsters.AsReadOnly();
+        this.maxLevel = maxLevel;
+    }
+
     #region properties
 
     public bool IsUnlocked { get; set; }

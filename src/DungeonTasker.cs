@@ -79,7 +79,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
             return;
         Info("Fighting the dungeon portal");
 
-        ICommand cmd = portal.GetDungeonEntryCommand(simulateOnly: false);
+        ICommand cmd = portal.GetDungeonEntryCommand(mush: false);
         var resp = ya.Send(cmd);
         if (resp.IsError)
         {
@@ -148,7 +148,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         // Candidates are the top three pets of every known class, each paired with its element's
         // dungeon. OfType drops the null results.
         var bestPetDungeon = Enum.GetValues<PetClass>()
-            .Where(a => a != PetClass.Unknown)
+            .Where(a => a != PetClass.None)
             .SelectMany(ya.PetCollection.TopThreePets)
             .Select(CalcPetWinRate)
             .OfType<(Pet pet, PetDungeon dungeon, double win)>()
@@ -186,6 +186,9 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         if (fight is null)
             return;
 
+        // LogFight reads Progress and CurrentMonster after the fight, so the account is refreshed
+        // first.
+        ya.update();
         dungeon.LogFight(fight, pet);
 
         if (fight.Reward.Won && Settings.DungeonSaveFightReport)
@@ -194,8 +197,6 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
             if (resp.IsError)
                 Warn("Could not store pet dungeon fight");
         }
-
-        ya.update();
 
     }
     /// <summary>
@@ -277,7 +278,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         Info("Entering dungeon " + dungeon.Type.ToLocalizedString());
         // The win rate is a fraction from 0 to 1, shown as a percentage.
         Info("Predicted win chance: " + (winChance * 100).Pretty() + "%");
-        ICommand cmd = dungeon.GetDungeonEntryCommand(simulateOnly: false);
+        ICommand cmd = dungeon.GetDungeonEntryCommand(mush: false);
         // Set before sending, so a failed entry also waits about an hour.
         NextDungeonCheck = now.AddMinutesRandom(62, 65);
         resp = ya.Send(cmd);

@@ -85,7 +85,7 @@ public static class DungeonTypeExtensions
         { DungeonType.Shadow_The_Meeting_Room, 36 }
     };
 
-    public static bool IsPetDungeon(this DungeonType dungeonType) => dungeonType is >= DungeonType.EarthElementalDungeon and <= DungeonType.FireElementalDungeon;
+    public static bool IsPetDungeon(this DungeonType dungeonType) => dungeonType is >= DungeonType.PetShadow and <= DungeonType.PetWater;
 
     public static int GetGameId(this DungeonType type)
     {

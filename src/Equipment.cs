@@ -30,11 +30,11 @@ public sealed class Equipment : IEnumerable<(ItemEquipPos Slot, Item Item)>
 
         if (items[9] is { } shield and Weapon) shield.SetItemPosition(ItemType.Shield);
 
-        foreach (var item in items)
+        foreach (var (i, item) in items.Index())
         {
-            if (item.Position.EquipPosition() is not { } pos) continue;
+            if ((item is null ? (ItemEquipPos)(i + 1) : item.Position.EquipPosition()) is not { } pos) continue;
 
-            if (item.Position == ItemType.Empty)
+            if (item is null)
             {
                 if (this.items[pos] != null)
                     changeNotify?.Invoke($"{pos}");

@@ -34,7 +34,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
         else
         {
             Account.Log.writeLog($"Bad expedition event times: {expeditionevent}. Size: {args.Count}",
-                LogWeight.Error);
+                LogWeight.Error, LogSource.Tavern);
         }
     }
 
@@ -45,7 +45,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
         {
             if (args.Count % 8 != 0)
             {
-                Account.Log.writeLog($"Available expeditions have weird size: {expeditions}. Size: {args.Count}", LogWeight.Warn);
+                Account.Log.writeLog($"Available expeditions have weird size: {expeditions}. Size: {args.Count}", LogWeight.Warn, LogSource.Tavern);
             }
 
             Available.Clear();
@@ -54,23 +54,23 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
                 var e = args.Skip(i).Take(8).ToList();
                 if (e.Count < 8)
                 {
-                    Account.Log.writeLog($"Invalid available expedition: {e}", LogWeight.Warn);
+                    Account.Log.writeLog($"Invalid available expedition: {string.Join("/", e)}", LogWeight.Warn, LogSource.Tavern);
                     continue;
                 }
 
                 if (!Enum.IsDefined(typeof(ExpeditionThing), Convert.ToInt32(e[0])))
                 {
-                    Account.Log.writeLog("Invalid expedition thing: " + e[0], LogWeight.Warn);
+                    Account.Log.writeLog("Invalid expedition thing: " + e[0], LogWeight.Warn, LogSource.Tavern);
                     continue;
                 }
                 if (!Enum.IsDefined(typeof(QuestLocation), Convert.ToInt32(e[4])))
                 {
-                    Account.Log.writeLog("Invalid expedition location 1: " + e[4], LogWeight.Warn);
+                    Account.Log.writeLog("Invalid expedition location 1: " + e[4], LogWeight.Warn, LogSource.Tavern);
                     continue;
                 }
                 if (!Enum.IsDefined(typeof(QuestLocation), Convert.ToInt32(e[5])))
                 {
-                    Account.Log.writeLog("Invalid expedition location 3: " + e[5], LogWeight.Warn);
+                    Account.Log.writeLog("Invalid expedition location 3: " + e[5], LogWeight.Warn, LogSource.Tavern);
                     continue;
                 }
 
@@ -104,7 +104,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
         }
         else
         {
-            Account.Log.writeLog($"Empty expeditionhalftime response: {expeditionhalftime}. Size: {args.Count}", LogWeight.Error);
+            Account.Log.writeLog($"Empty expeditionhalftime response: {expeditionhalftime}. Size: {args.Count}", LogWeight.Error, LogSource.Tavern);
         }
     }
 
@@ -124,7 +124,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
         }
         else
         {
-            Account.Log.writeLog($"Short expeditionmonster response: {expeditionmonster}. Size: {args.Count}", LogWeight.Error);
+            Account.Log.writeLog($"Short expeditionmonster response: {expeditionmonster}. Size: {args.Count}", LogWeight.Error, LogSource.Tavern);
         }
     }
 
@@ -145,7 +145,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
             }
             else
             {
-                Account.Log.writeLog("Invalid expedition target: " + args[3], LogWeight.Warn);
+                Account.Log.writeLog("Invalid expedition target: " + args[3], LogWeight.Warn, LogSource.Tavern);
             }
 
             a.TargetCurrent = Convert.ToInt32(args[7]);
@@ -162,7 +162,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
                     return (ExpeditionThing)item;
                 }
 
-                Account.Log.writeLog($"Invalid expedition item: {item}", LogWeight.Warn);
+                Account.Log.writeLog($"Invalid expedition item: {item}", LogWeight.Warn, LogSource.Tavern);
                 return ExpeditionThing.Unknown;
             }).ToList();
 
@@ -189,7 +189,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
         }
         else
         {
-            Account.Log.writeLog($"Short expedition state: {expeditionstate}. Size: {args.Count}", LogWeight.Error);
+            Account.Log.writeLog($"Short expedition state: {expeditionstate}. Size: {args.Count}", LogWeight.Error, LogSource.Tavern);
         }
     }
 
@@ -198,7 +198,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
         var args = SFTools.MakeList(expeditioncrossroad);
         if (args.Count % 2 != 0)
         {
-            Account.Log.writeLog("weird encounters: " + expeditioncrossroad, LogWeight.Warn);
+            Account.Log.writeLog("weird encounters: " + expeditioncrossroad, LogWeight.Warn, LogSource.Tavern);
         }
         var a = _Active ??= new();
         a.Encounters = new List<ExpeditionEncounter>();
@@ -207,7 +207,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
             var e = args.Skip(i).Take(2).ToList();
             if (e.Count != 2)
             {
-                Account.Log.writeLog("Short encounters: " + expeditioncrossroad, LogWeight.Warn);
+                Account.Log.writeLog("Short encounters: " + expeditioncrossroad, LogWeight.Warn, LogSource.Tavern);
                 continue;
             }
 
@@ -215,7 +215,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
             ExpeditionThing encounter;
             if (!Enum.IsDefined(typeof(ExpeditionThing), encounterNum))
             {
-                Account.Log.writeLog($"Invalid encounter on crossroad: {encounterNum}", LogWeight.Warn);
+                Account.Log.writeLog($"Invalid encounter on crossroad: {encounterNum}", LogWeight.Warn, LogSource.Tavern);
                 encounter = ExpeditionThing.Unknown;
             }
             else

@@ -24,8 +24,9 @@ namespace TorleLix.Common
             // "5". On a loss both figures are the same.
             var progress = Reward.Won ? dungeon.Progress - 1 : dungeon.Progress;
 
-            // Use the dungeon's previous monster as the foe of every round before logging
-            if (dungeon.PreviousMonster is Monster m)
+            // Use the monster fought as the foe of every round before logging: after a win the
+            // progress has moved on, so it is the previous one.
+            if ((Reward.Won ? dungeon.PreviousMonster : dungeon.CurrentMonster) is Monster m)
             {
                 foreach (var r in Rounds)
                     r.Foe = m;
@@ -83,7 +84,7 @@ namespace TorleLix.Common
         public string GetStatsString()
         {
             return string.Format(Resources.Arenaattack, Rounds[0].Foe.getName(), Reward.LocalizedResultString) + Environment.NewLine
-                + Reward.getStandardRewardLogString(setgold: false, islogging: true);
+                + Reward.getStandardRewardLogString(showMushrooms: false, showZero: true);
         }
     }
 

@@ -34,6 +34,13 @@ public partial class FightSimulator : IFightSimulator
 
     public FightSimulator() : this(delegate{}) { }
 
+    public FightSimulator(InformationCallBack informationCallback)
+    {
+        _informationCallback = informationCallback;
+        RageBonus = RAGE_BONUS;
+        MaxSimulatedRounds = MAX_SIMULATED_ROUNDS;
+    }
+
     public double[] checkItem(IEquippableFighter pal, (IItem @new, IItem old, IItem without) simItems, IFighter[] simFoes, (DSkillJar, DSkillJar) charBoni, (DSkillJar, DSkillJar) foeBoni, Gem? gem = null, ItemType position = ItemType.None, SimulationType simType = SimulationType.WinChance)
     {
         return checkItemInternal(pal, simItems, simFoes, charBoni, foeBoni, gem, position, simType);
@@ -225,6 +232,8 @@ public partial class FightSimulator : IFightSimulator
                        weightLow * standardDeviation[blockIndex, pIndexHigh, critIndex, rIndexHigh];
         }
 
+        if (rIndexHigh == rIndexLow)
+            return std_low;
         return (rIndexHigh - rounds) * std_low + (rounds - rIndexLow) * std_high;
     }
 

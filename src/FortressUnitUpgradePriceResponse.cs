@@ -24,15 +24,13 @@ public class FortressUnitUpgradePriceResponse : BaseResponse
     /// <summary>
     /// Reads only the first three entries of the slice, so any data after them is ignored.
     /// </summary>
-    private static Dictionary<CostType, int> GetPriceValues(List<string> data)
+    private static EnumMap<CostType, int> GetPriceValues(List<string> data)
     {
-        return new Dictionary<CostType, int>
+        return new EnumMap<CostType, int>
         {
-            { CostType.NextLevel, int.Parse(data[0]) },
-            { CostType.Wood, int.Parse(data[1]) },
-            {
-                CostType.Stone, int.Parse(data[2])
-            }
+            [CostType.NextLevel] = int.Parse(data[0]),
+            [CostType.Wood] = int.Parse(data[1]),
+            [CostType.Stone] = int.Parse(data[2])
         };
     }
 

@@ -323,7 +323,7 @@ namespace TorleLix.Common
             }
             lock (_guilds)
             {
-                if (_guilds.TryGetValue(guildname, out Guild ownGuild))
+                if (_guilds.TryGetValue(server.Url + guildname, out Guild ownGuild))
                 {
                     return ownGuild;
                 }
@@ -332,7 +332,7 @@ namespace TorleLix.Common
             // instance.
             lock (_foreignGuilds)
             {
-                if (_foreignGuilds.TryGetValue(guildname, out Guild foreignGuild))
+                if (_foreignGuilds.TryGetValue(server.Url + guildname, out Guild foreignGuild))
                 {
                     return foreignGuild;
                 }
@@ -340,7 +340,7 @@ namespace TorleLix.Common
                 {
                     Server = server
                 };
-                _foreignGuilds.Add(guildname, guild);
+                _foreignGuilds.Add(server.Url + guildname, guild);
                 return guild;
             }
         }
@@ -404,14 +404,14 @@ namespace TorleLix.Common
             Guild guild = null;
             lock (_guilds)
             {
-                if (_guilds.TryGetValue(guildname, out Guild ownGuild))
+                if (_guilds.TryGetValue(server?.Url + guildname, out Guild ownGuild))
                 {
                     guild = ownGuild;
                 }
             }
             lock (_foreignGuilds)
             {
-                if (guild == null && _foreignGuilds.TryGetValue(guildname, out Guild foreignGuild))
+                if (guild == null && _foreignGuilds.TryGetValue(server?.Url + guildname, out Guild foreignGuild))
                 {
                     guild = foreignGuild;
                 }
@@ -421,7 +421,7 @@ namespace TorleLix.Common
                     {
                         Server = server
                     };
-                    _foreignGuilds.Add(guildname, guild);
+                    _foreignGuilds.Add(server?.Url + guildname, guild);
                 }
             }
             return guild;
@@ -433,7 +433,7 @@ namespace TorleLix.Common
         public static Guild InitAccountGuild(Account acc, string groupsave, GuildPlayer[] initMember)
         {
             string key = acc.Server.Url + acc.GuildName;
-            if (string.IsNullOrEmpty(acc.GuildName) || key == "0")
+            if (string.IsNullOrEmpty(acc.GuildName) || acc.GuildName == "0")
             {
                 return null;
             }
@@ -910,7 +910,7 @@ namespace TorleLix.Common
                 int start = message.StartsWith('@') ? 1 : 3;
                 message = message.Substring(start);
                 int space = message.IndexOf(' ');
-                Player target = new Player((List<string>)null, null)
+                Player target = new Player(acc.Server)
                 {
                     Name = message.Substring(0, space)
                 };

@@ -65,10 +65,9 @@ public class GuildFightResponse : BaseResponse
         // Mail responses keep the text but never write it to any log.
         if (IsMailResponse)
             return;
-        // Every member must be an Account at runtime or the cast throws; each member gets the same
-        // text.
-        foreach (var member in guildMembers)
-            ((Account)member).Log.writeLog(Text,LogWeight.Info,LogSource.Guild);
+        // Each member that is an account of this program gets the same text.
+        foreach (var member in guildMembers.OfType<Account>())
+            member.Log.writeLog(Text,LogWeight.Info,LogSource.Guild);
     }
 
     /// <summary>

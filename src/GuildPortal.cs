@@ -69,8 +69,8 @@ public class GuildPortal : BaseClass , IOpponentCollectionBase
 
             List<Monster> monsters = new List<Monster>();
 
-            // Only array entries become monsters; other entries are skipped.
-            foreach (var node in rawResult.OfType<JsonArray>())
+            // Only object entries become monsters; other entries are skipped.
+            foreach (var node in rawResult.OfType<JsonObject>())
             {
                 var monster = new Monster()
                 {

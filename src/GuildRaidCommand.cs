@@ -4,12 +4,12 @@ namespace TorleLix.Common {
     /// <summary>
     /// Both commands send an empty argument string.
     /// </summary>
-    public sealed record StartRaidCommnd : Command {
-        public StartRaidCommnd() : base(CommandTypes.GroupRaidDeclare, "") { 
+    public sealed record StartRaidCommand : Command {
+        public StartRaidCommand() : base(CommandTypes.GroupRaidDeclare, "") { 
         }
     }
-    public sealed record OpenArenaScreenCommnd : Command {
-        public OpenArenaScreenCommnd() : base(CommandTypes.PlayerArenaEnemy, "") {
+    public sealed record OpenArenaScreenCommand : Command {
+        public OpenArenaScreenCommand() : base(CommandTypes.PlayerArenaEnemy, "") {
         }
     }
 

@@ -1,4 +1,9 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public interface ICommand { }
+/// <summary>
+/// A request to the game server; CommandString() is its wire text (see Command).
+/// </summary>
+public interface ICommand
+{
+    string CommandString();
+}

@@ -86,9 +86,9 @@ public class Log : BaseClass, ILogger
 	{
 		get
 		{
-			// Without GLOBALDEBUG, a stored weight below Information is replaced with Debug on
+			// Without GLOBALDEBUG, a stored weight below Info is replaced with Debug on
 			// read.
-			if (_minWeight < LogWeight.Information)
+			if (_minWeight < LogWeight.Info)
 			{
 				if (GlobalSettings.Settings?.GLOBALDEBUG != true)
 				{
@@ -99,8 +99,8 @@ public class Log : BaseClass, ILogger
 		}
 		set
 		{
-			// Weights below Information are ignored unless GLOBALDEBUG is on.
-			if (value >= LogWeight.Information || GlobalSettings.Settings?.GLOBALDEBUG == true)
+			// Weights below Info are ignored unless GLOBALDEBUG is on.
+			if (value >= LogWeight.Info || GlobalSettings.Settings?.GLOBALDEBUG == true)
 			{
 				_minWeight = value;
 			}
@@ -135,7 +135,7 @@ public class Log : BaseClass, ILogger
 					ex,
 					suppressReporting,
 					ShowNotifications,
-                    Settings: CreateSettingsForLogEntry(weight));
+                    settings: CreateSettingsForLogEntry(weight));
 
 				// saveInternal runs under the Entries lock, so file writes from one log never
 				// interleave.
@@ -202,9 +202,10 @@ public class Log : BaseClass, ILogger
 		{
 			using (_writer)
 			{
-				// Writes every entry still held in memory, then the footer, before the writer is
-				// disposed.
-				saveInternal(MultiLineEntries);
+				// Writes every entry still held in memory (direct-to-disk logs wrote theirs already),
+				// then the footer, before the writer is disposed.
+				if (!writeDirectlyToDisk)
+					saveInternal(MultiLineEntries);
 
 				try
 				{
@@ -221,13 +222,13 @@ public class Log : BaseClass, ILogger
 	}
 
 	/// <summary>
-	/// Does nothing when no log is registered under the sanitized name.
+	/// Does nothing when no log is registered under the name ("/" read as "_", as the constructor stores it).
 	/// </summary>
 	public static void writeLog(string logname, string entry,
 		LogWeight weight, LogSource source, Exception ex = null,
 		bool suppressReporting = false)
 	{
-		if (_logObjects.TryGetValue(logname, out var log))
+		if (_logObjects.TryGetValue(logname.Replace("/", "_"), out var log))
 		{
 			log.writeLog(entry, weight, source, ex, suppressReporting);
 		}
@@ -246,7 +247,7 @@ public class Log : BaseClass, ILogger
 			if (this != GeneralLog)
 			{
 				Settings set = Bot.CurrentBot.ThreadSafeAccounts
-					.Where(a => a.Settings.Block == Name)
+					.Where(a => a.Settings.Block.Replace("/", "_") == Name)
 					.Select(a => a.Settings)
 					.FirstOrDefault();
 

@@ -45,9 +45,9 @@ namespace TorleLix.Common
             // again. Without that flag this constructor would recurse without end.
             if (!IsMultiLineEntry)
             {
-                // Reports only when the setting is YES and the entry has an exception or a weight
-                // of at least Warn.
-                if (GlobalSettings.Settings.SendErrorMessages == SendErrorMessage.YES)
+                // Reports only when reporting is not suppressed, the setting is YES and the entry
+                // has an exception or a weight of at least Warn.
+                if (!suppressReport && GlobalSettings.Settings.SendErrorMessages == SendErrorMessage.YES)
                 {
                     if ((ex != null || weight >= LogWeight.Warn))
                     {
@@ -113,7 +113,7 @@ namespace TorleLix.Common
             // Gives 64 lowercase hex characters.
             return string.Concat(SHA256.HashData(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
         }
-        public void send(string userData, bool bug)
+        public void send(string userData, bool bug = false)
         {
             // The dedup key is userData, then the exception details, then Entry, so two entries
             // with the same text share one key.

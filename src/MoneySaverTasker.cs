@@ -11,7 +11,9 @@ namespace TorleLix.Common
     public class MoneySaverTasker : Tasker
     {
         private Account _account;
-        private readonly List<Moneysaving> _moneySavers;
+        private readonly List<Moneysaving> _moneySavers = [];
+
+        public MoneySaverTasker(Account acc) : base(acc, LogSource.Equipment) => _account = acc;
         public int SavingsCount => _moneySavers.Count;
         public double SavingsAmount => _moneySavers.Select(t => t.Amount).Sum();
         public string Savings => String.Join('\n', (from t in _moneySavers where !string.IsNullOrEmpty(t.Description) select t.Description).ToList());

@@ -36,17 +36,17 @@ namespace TorleLix.Common
                 return true;
             }
 
-            // Source and Target are compared by reference. Description and Callback play no part
+            // Source and Target are compared by value. Description and Callback play no part
             // in equality.
             if (!(obj is Moneysaving n))
             {
                 return false;
             }
-            if (Source != n.Source)
+            if (!Equals(Source, n.Source))
             {
                 return false;
             }
-            if (Target != n.Target)
+            if (!Equals(Target, n.Target))
             {
                 return false;
             }

@@ -348,7 +348,7 @@ namespace TorleLix.Common
                 return false;
             }
 
-            var fruitType = fruits.Values.Sum(); // Fruits of pet class: 0 = none, Shadow = 1, Light = 2, Earth = 3, Fire = 4, Water = 5
+            var fruitType = (int)Element; // Fruits of pet class: 0 = none, Shadow = 1, Light = 2, Earth = 3, Fire = 4, Water = 5
             Account.Log.Info(string.Format(Resources.PetFed, Element.LocalizedName()), LogSource.Pet);
             var msg = Account.Send(new UsePetItemCommand(fruitType, Index));
             if (msg.IsError)
@@ -478,12 +478,19 @@ namespace TorleLix.Common
     public sealed class PetCollection : GameElement
     {
         private Account aaa;
+
+        public PetCollection(Account acc) : base("PetCollection", acc, LogSource.Pet)
+        {
+            aaa = acc;
+            PetDungeons = Enum.GetValues<PetClass>().Where(c => c != PetClass.None).Select(c => c.GetDungeonType()).ToDictionary(t => t, CreateEntry);
+        }
+
         public Dictionary<DungeonType, Dungeons.PetDungeon> PetDungeons { get; }
-        public Pet[] Pets { get; private set; }
+        public Pet[] Pets { get; private set; } = [];
 
         public int TotalNumberOfCollectedPets { get; private set; }
-        public EnumMap<PetClass, int> NumberOfCollectedPets { get; }
-        public EnumMap<PetClass, int> LevelOfNextPetToExplore { get; }
+        public EnumMap<PetClass, int> NumberOfCollectedPets { get; } = new();
+        public EnumMap<PetClass, int> LevelOfNextPetToExplore { get; } = new();
 
         public int Honor { get; private set; }
 
@@ -498,10 +505,19 @@ namespace TorleLix.Common
         public DateTime NextFreeFight { get; private set; }
 
         public DateTime EnemyRerollDate { get; private set; }
-        public EnumMap<PetClass, int> Fruits { get; }
-        public EnumMap<PetClass, bool> FightsDone { get; }
+        // Fruits (food items) in the bag, counted per element
+        public EnumMap<PetClass, int> Fruits
+        {
+            get
+            {
+                var fruits = new EnumMap<PetClass, int>();
+                foreach (var (_, fruit) in aaa.Bag.GetItems<PetItem>(p => p.IsFood)) fruits[fruit.Element]++;
+                return fruits;
+            }
+        }
+        public EnumMap<PetClass, bool> FightsDone { get; } = new();
         // Number of pets explored _in_ this habitat
-        public EnumMap<PetClass, int> ExploredPetCounts { get; }
+        public EnumMap<PetClass, int> ExploredPetCounts { get; } = new();
 
         // Top three pets of element, where pet lvl>1, Level + habitatLevel is a decent enough metric to sort by
         public IEnumerable<Pet> TopThreePets(PetClass petClass)

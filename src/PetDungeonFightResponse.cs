@@ -21,7 +21,7 @@ public class PetDungeonFightResponse : BaseResponse
         var type = ((PetDungeonFightCommand)Command).HabitatType;
         var dungeonType = type.GetDungeonType();
         // A missing pet dungeon leaves pd null, so the old level falls back to 0.
-        PetDungeon? pd = Account.Taskers.Dungeon.PetDungeons.TryGetValue(dungeonType, out var o) ? o : null;
+        PetDungeon? pd = Account.PetCollection.PetDungeons.TryGetValue(dungeonType, out var o) ? o : null;
         var p = pd?.CurrentMonster as Pet;
         OldLevel = pd?.Progress ?? 0;
         foreach (FightRound fr in Rounds)

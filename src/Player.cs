@@ -41,7 +41,7 @@ public class Player : EquippableFighter {
     public Player(List<string> data, Account acc) : base("Player") {
         // Server must be set before updatePlayerSave, because ParsePotion calls
         // this.Server.GetLocalTime.
-        this.Server = acc.Server;
+        this.Server = acc?.Server;
         updatePlayerSave(data, acc);
     }
 
@@ -998,7 +998,8 @@ public class Player : EquippableFighter {
     }
 
     public override int GetHashCode() {
-        return (int)this.Get64HashCode();
+        // Only what Equals compares: name and server.
+        return (Name + "-" + (this.Server == null ? "-" : this.Server.ToString())).GetHashCode();
     }
 
     /// <inheritdoc />

@@ -1020,9 +1020,9 @@ public class Response
         var looksLikeArena = !looksLikeTreasureMap && Command is not FinishQuestCommand;
         var rounds = GetFightRoundsFromFightList(fightList, fightHeaderList, looksLikeArena, looksLikeTreasureMap);
         FightResponse = new FightResponse(fightResObj, rounds, Account);
-        // More than one round counts as fought. The second switch below only runs when there is at
-        // most one round.
-        bool hasFought = rounds.Length > 1;
+        // More than one fight (a multi battle) counts as fought. The second switch below only runs
+        // for a single fight.
+        bool hasFought = fightList.Count > 1;
         BaseResponse? generatedType = null;
         switch (Command)
         {
@@ -1034,7 +1034,7 @@ public class Response
                 break;
             case ReliveGuildFightCommand rCmd when hasFought:
                 generatedType =
-                    new GuildFightResponse(rounds, rCmd.OtherGuild, Account, true, NewData["ownpetsstats"], Command);
+                    new GuildFightResponse(rounds, rCmd.OtherGuild, Account, true, fightResult, Command);
                 break;
             case PetPVPFightCommand:
                 //None Fight: <player1>/<f1>/<f2>/<f3>/<f4>/<f5>/<f6>/player2/<v1>/<v2>/<v3>/<v4>/<v5>/<v6>/<power>

@@ -1,4 +1,9 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum SellType { }
+/// <summary>Which bag items Bag.Sell(SellType) sells first.</summary>
+public enum SellType
+{
+    LeastValuable,
+    MostValuable,
+    UnusedBottle
+}

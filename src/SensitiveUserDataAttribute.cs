@@ -1,4 +1,7 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public class SensitiveUserDataAttribute : Attribute { }
+/// <summary>
+/// Marks a setting whose value is personal (names, passwords, tokens): Anonymize() masks it.
+/// </summary>
+[AttributeUsage(AttributeTargets.Property)]
+public class SensitiveUserDataAttribute : Attribute;

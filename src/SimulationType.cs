@@ -1,4 +1,15 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum SimulationType { WinChance }
+/// <summary>
+/// WinChance and Improvement compare the round counts of both sides; Beta uses their spread
+/// (FightConstants.standardDeviation). Simple and FightMechanic are the older names of WinChance
+/// and Beta (the old and the new simulation of ArenaFightStrategy).
+/// </summary>
+public enum SimulationType
+{
+    WinChance,
+    Beta,
+    Improvement,
+    Simple = WinChance,
+    FightMechanic = Beta
+}

@@ -40,14 +40,14 @@ public class SingleTimeTasker : ItemTaskerBase
     {
         //No toilet, no toilet to use, or no usage selected.
         if (Toilet == null || !Toilet.Available || !Settings.Toilet) return;
-        // Refresh the state first, so Full and AlreadyUsed describe the current state.
+        // Refresh the state first, so Full and HasSacrificesLeft describe the current state.
         Toilet.update();
         // A full toilet is flushed first, so that it can take an item on this call.
         if (Toilet!.Full) doFlush();
         //Usage checks
-        if (Toilet.AlreadyUsed || Toilet.Full) return;
+        if (!Toilet.HasSacrificesLeft || Toilet.Full) return;
         // Items with a sell price of zero are never offered to the toilet.
-        List<(BagPosition position, Item item)> sellableItems = Bag.GetSellableItems().Where(kv => kv.item.SellPrice != 0).ToList();
+        List<(BagPosition position, Item item)> sellableItems = Bag.GetSellableItems(forToilet: true).Where(kv => kv.Item2.SellPrice != 0).ToList();
         // FirstOrDefault(gem) has to be the first condition check
         BagPosition? gem = sellableItems.Where(kv => kv.item is Gem).OrderBy(i => i.item.SellPrice).Select(i => i.position as BagPosition?)
             .FirstOrDefault();
@@ -139,10 +139,10 @@ public class SingleTimeTasker : ItemTaskerBase
         if (WeaponStore.GetItems(ItemType.Mannequin).Any() && Settings.BuyMannequin) WeaponStore.BuyMannequin();
 
         // An egg is bought only when the pet list exists and that pet can still be found.
-        if (RefAccount.PetCollection?.Pets is { } && RefAccount.PetCollection.Pets[Pet.IndexFromNumber(PetClass.Water, 16)].Item2.CanBeFound)
+        if (RefAccount.PetCollection?.Pets is { } && RefAccount.PetCollection.Pets[Pet.IndexFromNumber(PetClass.Water, 16)].CanBeFound)
             CharmStore.BuyEgg();
 
-        if (RefAccount.PetCollection?.Pets is { } && RefAccount.PetCollection.Pets[Pet.IndexFromNumber(PetClass.Fire, 15)].Item2.CanBeFound)
+        if (RefAccount.PetCollection?.Pets is { } && RefAccount.PetCollection.Pets[Pet.IndexFromNumber(PetClass.Fire, 15)].CanBeFound)
             WeaponStore.BuyEgg();
     }
 
@@ -176,7 +176,7 @@ public class SingleTimeTasker : ItemTaskerBase
     {
         // Only sellable items are dropped.
         if (Settings.SellItemToWitchinstantly && Witch.IsWitchAvailable(RefAccount.Level))
-            Witch.DropItem(RefAccount, Bag.GetSellableItems(false, true).Select(kvp => kvp.position).ToArray());
+            Witch.DropItem(RefAccount, Bag.GetSellableItems(false, true).Select(kvp => kvp.Item1).ToArray());
     }
 
     [Obsolete("This method is for SF backend versions before Oct. 2022 and will be removed in the future.")]

@@ -1,4 +1,10 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum Skilltype { }
+public enum Skilltype
+{
+    Strength,
+    Dexterity,
+    Intelligence,
+    Endurance,
+    Luck
+}

@@ -1,4 +1,4 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public class SmartType { }
+/// <summary>Smart tavern mode: First is taken while its ratio beats the average, else Alternate.</summary>
+public sealed record SmartType(TavernMode First, TavernMode Alternate);

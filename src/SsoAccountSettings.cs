@@ -96,7 +96,7 @@ public class SsoAccountSettings : SettingBase
     {
         // Writes each property's current getter value back through its setter so it is stored in
         // the block; properties with index parameters are skipped.
-        PropertyInfo[] u = typeof(Settings).GetProperties();
+        PropertyInfo[] u = typeof(SsoAccountSettings).GetProperties();
         foreach (PropertyInfo p in u)
         {
             if (p.CanWrite && p.GetGetMethod()!.GetParameters().Length == 0)

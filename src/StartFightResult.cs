@@ -1,4 +1,15 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum StartFightResult { }
+/// <summary>
+/// Outcome of starting a guild raid or a guild fight (Guild.StartRaid / Guild.StartGuildFight).
+/// </summary>
+public enum StartFightResult
+{
+    Ok,
+    OtherError,
+    ERR_NO_PERMISSION,
+    ERR_GUILD_ALREADY_UNDER_ATTACK,
+    ERR_GUILD_FIGHT_TOO_EXPENSIVE,
+    ERR_GUILD_NOT_FOUND,
+    ERR_3000_POINTS
+}

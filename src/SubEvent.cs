@@ -1,4 +1,12 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum SubEvent { }
+/// <summary>Tavern sub-events, sent as bit flags in "tavernspecialsub".</summary>
+[Flags]
+public enum SubEvent
+{
+    None = 0,
+    LuckyDay = 0x1,
+    EpicGamble = 0x2,
+    SkipAdventure = 0x4,
+    Witch = 0x8,
+}

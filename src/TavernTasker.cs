@@ -12,6 +12,11 @@ public sealed class TavernTasker : Tasker
     private bool hasLoggedSettingsWarn;
     private DateTime nextTavernCheck;
 
+    public TavernTasker(Account acc) : base(acc, LogSource.Tavern)
+    {
+        Account = acc;
+    }
+
     public Bag Bag => Account.Bag;
     public Tavern Tavern => Account.Tavern;
 
@@ -19,6 +24,12 @@ public sealed class TavernTasker : Tasker
 
     public void DoTavern()
     {
+        // Switched on by Settings.Tavern, from TavernQuestStart on (time of day).
+        if (!Settings.Tavern || DateTime.Now.TimeOfDay <= Settings.TavernQuestStart)
+        {
+            return;
+        }
+
         // HandleFullBackpack pushes this time 10 to 12 minutes ahead, and the tavern is skipped
         // until then.
         if (nextTavernCheck > DateTime.Now)
@@ -246,7 +257,7 @@ public sealed class TavernTasker : Tasker
                     chosen = index;
                 }
             }
-            else if (this.Settings.ExpeditionPreference is ExpeditionPreference.Fast && (cur.AluSec > next.AluSec))
+            else if (this.Settings.ExpeditionPreference is ExpeditionPreference.Short && (cur.AluSec > next.AluSec))
             {
                 chosen = index;
             }
@@ -824,7 +835,7 @@ public sealed class TavernTasker : Tasker
                                 rq = chosen.q;
                                 var chosenGem = chosen.i.Gem;
 
-                                if (chosenGem is null || chosenGem.GemType == GemType.Empty)
+                                if (chosenGem is null || chosenGem.GemType == GemType.None)
                                 {
                                     break;
                                 }
@@ -951,8 +962,8 @@ public sealed class TavernTasker : Tasker
         // ratio of 15 give (40 + 15) / 5 = 11.
         if (quests.Any(q => !q.RedQuest))
         {
-            this.Settings.XpAverage = Math.Round(Tavern.Quests.Where(ep_q => !ep_q.RedQuest).Select(ep_q => (this.Settings.XpAverage * this.Settings.QuestCount + ep_q.ExperienceRatio) / (this.Settings.QuestCount + 1)).Max(), 2);
-            this.Settings.GoldAverage = Math.Round(Tavern.Quests.Where(ep_q => !ep_q.RedQuest).Select(ep_q => (this.Settings.GoldAverage * this.Settings.QuestCount + ep_q.GoldRatio) / (this.Settings.QuestCount + 1)).Max(), 2);
+            this.Settings.XpAverage = Math.Round(quests.Where(ep_q => !ep_q.RedQuest).Select(ep_q => (this.Settings.XpAverage * this.Settings.QuestCount + ep_q.ExperienceRatio) / (this.Settings.QuestCount + 1)).Max(), 2);
+            this.Settings.GoldAverage = Math.Round(quests.Where(ep_q => !ep_q.RedQuest).Select(ep_q => (this.Settings.GoldAverage * this.Settings.QuestCount + ep_q.GoldRatio) / (this.Settings.QuestCount + 1)).Max(), 2);
             this.Settings.QuestCount++;
         }
 

@@ -36,7 +36,7 @@ public sealed class ToiletTasker : Tasker
 
         // do not use equipment with sell value 0
 
-        var sellableItems = Bag.GetSellableItems().Where(kv => kv.Item2.SellPrice != 0).ToList();
+        var sellableItems = Bag.GetSellableItems(forToilet: true).Where(kv => kv.Item2.SellPrice != 0).ToList();
 
         // The ascending order picks the gem with the lowest sell price.
         var bestMaxSellPriceItemGem =

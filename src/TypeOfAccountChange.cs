@@ -1,4 +1,6 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum TypeOfAccountChange { }
+public enum TypeOfAccountChange
+{
+    DeleteAdd
+}

@@ -30,7 +30,7 @@ namespace TorleLix.Common
         public bool UpgradePossible()
         {
             // UpgradeCosts must hold "souls" and "gold" keys, or the lookup throws.
-            bool resSouls = UpgradeCosts["souls"] <= Underworld.Resources[UnderworldItemType.Souls].Saved;
+            bool resSouls = UpgradeCosts["souls"] <= Underworld.Resources[UnderworldResourceType.Souls].Saved;
             // The gold cost is divided by 100 before comparing, so 25000 is checked against 250
             // EffectiveGold.
             bool resGold = System.Convert.ToDouble(UpgradeCosts["gold"]) / 100.0 <= Underworld.Account.EffectiveGold;

@@ -1,4 +1,11 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Common;
 
-public enum UnderworldUnitType { }
+/// <summary>
+/// Unit n has its tower block at 146 + (n - 1) * 148 (Underworld.UpdateTowerResponse).
+/// </summary>
+public enum UnderworldUnitType
+{
+    Goblin = 1,
+    Troll = 2,
+    Keeper = 3
+}

@@ -4,6 +4,10 @@ namespace TorleLix.Common;
 
 public sealed class WeaponStore(Account acc) : Shop(acc)
 {
+    public WeaponStore(Account acc, List<string> data) : this(acc) => UpdateShopData(data);
+
+    public override int ShopNumber => 3;
+
     public void BuyMannequin()
     {
         if (!Settings.BuyMannequin) return;

@@ -129,7 +129,7 @@ public class WebShopTasker : Tasker
         {
             Method = HttpMethod.Get
         };
-        request.RequestUri = new Uri("https://home.sfgame.net/api/shop/" + endpoint);
+        request.RequestUri = new Uri(GlobalSettings.Settings.WebShopUrl + endpoint);
 
         request.Headers.Add("Accept-Language", "en-GB,en-US;q=0.9,en;q=0.8");
         request.Headers.Add("Referer", request.RequestUri.Authority);

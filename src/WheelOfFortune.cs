@@ -33,7 +33,7 @@ public class WheelOfFortune : GameElement, INotifyPropertyChanged
             if (value == _luckyTurnsToday) return;
             _luckyTurnsToday = value;
             // The account's summary string depends on the turn count and is refreshed as well.
-            Account.NotifyPropertyChanged(nameof(WheelOfFortuneString));
+            Account.NotifyPropertyChanged(nameof(Account.WheelOfFortuneString));
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(LuckyTurnsToday)));
         }
     }

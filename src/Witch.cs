@@ -192,11 +192,11 @@ public class Witch : BaseClass
                 acc.Settings.ExcludeItemsFromEnchantment.Contains(pos))
                 continue;
 
-            if (fighter is Companion && pos != ItemType.Hand && pos != ItemType.Weapon)
+            if (fighter is Companion && pos != ItemType.Weapon)
                 continue;
 
             var item = fighter.getItem(pos);
-            if (item == null || item.Enchantment != ItemEnchantment.None) continue; // Brauche ich nicht zu bearbeiten
+            if (item == null || item.Enchantment != Enchantment.None) continue; // Brauche ich nicht zu bearbeiten
 
             // Every item is checked against the same price and reserve. For example, gold 5000,
             // price 1200 and reserve 4000 leave 3800, so the item is skipped.

@@ -1,4 +1,4 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Exceptions;
 
-public class NotLoggedInException : Exception { }
+/// <summary>Thrown when a command is sent for an account that has no game session.</summary>
+public class NotLoggedInException(string message) : Exception(message);

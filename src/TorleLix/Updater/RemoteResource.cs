@@ -1,4 +1,13 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Updater;
 
-public enum RemoteResource { }
+/// <summary>
+/// Remote JSON files kept in resources/; file names and URLs are in RemoteResourceExtensions.
+/// </summary>
+public enum RemoteResource
+{
+    Dungeons,
+    Pets,
+    SFConfig,
+    BotStatus,
+    GuildPortal
+}

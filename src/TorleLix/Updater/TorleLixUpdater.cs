@@ -19,8 +19,8 @@ namespace TorleLix.Updater
     {
         private static readonly Lazy<TorleLixUpdater> _instance = new Lazy<TorleLixUpdater>(() => new TorleLixUpdater());
 
-		public const string S3_URL = "https://torlelix.example";
-		public const string API_URL = "https://torlelix-api.example";
+		public static string S3_URL => GlobalSettings.Settings.UpdateUrl;
+		public static string API_URL => GlobalSettings.Settings.ApiUrl;
 
 		private readonly Dictionary<string, string> _textMessages = new Dictionary<string, string>();
 
@@ -174,7 +174,7 @@ namespace TorleLix.Updater
 				{
 					throw new Exception("Filename Version" + updateVersion + "does not match build version " + ourVersion);
 				}
-				var origBinary = baseBinaryName(binaryPath);
+				var origBinary = Path.Combine(installDir, baseBinaryName(binaryPath));
 				// Move our binary to the original binary
 				File.Copy(binaryPath, origBinary, true);
 				IniFile.Instance.Close();
@@ -321,7 +321,7 @@ namespace TorleLix.Updater
             }
             catch (Exception err)
 			{
-                Log.GeneralLog.Warn($"Couldn't get {res} infos..", source: LogSource.Core, err: err);
+                Log.GeneralLog.Warn($"Couldn't get {res} infos..", source: LogSource.Core, ex: err);
 				disableConnects(err.Message, res);	
                 return null;
             }
@@ -353,7 +353,7 @@ namespace TorleLix.Updater
 				}
 				catch (Exception err)
 				{
-					Log.GeneralLog.writeLog($"Could not read or parse local {resource}", LogWeight.Error, LogSource.Dungeon, err);
+					Log.GeneralLog.writeLog($"Could not read or parse local {resource}", LogWeight.Error, LogSource.Core, err);
 				}
 			}
 			// Either the remote resource is newer, or the local one didn't work out. Try receiving
@@ -370,7 +370,16 @@ namespace TorleLix.Updater
 			}
 			if(resourceValue == null)
 			{
-				return default(T);
+				// fall back to the local copy, if there is one
+				try
+				{
+					return fileInfo.Exists ? parseFunc(File.ReadAllText(localPath)) : default(T);
+				}
+				catch (Exception err)
+				{
+					Log.GeneralLog.writeLog($"Could not read or parse local {resource}", LogWeight.Error, LogSource.Core, err);
+					return default(T);
+				}
 			}
 			// The remote resource is valid, try writing it to disk. Regardless if we could save it, return it as we
 			// know it exists at this point
@@ -380,7 +389,7 @@ namespace TorleLix.Updater
 			}
 			catch (Exception err)
 			{
-				Log.GeneralLog.writeLog($"Could not write {resource}", LogWeight.Error, LogSource.Dungeon, err);
+				Log.GeneralLog.writeLog($"Could not write {resource}", LogWeight.Error, LogSource.Core, err);
 			}
 			return resourceValue;
 		}
@@ -424,7 +433,7 @@ namespace TorleLix.Updater
 					},
 					SFSerializerContext.Default.ErrorReport);
 				var content = new StringContent(errorReport, Encoding.UTF8, "application/json");
-				client.PostAsync($"https://torlelix-api.example/report", content).ContinueWith(
+				client.PostAsync($"{API_URL}/report", content).ContinueWith(
 					(responseTask) =>
 					{
 						// the response is ignored
@@ -496,7 +505,8 @@ namespace TorleLix.Updater
 						return false;
 					}
 					var baseName = baseBinaryName(binaryPath);
-					var updatePath = $"update{channelVersion}.{baseName}";
+					// beside the binary, where HandleUpdateOnStart looks for it
+					var updatePath = Path.Combine(Path.GetDirectoryName(binaryPath)!, $"update{channelVersion}.{baseName}");
 					await File.WriteAllBytesAsync(updatePath, newBinary);
 					if (OperatingSystem.IsLinux() || OperatingSystem.IsMacOS())
 					{
@@ -530,7 +540,7 @@ namespace TorleLix.Updater
 				return new Dictionary<string, ChangelogInfo>();
 			}
 			try{
-				var url = "https://torlelix.example/changelog.json";
+				var url = $"{S3_URL}/changelog.json";
 				var changelogs = JsonSerializer.Deserialize(_httpClient.GetStringAsync(url).Result,SFSerializerContext.Default.ListDictionaryStringString)
                     ?? new List<Dictionary<string,string>>();
 				return changelogs.ToDictionary(item => item["Version"], item => new ChangelogInfo(item));
@@ -549,7 +559,7 @@ namespace TorleLix.Updater
 			}
 			try
 			{
-				var url = "https://torlelix-api.example/scrapbook_advice";
+				var url = $"{API_URL}/scrapbook_advice";
 				var payload = JsonSerializer.Serialize(
 					new ScrapBookAdviceArgs{
 						Server = server,
@@ -590,9 +600,9 @@ namespace TorleLix.Updater
 
 		public static string FetchUrl(this RemoteResource resource){
 			if (resource == RemoteResource.SFConfig){
-				return "https://sfgame.net/config.json";
+				return GlobalSettings.Settings.ServerListUrl;
 			}
-            return $"https://torlelix.example/{resource.FileName()}";
+            return $"{TorleLixUpdater.S3_URL}/{resource.FileName()}";
         }
 	}
 }

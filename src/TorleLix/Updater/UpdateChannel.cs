@@ -1,4 +1,9 @@
-// STUB: declaration only, to be filled
 namespace TorleLix.Updater;
 
-public enum UpdateChannel { }
+public enum UpdateChannel
+{
+    Release,
+    Beta,
+    Alpha,
+    Nightly
+}

@@ -23,6 +23,8 @@ namespace TorleLix.Utilities
 
         private readonly ConcurrentDictionary<string, int> _browseGoldData = new();
 
+        private readonly ConcurrentDictionary<string, Tuple<DateTime, System.Numerics.BigInteger>> _idleCycleData = new();
+
         /// <summary>
         /// Every instance of this class shares this one object, created on first use. Lazy's
         /// default mode builds it only once even when threads race.
@@ -216,15 +218,24 @@ namespace TorleLix.Utilities
             return avg;
         }
 
+        public void SetIdleCycle(string serverUrl, string accountName, DateTime sacrificeTime, System.Numerics.BigInteger runes)
+        {
+            accountName = accountName.ToLower();
 
+            _idleCycleData[serverUrl + "-" + accountName] = new(sacrificeTime, runes);
+            Dao.SetIdleCycle(serverUrl, accountName, sacrificeTime, runes);
+        }
+        public Tuple<DateTime, System.Numerics.BigInteger> GetIdleCycle(string serverUrl, string accountName)
+        {
+            accountName = accountName.ToLower();
 
+            return _idleCycleData.GetOrAdd(serverUrl + "-" + accountName, _ => Dao.GetIdleCycle(serverUrl, accountName));
+        }
 
         /// <summary>
-        /// Nothing is buffered, since every setter already forwards to the database. This does not
-        /// wait for runtime-info writes still running on their own threads.
+        /// Runs the shared SqliteDao's queued writes. This does not wait for runtime-info writes
+        /// still running on their own threads.
         /// </summary>
-        public void Flush()
-        {
-        }
+        public void Flush() => Dao.Flush();
     }
 }

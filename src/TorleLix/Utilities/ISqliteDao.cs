@@ -56,6 +56,9 @@ namespace TorleLix.Utilities
         public void SetBrowsingMoney(string serverUrl, string accountName, int moneyLeft);
         public int GetBrowsingMoney(string serverUrl, string accountName);
 
+        public Tuple<DateTime, System.Numerics.BigInteger> GetIdleCycle(string serverUrl, string accountName);
+        public void SetIdleCycle(string serverUrl, string accountName, DateTime sacrificeTime, System.Numerics.BigInteger runes);
+
         void Flush();
     }
 }

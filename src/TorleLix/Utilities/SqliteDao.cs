@@ -7,6 +7,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Timers;
+using Timer = System.Timers.Timer;
 
 namespace TorleLix.Utilities;
 
@@ -15,7 +16,7 @@ public class SqliteDao : ISqliteDao
     /// <summary>
     /// Current SqlDb Version. Remember to add an upgrade step to the upgrade method to be able to upgrade
     /// </summary>
-    private const long VERSION = 10;
+    private const long VERSION = 11;
 
     private SqliteConnection _connection;
 
@@ -81,9 +82,11 @@ public class SqliteDao : ISqliteDao
     /// </summary>
     private void processTransactionsSync(ref bool _syncWorkLockAcquired, uint transCnt = 150)
     {
+        // The lock object is kept, because a failed begin below replaces _connection.
+        var lockedConnection = _connection;
         try
         {
-            System.Threading.Monitor.TryEnter(_connection, 5 * 1000, ref _syncWorkLockAcquired);
+            System.Threading.Monitor.TryEnter(lockedConnection, 5 * 1000, ref _syncWorkLockAcquired);
             if (_syncWorkLockAcquired)
             {
                 try
@@ -112,6 +115,7 @@ public class SqliteDao : ISqliteDao
                         var c = _commandList.Dequeue();
                         if (c != null)
                         {
+                            c.Connection = _connection;
                             c.Transaction = _transaction;
                             c.ExecuteNonQuery();
                         }
@@ -137,7 +141,7 @@ public class SqliteDao : ISqliteDao
         finally
         {
             if (_syncWorkLockAcquired)
-                System.Threading.Monitor.Exit(_connection);
+                System.Threading.Monitor.Exit(lockedConnection);
 
             _syncWorkLockAcquired = false;
             _transaction = null;
@@ -307,6 +311,18 @@ public class SqliteDao : ISqliteDao
                 Log.GeneralLog.writeLog("upgraded to DB version 10", LogWeight.Debug, LogSource.Database);
             }
 
+            if (existingVersion < 11)
+            {
+                // upgrade to version 11: the idle game's planned sacrifice (ticks) and the runes at planning
+                if (!checkColumnExists("ACCOUNT", "IDLE_CYCLE_DATE"))
+                    execute("ALTER TABLE ACCOUNT ADD COLUMN IDLE_CYCLE_DATE INTEGER");
+                if (!checkColumnExists("ACCOUNT", "IDLE_CYCLE_RUNES"))
+                    execute("ALTER TABLE ACCOUNT ADD COLUMN IDLE_CYCLE_RUNES TEXT");
+
+                execute("PRAGMA user_version = 11", true);
+                Log.GeneralLog.writeLog("upgraded to DB version 11", LogWeight.Debug, LogSource.Database);
+            }
+
             execute("PRAGMA user_version = " + VERSION, true);
             Log.GeneralLog.writeLog("successfully upgraded to DB version " + VERSION, LogWeight.Debug, LogSource.Database);
         }
@@ -389,11 +405,12 @@ public class SqliteDao : ISqliteDao
     }
 
     /// <summary>
-    /// Runs immediately on the current connection, without calling Open and outside the queue. SQL
+    /// Runs immediately on the current connection (opened if needed), outside the queue. SQL
     /// NULL arrives as DBNull.Value, not null.
     /// </summary>
     private List<Dictionary<string, object>> select(string sql, Dictionary<string, object> parameters)
     {
+        Open();
         var ret = new List<Dictionary<string, object>>();
         using (SqliteCommand cmd = _connection.CreateCommand())
         {
@@ -471,7 +488,7 @@ public class SqliteDao : ISqliteDao
         }
         catch (Exception exc)
         {
-            Log.GeneralLog.writeLog("LoadGuildMessages failed", LogWeight.Error, LogSource.Database, exc);
+            Log.GeneralLog.writeLog("GetRuntimeInfo failed", LogWeight.Error, LogSource.Database, exc);
             return "";
         }
     }
@@ -612,7 +629,8 @@ public class SqliteDao : ISqliteDao
                     { ":guild", guildName },
                     { ":author", message.Author },
                     { ":date", message.Date },
-                    { ":message", message.Message },
+                    // Message's getter adds ">>> receiver: " to real whispers; the stored text goes without it.
+                    { ":message", message.isRealWhisper && message.Receiver != null ? message.Message[(">>> " + message.Receiver + ": ").Length..] : message.Message },
                     { ":receiver", message.Receiver },
                     { ":time", message.Time },
                     { ":type", (message.isRealWhisper ? 2 : 1) }
@@ -685,10 +703,10 @@ public class SqliteDao : ISqliteDao
         Log.GeneralLog.writeLog("creating account", LogWeight.Trace, LogSource.Database);
         createAccount(serverUrl, guildName, accountName);
         Log.GeneralLog.writeLog("deleting old progress entries", LogWeight.Trace, LogSource.Database);
-        // Keeps entries newer than KeepStatisticsDays. With 30, the cutoff is datetime('now','-30
-        // days').
+        // Keeps entries newer than KeepStatisticsDays. With 30, the cutoff is
+        // datetime('now','localtime','-30 days'), local time like DATE_FROM.
         execute("DELETE FROM ACCOUNT_HISTORY WHERE ACCOUNT_ID=(SELECT ACCOUNT_ID FROM ACCOUNT WHERE ACCOUNT_NAME=:account and SERVER_ID=(select SERVER_ID from SERVER where SERVER_URL=:server))" +
-                " AND DATE_FROM<datetime('now','-' || :days || ' days')", new Dictionary<string, object>
+                " AND DATE_FROM<datetime('now','localtime','-' || :days || ' days')", new Dictionary<string, object>
                 {
                     { ":server", serverUrl },
                     { ":account", accountName },
@@ -938,6 +956,44 @@ public class SqliteDao : ISqliteDao
         execute("update ACCOUNT SET BROWSING_MONEY_LEFT=:money WHERE ACCOUNT_NAME=:account and SERVER_ID=(select SERVER_ID from SERVER where SERVER_URL=:server)", new Dictionary<string, object>()
         {
             {":money", moneyLeft },
+            {":server", serverUrl },
+            {":account", accountName }
+        });
+    }
+
+    /// <summary>
+    /// Returns (DateTime.MinValue, 0) when no plan is stored.
+    /// </summary>
+    public Tuple<DateTime, System.Numerics.BigInteger> GetIdleCycle(string serverUrl, string accountName)
+    {
+        try
+        {
+            var results = select("select IDLE_CYCLE_DATE, IDLE_CYCLE_RUNES from ACCOUNT WHERE ACCOUNT_NAME=:account and SERVER_ID=(select SERVER_ID from SERVER where SERVER_URL=:server)"
+            , new()
+            {
+                { ":server", serverUrl },
+                { ":account", accountName }
+            });
+
+            if (results.Count > 0 && results[0]["IDLE_CYCLE_DATE"] is long ticks)
+                return new(new DateTime(ticks), System.Numerics.BigInteger.Parse(results[0]["IDLE_CYCLE_RUNES"].ToString()!));
+        }
+        catch (Exception exc)
+        {
+            Log.GeneralLog.writeLog("GetIdleCycle failed", LogWeight.Error, LogSource.Database, exc);
+        }
+
+        return new(DateTime.MinValue, 0);
+    }
+
+    public void SetIdleCycle(string serverUrl, string accountName, DateTime sacrificeTime, System.Numerics.BigInteger runes)
+    {
+        createServer(serverUrl);
+        createAccount(serverUrl, "", accountName);
+        execute("update ACCOUNT SET IDLE_CYCLE_DATE=:date, IDLE_CYCLE_RUNES=:runes WHERE ACCOUNT_NAME=:account and SERVER_ID=(select SERVER_ID from SERVER where SERVER_URL=:server)", new Dictionary<string, object>()
+        {
+            {":date", sacrificeTime.Ticks },
+            {":runes", runes.ToString() },
             {":server", serverUrl },
             {":account", accountName }
         });

@@ -9,7 +9,8 @@ public class SfAccountSsoInformationProvider : ISsoInformationProvider
 {
     private static readonly HttpClient _httpClient;
     private static readonly HttpClientHandler _httpClientHandler;
-    private static Uri BaseUri => new("https://sso.playa-games.com/");
+    private static readonly WebProxy _webProxy = new();
+    private static Uri BaseUri => new(GlobalSettings.Settings.SsoUrl);
 
     public static SFAccountInformation? SfAccountInformation { get; private set; }
 
@@ -21,11 +22,13 @@ public class SfAccountSsoInformationProvider : ISsoInformationProvider
     {
         var httpClientHandler = new HttpClientHandler
         {
-            AutomaticDecompression = DecompressionMethods.All
+            AutomaticDecompression = DecompressionMethods.All,
+            // Set once before the first request (a handler's proxy cannot change afterwards); SetProxy
+            // changes this WebProxy's address, and no address means a direct connection.
+            Proxy = _webProxy,
+            UseProxy = true
         };
         _httpClientHandler = httpClientHandler;
-        // The handler is disposed with the client and kept in a field so SetProxy can change its
-        // proxy.
         _httpClient = new HttpClient(httpClientHandler, true); // Recommendation states there should be a single instance of HttpClient..
     }
 
@@ -173,7 +176,7 @@ public class SfAccountSsoInformationProvider : ISsoInformationProvider
 
         req.Headers.Add("Accept", "application/json");
         req.Headers.Add("Accept-Language", "en-GB,en-US;q=0.9,en;q=0.8");
-        // Only the authority, e.g. "sso.playa-games.com", without scheme or path.
+        // Only the authority, e.g. "sso.<game-site>", without scheme or path.
         req.Headers.Add("Referer", BaseUri.Authority);
 
         // An empty setting leaves the client's default User-Agent.
@@ -190,30 +193,11 @@ public class SfAccountSsoInformationProvider : ISsoInformationProvider
 
     private static void SetProxy()
     {
-        WebProxy? webProxy = null;
-        var doSetProxy = false;
-        // Acts only when switching between proxy and no proxy; an already set proxy is kept while
-        // the setting is non-empty.
-        if (GlobalSettings.Settings.Proxy != "" && _httpClientHandler.Proxy == null)
-        {
-            var credentialCache = new NetworkCredential(GlobalSettings.Settings.ProxyUser, GlobalSettings.Settings.ProxyPasswd);
-            webProxy = new WebProxy(GlobalSettings.Settings.Proxy)
-            {
-                Credentials = GlobalSettings.Settings.ProxyUser != "" ? credentialCache : null
-            };
-
-            doSetProxy = true;
-        }
-        else if (GlobalSettings.Settings.Proxy == "" && _httpClientHandler.Proxy != null)
-        {
-            webProxy = null;
-            doSetProxy = true;
-        }
-
-        if (doSetProxy)
-        {
-            _httpClientHandler.Proxy = webProxy;
-            _httpClientHandler.UseProxy = webProxy != null;
-        }
+        // Follows the current settings on every request: a changed proxy takes effect, an empty one
+        // connects directly.
+        _webProxy.Address = GlobalSettings.Settings.Proxy != "" ? new WebProxy(GlobalSettings.Settings.Proxy).Address : null;
+        _webProxy.Credentials = GlobalSettings.Settings.ProxyUser != ""
+            ? new NetworkCredential(GlobalSettings.Settings.ProxyUser, GlobalSettings.Settings.ProxyPasswd)
+            : null;
     }
 }

@@ -1,0 +1,21 @@
+using TorleLix.Remote;
+
+namespace TorleLix.Common;
+
+/// <summary>
+///     The console start: every log entry is printed, the accounts of Acc.ini are loaded, and the
+///     program runs until `quit` is typed (see TorleLix.Remote.ServiceImplementation).
+/// </summary>
+public sealed class ConsoleProgram() : BaseProgram(AppType.Console)
+{
+    public static void Main()
+    {
+        Log.OnAnyNewEntry += (_, e) => Console.WriteLine($"{e.Value.Time:HH:mm:ss} [{e.Value.Name}] {e.Value.Entry}");
+        new ConsoleProgram().Start(() =>
+        {
+            foreach (var account in Bot.CurrentBot.ThreadSafeAccounts)
+                Console.WriteLine("Account loaded: " + account.Identifier);
+            ServiceImplementation.QuitRequested.Wait();
+        });
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorleLix.Common;
+
+public enum TavernItemFullHandling
+{
+    Ignore,
+    Wait,
+    DoCityguardIfMirror,
+    DoCityguard
+}

@@ -1,0 +1,10 @@
+namespace TorleLix.Common;
+
+public enum TavernMode
+{
+    None,
+    Gold,
+    XP,
+    Time,
+    Smart
+}

@@ -1,0 +1,58 @@
+using TorleLix.Common;
+
+namespace TorleLix.ServerCommunication.SSO;
+
+/// <summary>
+/// An SSO account from an "SSO:" ini section: its credentials, settings and provider session.
+/// </summary>
+public class SfAccount(SFAccountCredentials credentials)
+{
+    public SFAccountCredentials Credentials { get; } = credentials;
+    public SsoAccountSettings Settings { get; set; } = default!;
+    public SfAccountSsoInformationProvider Provider { get; } = new();
+
+    /// <summary>
+    /// Logs the SSO account in and lists its linked characters; null when the login fails.
+    /// </summary>
+    public List<SFAccountLinkedCharacter>? GetCharacters()
+    {
+        if (!Provider.Login(Credentials.ToLoginDictionary()).GetAwaiter().GetResult())
+            return null;
+        return Provider.GetSFAccountCharacters().GetAwaiter().GetResult();
+    }
+
+    /// <summary>
+    /// The login command for the account's character from the first SSO account that links it
+    /// (same name, same server). When none does, Bot raises OnSfAccountLinkError and this gives null.
+    /// </summary>
+    public static ICommand? GetLoginCommand(Account acc)
+    {
+        foreach (var sfAccount in Bot.CurrentBot.SfAccounts.ToArray())
+        {
+            try
+            {
+                var character = sfAccount.GetCharacters()?.FirstOrDefault(c =>
+                    string.Equals(c.Name, acc.Name, StringComparison.OrdinalIgnoreCase) && IsOnServer(c, acc));
+                if (character != null)
+                    return sfAccount.Provider.GetSsoLoginCommand(character);
+            }
+            catch (Exception ex)
+            {
+                acc.Log.Warn("SSO login of " + sfAccount.Settings?.Block + " failed", LogSource.Account, ex);
+            }
+        }
+
+        Bot.CurrentBot.InvokeSfAccountLinkErrorEvent(acc);
+        return null;
+    }
+
+    /// <summary>
+    /// Without the server list (or an entry for the id) only the name is compared.
+    /// </summary>
+    private static bool IsOnServer(SFAccountLinkedCharacter c, Account acc)
+    {
+        var servers = GameServerInformationProvider.ServerInformation;
+        return servers == null || !servers.IdToUrl.TryGetValue(c.ServerId, out var domain)
+                               || acc.Server.Url.Contains(domain, StringComparison.OrdinalIgnoreCase);
+    }
+}
