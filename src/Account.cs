@@ -159,7 +159,8 @@ public class Account : GuildPlayer
     /// Reads the own save: the Player part, the toilet, tavern quests and fortress, and the
     /// account fields: 1 player id, 45 action, 47 busy until, 451 mount end, 456 ALU seconds,
     /// 457 beers drunk, 459 next free dungeon, 460 next free arena, 461 next free pet dungeon,
-    /// 462 calendar next open, 518 enchantment price (hundredths), 599-601 arena enemy ids.
+    /// 462 calendar next open, 463 dice games left today, 464 next free dice game,
+    /// 518 enchantment price (hundredths), 599-601 arena enemy ids.
     /// </summary>
     public bool updatePlayerSave(List<string> data)
     {
@@ -177,6 +178,8 @@ public class Account : GuildPlayer
         NextFreeArena = Server.GetLocalTime(at(460));
         NextFreePetDungeon = Server.GetLocalTime(at(461));
         CalendarNextOpenTime = Server.GetLocalTime(at(462));
+        DiceGame.GamesLeft = (int)at(463);
+        DiceGame.NextFreeGame = Server.GetLocalTime(at(464));
         EnchantmentPrice = at(518) / 100.0;
         if (data.Count > 601)
             NextBattleEnemies = [at(599), at(600), at(601)];

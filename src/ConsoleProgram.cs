@@ -10,8 +10,9 @@ public sealed class ConsoleProgram() : BaseProgram(AppType.Console)
 {
     public static void Main()
     {
+        var program = new ConsoleProgram();
         Log.OnAnyNewEntry += (_, e) => Console.WriteLine($"{e.Value.Time:HH:mm:ss} [{e.Value.Name}] {e.Value.Entry}");
-        new ConsoleProgram().Start(() =>
+        program.Start(() =>
         {
             foreach (var account in Bot.CurrentBot.ThreadSafeAccounts)
                 Console.WriteLine("Account loaded: " + account.Identifier);
