@@ -23,7 +23,7 @@ public class Player : EquippableFighter {
     private int level;
     private Mount? mount;
     private Guild guild;
-    private string guildName;
+    private string guildName = "";
     private Potion potion1;
     private Potion potion2;
     private Potion potion3;

@@ -139,10 +139,10 @@ public class SingleTimeTasker : ItemTaskerBase
         if (WeaponStore.GetItems(ItemType.Mannequin).Any() && Settings.BuyMannequin) WeaponStore.BuyMannequin();
 
         // An egg is bought only when the pet list exists and that pet can still be found.
-        if (RefAccount.PetCollection?.Pets is { } && RefAccount.PetCollection.Pets[Pet.IndexFromNumber(PetClass.Water, 16)].CanBeFound)
+        if (RefAccount.PetCollection?.Pets is { Length: > 0 } petsWater && petsWater[Pet.IndexFromNumber(PetClass.Water, 16) - 1].CanBeFound)
             CharmStore.BuyEgg();
 
-        if (RefAccount.PetCollection?.Pets is { } && RefAccount.PetCollection.Pets[Pet.IndexFromNumber(PetClass.Fire, 15)].CanBeFound)
+        if (RefAccount.PetCollection?.Pets is { Length: > 0 } petsFire && petsFire[Pet.IndexFromNumber(PetClass.Fire, 15) - 1].CanBeFound)
             WeaponStore.BuyEgg();
     }
 

@@ -32,7 +32,7 @@ public class SfAccount(SFAccountCredentials credentials)
             try
             {
                 var character = sfAccount.GetCharacters()?.FirstOrDefault(c =>
-                    string.Equals(c.Name, acc.Name, StringComparison.OrdinalIgnoreCase) && IsOnServer(c, acc));
+                    string.Equals(c.Name, string.IsNullOrEmpty(acc.Name) ? acc.Settings.Username : acc.Name, StringComparison.OrdinalIgnoreCase) && IsOnServer(c, acc));
                 if (character != null)
                     return sfAccount.Provider.GetSsoLoginCommand(character);
             }

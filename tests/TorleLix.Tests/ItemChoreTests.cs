@@ -1,0 +1,75 @@
+using TorleLix.Common;
+using Xunit;
+
+namespace TorleLix.Tests;
+
+[Collection("App")]
+public class ItemChoreTests
+{
+    [Fact]
+    public void BetterItemFromTheBagIsEquipped()
+    {
+        using var game = new Game(); // bag slot 3: an amulet; no amulet worn
+        var acc = game.Login("items-equip", "EQUIPBETTERITEMS=1");
+        acc.Taskers.Item.DoItems();
+        Assert.Equal(["PlayerItemEquip:3/0"], game.Commands.Where(c => c.StartsWith("PlayerItemEquip")));
+    }
+
+    [Fact]
+    public void FullBagSellsTheCheapestSellableItem()
+    {
+        // slot 1 a potion (kept: bottles are not sold), slots 2-5 amulets selling for 9, 3, 7 and 5 gold
+        using var game = new Game(
+            ("backpack.txt", """
+                12/0/0/6/0/0/0/0/0/0/0/0/0/100/0/0/0/0/0
+                8/0/0/3/0/0/0/2/0/0/5/0/0/900/0/0/0/0/0
+                8/0/0/3/0/0/0/2/0/0/5/0/0/300/0/0/0/0/0
+                8/0/0/3/0/0/0/2/0/0/5/0/0/700/0/0/0/0/0
+                8/0/0/3/0/0/0/2/0/0/5/0/0/500/0/0/0/0/0
+                0
+                """),
+            ("shop.txt", "count=114\n"),
+            ("PlayerItemSell.txt", "backpack:@sold.txt\n"),
+            ("sold.txt", "0=12/0/0/6/0/0/0/0/0/0/0/0/0/100/0/0/0/0/0\ncount=96\n"));
+        File.AppendAllText(Path.Combine(game.Data, "AccountLogin.txt"), "\nstoreitemsfidget:@shop.txt\nstoreitemsshakes:@shop.txt\n");
+        var acc = game.Login("items-sell", "SELLITEMS=1\nSELLIGNOREBETTER=0");
+        Assert.True(acc.Bag.IsFull);
+        acc.Taskers.Item.DoItems();
+        var sold = Assert.Single(game.Commands, c => c.StartsWith("PlayerItemSell"));
+        Assert.Matches("^PlayerItemSell:[34]/3$", sold);
+    }
+
+    [Theory]
+    [InlineData("0", 1)]              // last opened before today
+    [InlineData("{now+86400}", 0)]    // already opened today
+    public void CalendarDoorOpensOnceADay(string nextOpen, int expected)
+    {
+        using var game = new Game(("OpenCalendar.txt", "#ownplayersave:462/{now+86400}\n"));
+        File.AppendAllText(Path.Combine(game.Data, "save.txt"), $"\n462={nextOpen}\n");
+        var acc = game.Login("calendar-" + nextOpen.Length, "OPENCALENDAR=1");
+        // the server's day starts with 15 minutes in which the door stays shut
+        if (acc.Server.CurrentTime.TimeOfDay < TimeSpan.FromMinutes(15))
+            expected = 0;
+        acc.Taskers.Calendar.DoCalendar();
+        acc.Taskers.Calendar.DoCalendar();
+        Assert.Equal(expected, game.Commands.Count(c => c == "OpenCalendar:"));
+    }
+
+    [Fact]
+    public void CityguardCommandCancelsTheQuestAndSendsTheHours()
+    {
+        using var game = new Game();
+        var acc = game.Login("cityguard");
+        acc.Send(new StartQuestCommand(1));
+        Bot.CurrentBot.addAccount(acc);
+        try
+        {
+            Bot.CurrentBot.StartCityGuardNow(2);
+        }
+        finally
+        {
+            Bot.CurrentBot.deleteAccount(acc);
+        }
+        Assert.Equal(["CancelAction:2", "PlayerWorkStart:2"], game.Commands.Skip(2).Take(2));
+    }
+}

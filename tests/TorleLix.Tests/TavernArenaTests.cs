@@ -1,0 +1,65 @@
+using TorleLix.Common;
+using Xunit;
+
+namespace TorleLix.Tests;
+
+[Collection("App")]
+public class TavernArenaTests
+{
+    // Three quests (save 241-243 seconds, 280-282 XP, 283-285 gold in hundredths):
+    // 1: 5 min, 1200 XP/min, 20 gold/min; 2: 10 min, 600 XP/min, 60 gold/min; 3: 15 min, 1800 XP/min, 6 gold/min.
+    private const string Quests = "\n241=300/600/900\n280=6000/6000/27000\n283=10000/60000/9000\n";
+
+    [Theory]
+    [InlineData("Gold", "", 2)]
+    [InlineData("XP", "", 3)]
+    [InlineData("Time", "", 1)]
+    [InlineData("Smart", "SMARTTYPE=XP,Gold", 3)]
+    [InlineData("Smart", "SMARTTYPE=XP,Gold\nXPAVERAGE=5000", 2)] // best XP ratio below the average: the alternate (gold)
+    public void TavernStartsTheQuestItsModePicks(string mode, string extra, int expected)
+    {
+        using var game = new Game();
+        File.AppendAllText(Path.Combine(game.Data, "save.txt"), Quests);
+        var acc = game.Login("tavern-" + mode + extra.Length, $"TAVERN=1\nTAVERNMODE={mode}\n{extra}");
+        acc.Taskers.Tavern.DoTavern();
+        Assert.Equal(["PlayerAdventureStart:" + expected], game.Commands.Where(c => c.StartsWith("PlayerAdventureStart")));
+        Assert.Equal(ActionType.Quest, acc.CurrentAction);
+    }
+
+    [Fact]
+    public void TavernOffOrBusyStartsNothing()
+    {
+        using var game = new Game();
+        var off = game.Login("tavern-off", "TAVERN=0");
+        off.Taskers.Tavern.DoTavern();
+        var busy = game.Login("tavern-busy", "TAVERN=1");
+        busy.Send(new StartQuestCommand(1)); // on a quest for 5 minutes
+        busy.Taskers.Tavern.DoTavern();
+        Assert.Single(game.Commands, c => c.StartsWith("PlayerAdventureStart"));
+    }
+
+    [Fact]
+    public void ArenaSuggestionsAttackTheOpponentWithTheBestSimulatedChance()
+    {
+        using var game = new Game();
+        var acc = game.Login("arena-suggest", "ARENAMODE=Suggestions\nARENASIMULATEFIGHT=1");
+        acc.Taskers.Arena.DoArena();
+        var cmds = game.Commands;
+        Assert.Contains("PlayerArenaEnemy:", cmds);
+        Assert.Contains("PlayerLookAt:2003", cmds);
+        Assert.True(cmds.Last() == "PlayerArenaFight:Weakling", string.Join("\n", acc.Log.Entries.Select(e => e.Entry)));
+        Assert.Equal(3, acc.Log.Entries.Count(e => e.Entry.StartsWith("Simulated win chance against")));
+    }
+
+    [Fact]
+    public void ArenaFavoritesInRowsAreAttackedInOrderAndDeleted()
+    {
+        using var game = new Game();
+        var acc = game.Login("arena-rows", "ARENAMODE=FavorizedRows\nARENAFAVORITECHARS=Rival,Champion\nARENADELETEFAVOPPONENTS=1");
+        acc.Taskers.Arena.DoArena();
+        Assert.Equal("PlayerArenaFight:Rival", game.Commands.Last());
+        Assert.Equal(["Champion"], acc.Settings.ArenaFavoriteChars);
+        acc.Taskers.Arena.DoArena(); // the next check waits 11-13 minutes
+        Assert.Single(game.Commands, c => c.StartsWith("PlayerArenaFight"));
+    }
+}
