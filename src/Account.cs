@@ -232,6 +232,7 @@ public class Account : GuildPlayer
             if (cmd == null)
             {
                 IsLoggedIn = false;
+                Log.writeLog("Login failed: no SSO account links this character", LogWeight.Warn, LogSource.Account);
                 return (false, Response.CreateErrorResponse(this, "No SSO account links this character"));
             }
             Response resp;

@@ -18,5 +18,8 @@ public sealed class ConsoleProgram() : BaseProgram(AppType.Console)
                 Console.WriteLine("Account loaded: " + account.Identifier);
             ServiceImplementation.QuitRequested.Wait();
         });
+        // Worker threads that still wait for an account (e.g. a start whose login failed) do not
+        // keep the program alive after quit.
+        Environment.Exit(0);
     }
 }
