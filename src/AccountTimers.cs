@@ -54,8 +54,8 @@ namespace TorleLix.Common {
                     double interval = Account.Settings.StartGuildRaidDateTime.Subtract(DateTime.Now).TotalMilliseconds;
                     // A start time that passed less than 4 minutes ago gives a negative
                     // difference, so the timer uses 1000 ms instead. Example: a start 2 minutes
-                    // ago gives -120000, which becomes 1000. Outside that window the timer keeps
-                    // its default interval.
+                    // ago gives -120000, which becomes 1000. Outside that window the timer stops
+                    // at its first tick.
                     GuildRaidTimer.Interval = interval > 0 ? interval : 1000;
                 }
             }
@@ -220,6 +220,13 @@ namespace TorleLix.Common {
         {
             try
             {
+                // No raid due (none set, or its 4-minute window is over): the timer would only tick
+                // at its default 100 ms, so it stops like the other timers do.
+                if (!Account.Settings.StartGuildRaid || DateTime.Now > Account.Settings.StartGuildRaidDateTime.AddMinutes(4))
+                {
+                    StopTimer(GuildRaidTimer);
+                    return;
+                }
                 if (GlobalSettings.Settings.IsCurrentlySleepNightTime)
                 {
                     return;

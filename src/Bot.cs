@@ -29,6 +29,8 @@ public class Bot
     {
         Guild.load();
         StatsTimer = new System.Timers.Timer(45 * 60 * 1000); //45 minutes
+        // Each tick stores the logged-in accounts' progress history that the daily progress mail compares.
+        StatsTimer.Elapsed += (_, _) => { foreach (var acc in ThreadSafeAccounts.Where(a => a.IsLoggedIn)) acc.SaveProgress(); };
         StatsTimer.Start();
         BaseProgram.Instance.ProcessMessageLoop();
         GlobalSettings.Settings.OnChanged += Settings_OnChanged;

@@ -1,6 +1,6 @@
 namespace TorleLix.Common;
 
-public sealed record FortressGatherCommand(FortressItemType Type) : Command(CommandTypes.FortressGather, Join(Type));
+public sealed record FortressGatherCommand(FortressItemType Type) : Command(CommandTypes.FortressGather, Join(FortressItem.getIntFromEnum(Type)));
 public sealed record FortressBuildUnitStartCommand(FortressUnitType Unit, int Count) : Command(CommandTypes.FortressBuildUnitStart, Join(Unit, Count));
 public sealed record FortressUpgradeUnitCommand(FortressUnitType Unit) : Command(CommandTypes.FortressUpgradeUnit, Join(Unit));
 public sealed record FortressBuildFinishedCommand(FortressBuildingType Building, bool Mush) : Command(CommandTypes.FortressBuildFinished, Join(Building, Mush));

@@ -128,8 +128,8 @@ public class SingleTimeTasker : ItemTaskerBase
         // one key and 110 for the other.
         if (RefAccount.DungeonCollection.Dungeons.Any())
         {
-            if (RefAccount.Level >= 70 && !RefAccount.DungeonCollection[DungeonType.Toxic_Tree].IsOpen) CharmStore.BuyDungeonKey();
-            if (RefAccount.Level >= 110 && !RefAccount.DungeonCollection[DungeonType.Pyramids_of_Madness].IsOpen) WeaponStore.BuyDungeonKey();
+            if (RefAccount.Level >= 70 && RefAccount.DungeonCollection[DungeonType.Toxic_Tree] is { IsOpen: false }) CharmStore.BuyDungeonKey();
+            if (RefAccount.Level >= 110 && RefAccount.DungeonCollection[DungeonType.Pyramids_of_Madness] is { IsOpen: false }) WeaponStore.BuyDungeonKey();
         }
 
         if (CharmStore.GetItems(ItemType.QuickSandGlass).Any() && Settings.BuyHourGlass) CharmStore.BuyGlass();
@@ -164,7 +164,7 @@ public class SingleTimeTasker : ItemTaskerBase
                                         serverTime.Day == 6 && serverTime.Hour == 0 && serverTime.Minute < 5)) return;
         // Requires an unachieved achievement, an item of type Shoes and a free bag slot, which
         // becomes the command's target.
-        if (!RefAccount.Achievements.AchievementList[AchievementType.StNicholas].Achieved && RefAccount.getItem(ItemType.Shoes) != null
+        if (RefAccount.Achievements.AchievementList.GetValueOrDefault(AchievementType.StNicholas)?.Achieved != true && RefAccount.getItem(ItemType.Shoes) != null
                                                                                          && RefAccount.Bag.FreeSlot.HasValue)
         {
             RefAccount.Send(new PushToInventoryCommand(4, RefAccount.Bag.FreeSlot.Value));

@@ -134,6 +134,27 @@ public class OutsideTests
         reopened.Close();
     }
 
+    [Fact]
+    public void DismantleCountStoredAfterLoginIsReadBackBeforeTheNextLogin()
+    {
+        var acc = Env.NewAccount("dismantle", "ADDRESS=127.0.0.1:1\nUSERNAME=Smith");
+        acc.Name = "Smith"; // as the login reply sets it
+        DatabaseManager.SetDismantledItemCount(acc, DateTime.Today, 3);
+        ISqliteDao.Instance.Flush(); // the writes are queued
+        // a restart builds the account anew: its blacksmith reads the count before any login
+        Assert.Equal(3, Env.NewAccount("dismantle", "ADDRESS=127.0.0.1:1\nUSERNAME=Smith").Blacksmith.ValueDismantledToday);
+    }
+
+    [Fact]
+    public void ScrapbookAdviceNamesThePlayerWithTheMostNewEntries()
+    {
+        var album = new byte[286];
+        album[150] = 0xA0; // entries 1200 and 1202 collected
+        var advice = TorleLixUpdater.Instance.getScrapbookAdvice("http://127.0.0.1:8080", Convert.ToBase64String(album), 1000);
+        Assert.Equal(("Rival", 5), (advice[0].PlayerName, advice[0].NewCount));
+        Assert.DoesNotContain(advice, a => a.PlayerName == "Champion"); // more attributes than 1000
+    }
+
     /// <summary>Takes e-mails on loopback (there is no SMTP stand-in): each mail is the whole dialogue text.</summary>
     private sealed class SmtpSink : IDisposable
     {

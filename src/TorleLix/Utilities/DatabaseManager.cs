@@ -11,6 +11,9 @@ public static class DatabaseManager
 {
     private static ISqliteDao Dao => ISqliteDao.Instance;
 
+    // Blacksmith reads its count while the account is built, before the login sets the character's name.
+    private static string Name(Account a) => string.IsNullOrEmpty(a.Name) ? a.Settings.Username : a.Name;
+
     public static string GetRuntimeInfo(string name) => Dao.GetRuntimeInfo(name);
 
     public static void SetRuntimeInfo(string name, string info) => Dao.SetRuntimeInfo(name, info);
@@ -31,20 +34,20 @@ public static class DatabaseManager
     /// <summary>
     /// Stores the values ProgressUtility.GetProgress compares against.
     /// </summary>
-    public static void SaveProgress(Account a) => Dao.SaveProgress(a.Server.Url, a.Guild?.Name, a.Name, a.Experience, a.Level,
+    public static void SaveProgress(Account a) => Dao.SaveProgress(a.Server.Url, a.Guild?.Name, Name(a), a.Experience, a.Level,
         a.PetCollection?.Pets.Sum(v => v.Level),
         a.DungeonCollection.Dungeons.Values.Where(v => v.Progress >= 0).Sum(v => v.Progress),
         a.Skills.getSkillList(true).Sum(v => v.Value.BaseValue),
         a.Honor,
         (int?)a.Fortress?.Honor);
 
-    public static AccountProgress[] GetProgress(Account a) => Dao.GetProgress(a.Server.Url, a.Name);
+    public static AccountProgress[] GetProgress(Account a) => Dao.GetProgress(a.Server.Url, Name(a));
 
-    public static Tuple<DateTime, int> GetDismantledItemCount(Account a) => Dao.GetDismantledItemCount(a.Server.Url, a.Name);
+    public static Tuple<DateTime, int> GetDismantledItemCount(Account a) => Dao.GetDismantledItemCount(a.Server.Url, Name(a));
 
-    public static void SetDismantledItemCount(Account a, DateTime lastSet, int count) => Dao.SetDismantledItemCount(a.Server.Url, a.Name, lastSet, count);
+    public static void SetDismantledItemCount(Account a, DateTime lastSet, int count) => Dao.SetDismantledItemCount(a.Server.Url, Name(a), lastSet, count);
 
-    public static Tuple<DateTime, BigInteger> GetIdleCycle(Account a) => Dao.GetIdleCycle(a.Server.Url, a.Name);
+    public static Tuple<DateTime, BigInteger> GetIdleCycle(Account a) => Dao.GetIdleCycle(a.Server.Url, Name(a));
 
-    public static void SetIdleCycle(Account a, DateTime sacrificeTime, BigInteger runes) => Dao.SetIdleCycle(a.Server.Url, a.Name, sacrificeTime, runes);
+    public static void SetIdleCycle(Account a, DateTime sacrificeTime, BigInteger runes) => Dao.SetIdleCycle(a.Server.Url, Name(a), sacrificeTime, runes);
 }

@@ -1,0 +1,41 @@
+using TorleLix.Common;
+using Xunit;
+
+namespace TorleLix.Tests;
+
+[Collection("App")]
+public class GuildTests
+{
+    // The example character founds "Stand-in Guild" (guild.txt): own instructor skill 8; gold 12345.67;
+    // groupskillprice: treasure 1500, instructor 2000, guild pet 50000 gold.
+    [Theory]
+    [InlineData("GUILDDONATEGOLDPERCENT=20\nGUILDDONATESKILL=Instructor", "GroupIncreaseBuilding:1/8")]
+    [InlineData("GUILDDONATEGOLDPERCENT=10\nGUILDDONATESKILL=Instructor", null)] // 2000 > 10 % of the gold
+    [InlineData("GUILDDONATEGOLDPERCENT=100\nGUILDDONATESKILL=GuildPet", null)]  // dearer than all the gold
+    public void GuildDonatesToTheChosenSkillWhenThePercentOfGoldPaysIt(string settings, string? expected)
+    {
+        using var game = new Game();
+        var acc = game.Login("guild-" + settings.Length, "GUILDACTIVE=1\n" + settings);
+        acc.Taskers.Guild.DoGuild();
+        Assert.Equal(expected == null ? [] : [expected], game.Commands.Where(c => c.StartsWith("GroupIncrease")));
+    }
+
+    [Fact]
+    public void GuildRaidStartsAtItsTimeAndTheTimerStopsAfterwards()
+    {
+        using var game = new Game();
+        var at = DateTime.Now.AddSeconds(1).ToString("yyyy-MM-dd HH:mm:ss");
+        var acc = game.Login("guild-raid", $"STARTGUILDRAID=1\nSTARTGUILDRAIDDATETIME={at}");
+        acc.Timers.StartAll();
+        try
+        {
+            Assert.True(Env.WaitFor(() => game.Commands.Contains("GroupRaidDeclare:"), 5000));
+            Assert.True(Env.WaitFor(() => !acc.Timers.GuildRaidTimer.Enabled, 5000)); // no raid due any more
+            Assert.Single(game.Commands, "GroupRaidDeclare:");
+        }
+        finally
+        {
+            acc.Timers.StopAll();
+        }
+    }
+}
