@@ -50,7 +50,7 @@ public class Monster : BaseClass, IFighter{
            && getLuck() is not 0
            && getMaxDamage() is not 0
            && getMinDamage() is not 0
-           && getStrength() is not 0;
+           && getStamina() is not 0;
 
     /// <summary>
     /// Built again on every read from the raw stats, with an empty second jar and all remaining

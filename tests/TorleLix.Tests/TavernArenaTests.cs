@@ -62,4 +62,23 @@ public class TavernArenaTests
         acc.Taskers.Arena.DoArena(); // the next check waits 11-13 minutes
         Assert.Single(game.Commands, c => c.StartsWith("PlayerArenaFight"));
     }
+
+    // UserSettingsUpdate.txt offers 1: Dragon 20 min, 2: Phoenix 40 min with an egg; ExpeditionStart.txt
+    // then stands at a crossroad of Bait (leads to the Dragon target), Socks, Key.
+    [Theory]
+    [InlineData("EXPEDITIONPREFERENCE=Short", 1)]
+    [InlineData("EXPEDITIONPREFERENCE=Long", 2)]
+    [InlineData("EXPEDITIONPREFEREGG=1", 2)]
+    public void TavernSwitchesToExpeditionsStartsThePreferredOneAndPicksAnEncounter(string pref, int expected)
+    {
+        using var game = new Game();
+        var acc = game.Login("expedition-" + pref, "TAVERN=1\nTAVERNPREFEREXPEDITION=1\n" + pref);
+        acc.Taskers.Tavern.DoTavern();
+        Assert.Equal(ActionType.Expedition, acc.CurrentAction);
+        acc.Taskers.Tavern.DoTavern();
+        var cmds = game.Commands;
+        Assert.Contains("UserSettingsUpdate:0", cmds);
+        Assert.Equal(["ExpeditionStart:" + expected, "ExpeditionPickEncounter:1"],
+            cmds.Where(c => c.StartsWith("Expedition")));
+    }
 }

@@ -203,7 +203,7 @@ public class PetDungeon : GameElement, IDungeon, IOpponentCollectionBase
 
     public override string ToString()
     {
-        return $"{Resources.ResourceManager.GetString(Type.ToString())} ({Progress}): {CurrentMonster.getName()}";
+        return $"{Resources.ResourceManager.GetString(Type.ToString())} ({Progress}): {CurrentMonster?.getName() ?? "None"}";
     }
 
     public void LogFight(FightResponse fr, Pet pet)
