@@ -1,5 +1,5 @@
 // Stand-in for the maker's update and resource server and its API (GlobalSettings UpdateUrl, ApiUrl and
-// ServerListUrl all point at it; see /work/coord/outside.md section 1):
+// ServerListUrl all point at it):
 //   HEAD/GET /<file>          a file of the data folder (status.json, dungeons.json, pets.json, guild_portal.json,
 //                             changelog.json, config.json = the game's server list) with its Last-Modified date
 //   GET /version/<n>/<binary> 404: status.json carries the program's own version, so there is no update

@@ -1,4 +1,4 @@
-// Stand-in for the game maker's SSO sign-in service (GlobalSettings SsoUrl; /work/coord/outside.md section 2):
+// Stand-in for the game maker's SSO sign-in service (GlobalSettings SsoUrl):
 //   POST json/login?client_id=..&auth_type=access_token  form username, password = sha1(sha1(password + hash_const) + "0")
 //                              (lower-case hex) -> a new access token per login and the account's uuid
 //   GET login-status           success while the bearer token is one this stand-in issued

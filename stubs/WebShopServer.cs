@@ -1,5 +1,5 @@
 // Stand-in for the game's web shop (GlobalSettings WebShopUrl, e.g. http://127.0.0.1:8083/api/shop/;
-// /work/coord/outside.md section 3). All GET, below any path prefix:
+// the program reads it in src/WebShopTasker.cs). All GET, below any path prefix:
 //   setServer?server=<host>&characterid=<id>  "[]" when the server is one of the shop's, and remembers it for the character
 //   catalog   (Cookie characterid=<id>)       the articles; a claimed one carries validAgainInSeconds until its cooldown ends
 //   checkout?identifier=<id>&...  (Cookie)    claims a free article (price 0) that is not on cooldown
