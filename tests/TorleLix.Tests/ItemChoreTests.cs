@@ -40,6 +40,20 @@ public class ItemChoreTests
     }
 
     [Theory]
+    [InlineData("", "PlayerDummySwap:301/1,ExpeditionPickEncounter:1,PlayerDummySwap:301/1")]
+    [InlineData("Error:no mannequin", "PlayerDummySwap:301/1,ExpeditionPickEncounter:1")] // not worn: no swap back
+    public void ExpeditionBossIsFoughtInTheMannequinsSet(string swapReply, string expected)
+    {
+        using var game = new Game(("PlayerDummySwap.txt", swapReply));
+        File.AppendAllText(Path.Combine(game.Data, "ExpeditionStart.txt"), "\n@expedition-boss.txt\n");
+        var acc = game.Login("manequin-" + swapReply.Length, "TAVERN=1\nTAVERNPREFEREXPEDITION=1\nUSEMANEQUIN=1");
+        acc.Taskers.Tavern.DoTavern(); // starts the expedition, which stands at its boss
+        acc.Taskers.Tavern.DoTavern();
+        Assert.Equal(expected, string.Join(",", game.Commands.SkipWhile(c => !c.StartsWith("ExpeditionStart")).Skip(1)
+            .Where(c => c.StartsWith("PlayerDummySwap") || c.StartsWith("Expedition"))));
+    }
+
+    [Theory]
     [InlineData("0", 1)]              // last opened before today
     [InlineData("{now+86400}", 0)]    // already opened today
     public void CalendarDoorOpensOnceADay(string nextOpen, int expected)
