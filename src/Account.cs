@@ -231,9 +231,8 @@ public class Account : GuildPlayer
                 : new LoginCommand(Settings.Username, Settings.Password);
             if (cmd == null)
             {
-                IsLoggedIn = false;
-                Log.writeLog("Login failed: no SSO account links this character", LogWeight.Warn, LogSource.Account);
-                return (false, Response.CreateErrorResponse(this, "No SSO account links this character"));
+                IsLoggedIn = false; // SfAccount logged why
+                return (false, Response.CreateErrorResponse(this, "No SSO login for this character"));
             }
             Response resp;
             try
@@ -358,11 +357,19 @@ public class Account : GuildPlayer
         Log.writeLog($"Paused until {_pausedUntil:t}", LogWeight.Info, LogSource.Account);
     }
 
-    /// <summary>Cancels what the character is doing on the server (quest, city guard, expedition).</summary>
+    /// <summary>
+    /// Cancels what the character is doing on the server (quest, city guard, expedition); a city
+    /// guard whose time is over is collected instead, so its pay is kept.
+    /// </summary>
     public void cancelCurrentAction()
     {
         if (CurrentAction == ActionType.None)
             return;
+        if (CurrentAction == ActionType.Work && BusyUntil <= DateTime.Now)
+        {
+            Taskers.Cityguard.FinishWork();
+            return;
+        }
         var resp = Send(new CancelActionCommand(CurrentAction));
         if (resp.IsError)
             Log.writeLog("Could not cancel " + CurrentAction + ": " + resp.ErrorString, LogWeight.Warn, LogSource.Account);

@@ -137,7 +137,7 @@ public abstract class BaseProgram
         UpdateStatus(Resources.StartupBase, Resources.StartupApplication, 42);
         try
         {
-            _lock = new StreamWriter(LOCK_FILE_NAME);
+            _lock = new StreamWriter(new FileStream(LOCK_FILE_NAME, FileMode.Create, FileAccess.Write, FileShare.None));
         }
         catch (Exception)
         {

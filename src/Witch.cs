@@ -35,6 +35,7 @@ public class Witch : BaseClass
         return true;
     }
 
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)] // two login replies may arrive at once
     public void Update(string witch)
     {
         var x = SFTools.MakeList(witch);

@@ -70,20 +70,22 @@ public class ItemChoreTests
     }
 
     [Fact]
-    public void CityguardCommandCancelsTheQuestAndSendsTheHours()
+    public void CityguardCommandCancelsTheQuestAndCollectsAnEndedGuard()
     {
-        using var game = new Game();
+        using var game = new Game(("PlayerWorkStart.txt", "#ownplayersave:45/1/47/{now-1}")); // the guard is over at once
         var acc = game.Login("cityguard");
         acc.Send(new StartQuestCommand(1));
         Bot.CurrentBot.addAccount(acc);
         try
         {
             Bot.CurrentBot.StartCityGuardNow(2);
+            Bot.CurrentBot.StartCityGuardNow(1);
         }
         finally
         {
             Bot.CurrentBot.deleteAccount(acc);
         }
-        Assert.Equal(["CancelAction:2", "PlayerWorkStart:2"], game.Commands.Skip(2).Take(2));
+        Assert.Equal(["CancelAction:2", "PlayerWorkStart:2", "PlayerWorkFinished:", "PlayerWorkStart:1"],
+            game.Commands.Skip(2).Where(c => c != "Poll:").Take(4));
     }
 }
