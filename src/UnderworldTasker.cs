@@ -33,7 +33,7 @@ public class UnderworldTasker(Account acc) : Tasker(acc, LogSource.Underworld)
 
         if (Settings.UnderworldUpgradeUnits)
         {
-            foreach (var unit in Underworld.Units.Values.Where(u => u.CanBeUpgraded()))
+            foreach (var unit in Underworld.Units.Values.Where(u => u.UpgradePossible()))
                 unit.Upgrade();
         }
 

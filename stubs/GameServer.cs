@@ -145,7 +145,7 @@ public static class GameServer
     /// <summary>
     ///     A list file, assembled into one '/'-list: `#` starts a comment anywhere; `count=N` pads the list with
     ///     zeros to N values; `I=v1/v2/...` puts the values at index I, I+1, ...; a line without `I=` goes on
-    ///     after the last value written. Indexes nobody writes are 0.
+    ///     after the last value written; `@file` appends that list file. Indexes nobody writes are 0.
     /// </summary>
     private static string ReadList(string path)
     {
@@ -157,6 +157,12 @@ public static class GameServer
             var line = (hash < 0 ? raw : raw[..hash]).Trim();
             if (line.Length == 0)
                 continue;
+            if (line.StartsWith('@'))
+            {
+                values.AddRange(ReadList(Path.Combine(Path.GetDirectoryName(path)!, line[1..].Trim())).Split('/'));
+                pos = values.Count;
+                continue;
+            }
             var m = Regex.Match(line, @"^(count|\d+)\s*=\s*(.*)$");
             if (m.Success && m.Groups[1].Value == "count")
             {

@@ -7,11 +7,11 @@ namespace TorleLix.Common
     /// <summary>
     /// Resource for an underworld building.
     /// </summary>
-    public class UnderworldItem
+    public class UnderworldResource
     {
         private static readonly ResourceManager rm = Properties.Resources.ResourceManager;
 
-        public UnderworldItem(UnderworldItemType type, Underworld underworld)
+        public UnderworldResource(UnderworldResourceType type, Underworld underworld)
         {
             Underworld = underworld;
             ItemType = type;
@@ -19,7 +19,7 @@ namespace TorleLix.Common
         
         public Underworld Underworld { get; set; }
 
-        public UnderworldItemType ItemType { get; set; }
+        public UnderworldResourceType ItemType { get; set; }
 
         public long Saved { get; set; }
 
@@ -27,9 +27,9 @@ namespace TorleLix.Common
 
         public long MaxSaveNext { get; set; }
 
-        public long InStore { get; set; }
+        public long InBuilding { get; set; }
 
-        public long MaxInStore { get; set; }
+        public long MaxInBuilding { get; set; }
 
         public long PerHour { get; set; }
         
@@ -43,11 +43,11 @@ namespace TorleLix.Common
                 double hours = ((double)SFTools.TimeReturnDateUtcToUnix(DateTime.Now.Subtract(Underworld.Account.Server.TimeDiff)) - (double)(Underworld.RessourceTimeStamp + 3)) / 60 / 60;
                 if (hours < 0)
                     hours = 0;
-                // The estimate is capped at MaxInStore. Example: InStore 100, PerHour 400, 1.5 h
-                // elapsed gives 700, or MaxInStore if that is lower.
-                double inStore = InStore + hours * PerHour;
-                if (inStore > MaxInStore)
-                    inStore = MaxInStore;
+                // The estimate is capped at MaxInBuilding. Example: InBuilding 100, PerHour 400, 1.5 h
+                // elapsed gives 700, or MaxInBuilding if that is lower.
+                double inStore = InBuilding + hours * PerHour;
+                if (inStore > MaxInBuilding)
+                    inStore = MaxInBuilding;
                 return inStore;
             }
         }
@@ -56,7 +56,7 @@ namespace TorleLix.Common
         {
             get
             {
-                double capacity = MaxInStore - CurrentInStore;
+                double capacity = MaxInBuilding - CurrentInStore;
                 if (capacity < 0)
                     capacity = 0;
                 double perSecond = PerHour / 60d / 60d;
@@ -73,14 +73,14 @@ namespace TorleLix.Common
         public void Gather()
         {
             // Only Gold and ALU skip the Saved/MaxSave check.
-            if(Saved >= MaxSave && ItemType != UnderworldItemType.Gold && ItemType != UnderworldItemType.ALU)
+            if(Saved >= MaxSave && ItemType != UnderworldResourceType.Gold && ItemType != UnderworldResourceType.ALU)
             {
                 Underworld.Account.Log.writeLog(
                     string.Format(TorleLix.Properties.Resources.FortressStorageFull, rm.GetString("Underworld" + ItemType)), LogWeight.Warn, LogSource.Underworld);
                 return;
             }
 
-            if (ItemType == UnderworldItemType.Gold && Underworld.Account.Gold >= Underworld.Account.Server.GetMaxGold())
+            if (ItemType == UnderworldResourceType.Gold && Underworld.Account.Gold >= Underworld.Account.Server.GetMaxGold())
             {
                 Underworld.Account.Log.writeLog(
                     TorleLix.Properties.Resources.UnderworldGoldCapReached, LogWeight.Warn, LogSource.Underworld);
@@ -88,35 +88,35 @@ namespace TorleLix.Common
             }
 
             // An empty ALU store sends nothing, which also ends the repeated gathering below.
-            if (ItemType == UnderworldItemType.ALU && CurrentInStore == 0)
+            if (ItemType == UnderworldResourceType.ALU && CurrentInStore == 0)
                 return;
 
             // First throws if no building produces this item type.
             UnderworldBuilding building =
-                Underworld.Buildings.Values.First(b => b.ItemType == ItemType);
+                Underworld.Buildings.Values.First(b => b.BuildingType.ProducedResource() == ItemType);
 
             // Gathers only from a built building that is not being expanded. The Gold Pit is the
             // exception and is still gathered during expansion from level 25 up.
             if (
                 building.Level > 0 &&  
                 (
-                   Underworld.ExpandBuilding == UnderworldExpandType.None || 
-                   Underworld.ExpandBuilding != building.BuildingType ||
-                   ItemType == UnderworldItemType.Gold && Underworld.Buildings[UnderworldBuildingType.GoldPit].Level >= 25
+                   Underworld.BuildingUpgrade == UnderworldBuildingType.None || 
+                   Underworld.BuildingUpgrade != building.BuildingType ||
+                   ItemType == UnderworldResourceType.Gold && Underworld.Buildings[UnderworldBuildingType.GoldPit].Level >= 25
                 )
                )
             {
                 long gatheredQuantity = Convert.ToInt64(CurrentInStore);
 
                         //Calculate souls gathered, that are not compatible with others items
-                long gatheredAmount = (ItemType == UnderworldItemType.Souls) ? 
+                long gatheredAmount = (ItemType == UnderworldResourceType.Souls) ? 
                               Math.Min(MaxSave - Saved, gatheredQuantity) : 
                               gatheredQuantity / 100;
                 
                 Response gatherResponse = Underworld.Account.Send(new UnderworldGatherCommand(ItemType));
 
                 // For ALU the logged amount is how far the estimate fell across the send.
-                if (ItemType == UnderworldItemType.ALU)
+                if (ItemType == UnderworldResourceType.ALU)
                     gatheredAmount = gatheredQuantity - (int)CurrentInStore;
 
 
@@ -125,7 +125,7 @@ namespace TorleLix.Common
 
                 // Gathering repeats while ALU remains and the server reports no error. Each call
                 // re-runs the checks above.
-                if (ItemType == UnderworldItemType.ALU && CurrentInStore > 0 && !gatherResponse.IsError)
+                if (ItemType == UnderworldResourceType.ALU && CurrentInStore > 0 && !gatherResponse.IsError)
                     Gather();
             }
         }

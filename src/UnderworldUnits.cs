@@ -3,11 +3,11 @@ using System.Resources;
 
 namespace TorleLix.Common
 {
-    public class UnderworldUnit
+    public class UnderworldUnits
     {
         private static readonly ResourceManager rm = Properties.Resources.ResourceManager;
 
-        public UnderworldUnit(UnderworldUnitType type, Underworld underworld)
+        public UnderworldUnits(UnderworldUnitType type, Underworld underworld)
         {
             Underworld = underworld;
             UnitType = type;
@@ -25,15 +25,14 @@ namespace TorleLix.Common
 
         public int AttributeBonus { get; private set; }
 
-        public Dictionary<string, int> UpgradeCosts { get; set; }
+        public EnumMap<CostType, int> UpgradeCosts { get; set; }
 
         public bool UpgradePossible()
         {
-            // UpgradeCosts must hold "souls" and "gold" keys, or the lookup throws.
-            bool resSouls = UpgradeCosts["souls"] <= Underworld.Resources[UnderworldResourceType.Souls].Saved;
+            bool resSouls = UpgradeCosts[CostType.Souls] <= Underworld.Resources[UnderworldResourceType.Souls].Saved;
             // The gold cost is divided by 100 before comparing, so 25000 is checked against 250
             // EffectiveGold.
-            bool resGold = System.Convert.ToDouble(UpgradeCosts["gold"]) / 100.0 <= Underworld.Account.EffectiveGold;
+            bool resGold = System.Convert.ToDouble(UpgradeCosts[CostType.Silver]) / 100.0 <= Underworld.Account.EffectiveGold;
 
             return resSouls && resGold;
         }
