@@ -1,80 +1,134 @@
 using System;
+using System.Linq;
 using System.Resources;
 
-namespace TorleLix.Common;
-
-/// <summary>
-/// One underworld resource: what is saved, what waits in its building and how fast it grows.
-/// </summary>
-public class UnderworldResource(UnderworldResourceType type, Underworld underworld)
+namespace TorleLix.Common
 {
-    private static readonly ResourceManager rm = Properties.Resources.ResourceManager;
-
-    public Underworld Underworld { get; } = underworld;
-
-    public UnderworldResourceType ResourceType { get; } = type;
-
-    public long Saved { get; set; }
-
-    public long MaxSave { get; set; }
-
-    public long MaxSaveNext { get; set; }
-
-    public long InBuilding { get; set; }
-
-    public long MaxInBuilding { get; set; }
-
-    public long PerHour { get; set; }
-
     /// <summary>
-    /// InBuilding plus the production since the tower timestamp (server clock), capped at
-    /// MaxInBuilding.
+    /// Resource for an underworld building.
     /// </summary>
-    public double CurrentInBuilding
+    public class UnderworldResource
     {
-        get
-        {
-            double hours = (SFTools.TimeReturnDateUtcToUnix(DateTime.Now.Subtract(Underworld.Account.Server.TimeDiff)) - (double)(Underworld.RessourceTimeStamp + 3)) / 3600d;
-            return Math.Min(InBuilding + Math.Max(hours, 0) * PerHour, MaxInBuilding);
-        }
-    }
+        private static readonly ResourceManager rm = Properties.Resources.ResourceManager;
 
-    /// <summary>
-    /// Collects the resource from its building, unless the store is full (souls) or the gold cap
-    /// is reached; ALU is collected again while some remains.
-    /// </summary>
-    public void Gather()
-    {
-        var name = rm.GetString("Underworld" + ResourceType);
-        if (ResourceType == UnderworldResourceType.Souls && Saved >= MaxSave)
+        public UnderworldResource(UnderworldResourceType type, Underworld underworld)
         {
-            Underworld.Account.Log.writeLog(string.Format(Properties.Resources.FortressStorageFull, name), LogWeight.Warn, LogSource.Underworld);
-            return;
+            Underworld = underworld;
+            ItemType = type;
         }
-        if (ResourceType == UnderworldResourceType.Gold && Underworld.Account.Gold >= Underworld.Account.Server.GetMaxGold())
+        
+        public Underworld Underworld { get; set; }
+
+        public UnderworldResourceType ItemType { get; set; }
+
+        public long Saved { get; set; }
+
+        public long MaxSave { get; set; }
+
+        public long MaxSaveNext { get; set; }
+
+        public long InBuilding { get; set; }
+
+        public long MaxInBuilding { get; set; }
+
+        public long PerHour { get; set; }
+        
+        public double CurrentInStore
         {
-            Underworld.Account.Log.writeLog(Properties.Resources.UnderworldGoldCapReached, LogWeight.Warn, LogSource.Underworld);
-            return;
+            get
+            {
+                // Hours since the resource timestamp, measured on the server clock (local time
+                // shifted by TimeDiff) with 3 extra seconds added to the stamp. A clock behind the
+                // stamp is clamped to zero.
+                double hours = ((double)SFTools.TimeReturnDateUtcToUnix(DateTime.Now.Subtract(Underworld.Account.Server.TimeDiff)) - (double)(Underworld.RessourceTimeStamp + 3)) / 60 / 60;
+                if (hours < 0)
+                    hours = 0;
+                // The estimate is capped at MaxInBuilding. Example: InBuilding 100, PerHour 400, 1.5 h
+                // elapsed gives 700, or MaxInBuilding if that is lower.
+                double inStore = InBuilding + hours * PerHour;
+                if (inStore > MaxInBuilding)
+                    inStore = MaxInBuilding;
+                return inStore;
+            }
         }
-        var quantity = Convert.ToInt64(CurrentInBuilding);
-        if (quantity <= 0)
-            return;
-        // Souls are capped by the free store; gold is counted in silver, so the log shows gold.
-        long amount = ResourceType switch
+
+        public TimeSpan FinishDate
         {
-            UnderworldResourceType.Souls => Math.Min(MaxSave - Saved, quantity),
-            UnderworldResourceType.Gold => quantity / 100,
-            _ => 1
-        };
-        var response = Underworld.Account.Send(new UnderworldGatherCommand(ResourceType));
-        if (response.IsError)
-        {
-            Underworld.Account.Log.writeLog($"Could not gather {name}: {response.ErrorString}", LogWeight.Warn, LogSource.Underworld);
-            return;
+            get
+            {
+                double capacity = MaxInBuilding - CurrentInStore;
+                if (capacity < 0)
+                    capacity = 0;
+                double perSecond = PerHour / 60d / 60d;
+                // With no production there is nothing to wait for, so zero is returned instead of
+                // dividing by zero.
+                if (perSecond == 0)
+                    return TimeSpan.FromSeconds(0);
+                // Example: 600 free, PerHour 3600 gives 1 per second, so 600 s before the TimeDiff
+                // shift.
+                return TimeSpan.FromSeconds(capacity / perSecond).Subtract(Underworld.Account.Server.TimeDiff);
+            }
         }
-        Underworld.Account.Log.writeLog(string.Format(Properties.Resources.Gathered, amount.Pretty(), name), LogWeight.Info, LogSource.Underworld);
-        // One ALU is one adventure; the reply's tower list lowers InBuilding until none is left.
-        if (ResourceType == UnderworldResourceType.ALU && InBuilding > 0 && InBuilding < quantity)
-            Gather();
+
+        public void Gather()
+        {
+            // Only Gold and ALU skip the Saved/MaxSave check.
+            if(Saved >= MaxSave && ItemType != UnderworldResourceType.Gold && ItemType != UnderworldResourceType.ALU)
+            {
+                Underworld.Account.Log.writeLog(
+                    string.Format(TorleLix.Properties.Resources.FortressStorageFull, rm.GetString("Underworld" + ItemType)), LogWeight.Warn, LogSource.Underworld);
+                return;
+            }
+
+            if (ItemType == UnderworldResourceType.Gold && Underworld.Account.Gold >= Underworld.Account.Server.GetMaxGold())
+            {
+                Underworld.Account.Log.writeLog(
+                    TorleLix.Properties.Resources.UnderworldGoldCapReached, LogWeight.Warn, LogSource.Underworld);
+                return;
+            }
+
+            // An empty ALU store sends nothing, which also ends the repeated gathering below.
+            if (ItemType == UnderworldResourceType.ALU && CurrentInStore == 0)
+                return;
+
+            // First throws if no building produces this item type.
+            UnderworldBuilding building =
+                Underworld.Buildings.Values.First(b => b.BuildingType.ProducedResource() == ItemType);
+
+            // Gathers only from a built building that is not being expanded. The Gold Pit is the
+            // exception and is still gathered during expansion from level 25 up.
+            if (
+                building.Level > 0 &&  
+                (
+                   Underworld.BuildingUpgrade == UnderworldBuildingType.None || 
+                   Underworld.BuildingUpgrade != building.BuildingType ||
+                   ItemType == UnderworldResourceType.Gold && Underworld.Buildings[UnderworldBuildingType.GoldPit].Level >= 25
+                )
+               )
+            {
+                long gatheredQuantity = Convert.ToInt64(CurrentInStore);
+
+                        //Calculate souls gathered, that are not compatible with others items
+                long gatheredAmount = (ItemType == UnderworldResourceType.Souls) ? 
+                              Math.Min(MaxSave - Saved, gatheredQuantity) : 
+                              gatheredQuantity / 100;
+                
+                Response gatherResponse = Underworld.Account.Send(new UnderworldGatherCommand(ItemType));
+
+                // For ALU the logged amount is how far the estimate fell across the send.
+                if (ItemType == UnderworldResourceType.ALU)
+                    gatheredAmount = gatheredQuantity - (int)CurrentInStore;
+
+
+                Underworld.Account.Log.writeLog(
+                    string.Format(TorleLix.Properties.Resources.Gathered, gatheredAmount.Pretty(), rm.GetString("Underworld" + ItemType)), LogWeight.Info, LogSource.Underworld);
+
+                // Gathering repeats while ALU remains and the server reports no error. Each call
+                // re-runs the checks above.
+                if (ItemType == UnderworldResourceType.ALU && CurrentInStore > 0 && !gatherResponse.IsError)
+                    Gather();
+            }
+        }
+
     }
 }

@@ -1,53 +1,71 @@
 using System.Collections.Generic;
+using System.Resources;
 
-namespace TorleLix.Common;
-
-/// <summary>
-/// One underworld unit kind: its block of the tower list and its upgrade price.
-/// </summary>
-public class UnderworldUnits(UnderworldUnitType type, Underworld underworld)
+namespace TorleLix.Common
 {
-    public Underworld Underworld { get; } = underworld;
-
-    public UnderworldUnitType UnitType { get; } = type;
-
-    public int Level { get; private set; }
-
-    public int UpgradeLevel { get; private set; }
-
-    public int Count { get; private set; }
-
-    public int AttributeBonus { get; private set; }
-
-    /// <summary>NextLevel, Silver (gold * 100) and Souls, from "underworldupgradeprice".</summary>
-    public EnumMap<CostType, int> UpgradeCosts { get; set; }
-
-    /// <summary>Reads the unit block: upgrade level, (unused), count, attribute bonus, level.</summary>
-    public void Update(List<string> data)
+    public class UnderworldUnits
     {
-        UpgradeLevel = int.Parse(data[0]);
-        Count = int.Parse(data[2]);
-        AttributeBonus = int.Parse(data[3]);
-        Level = int.Parse(data[4]);
-    }
+        private static readonly ResourceManager rm = Properties.Resources.ResourceManager;
 
-    /// <summary>A price is known and the account has the souls and the gold for it.</summary>
-    public bool CanBeUpgraded()
-    {
-        if (UpgradeCosts == null || UpgradeCosts[CostType.NextLevel] <= 0)
-            return false;
-        return UpgradeCosts[CostType.Souls] <= Underworld.Resources[UnderworldResourceType.Souls].Saved
-               && UpgradeCosts[CostType.Silver] / 100d <= Underworld.Account.EffectiveGold;
-    }
+        public UnderworldUnits(UnderworldUnitType type, Underworld underworld)
+        {
+            Underworld = underworld;
+            UnitType = type;
+        }
 
-    public bool Upgrade()
-    {
-        var response = Underworld.Account.Send(new UnderworldUpgradeUnitCommand(UnitType));
-        var name = Properties.Resources.ResourceManager.GetString("Underworld" + UnitType);
-        if (response.IsError)
-            Underworld.Account.Log.writeLog($"Could not upgrade {name}: {response.ErrorString}", LogWeight.Warn, LogSource.Underworld);
-        else
-            Underworld.Account.Log.writeLog(string.Format(Properties.Resources.FortressUpgradeUnit, name, UpgradeLevel + 1), LogWeight.Info, LogSource.Underworld);
-        return !response.IsError;
+        public Underworld Underworld { get; private set; }
+
+        public UnderworldUnitType UnitType { get; private set; }
+        
+        public int Level { get; private set; }
+        
+        public int UpgradeLevel { get; private set; }
+
+        public int Count { get; private set; }
+
+        public int AttributeBonus { get; private set; }
+
+        public EnumMap<CostType, int> UpgradeCosts { get; set; }
+
+        public bool UpgradePossible()
+        {
+            bool resSouls = UpgradeCosts[CostType.Souls] <= Underworld.Resources[UnderworldResourceType.Souls].Saved;
+            // The gold cost is divided by 100 before comparing, so 25000 is checked against 250
+            // EffectiveGold.
+            bool resGold = System.Convert.ToDouble(UpgradeCosts[CostType.Silver]) / 100.0 <= Underworld.Account.EffectiveGold;
+
+            return resSouls && resGold;
+        }
+
+        public virtual bool Upgrade()
+        {
+            Response response = Underworld.Account.Send(new UnderworldUpgradeUnitCommand(UnitType));
+
+            // The log is written even when the response is an error.
+            Underworld.Account.Log.writeLog(
+                string.Format(TorleLix.Properties.Resources.FortressUpgradeUnit, 
+                rm.GetString("Underworld" + System.Enum.GetName(UnitType.GetType(), UnitType)), UpgradeLevel), LogWeight.Info, LogSource.Underworld);
+
+            return !response.IsError;
+        }
+
+        /// <summary>
+        /// Needs at least five entries. Index 1 is never read, and a non-numeric entry makes
+        /// int.Parse throw.
+        /// </summary>
+        public void Update(List<string> data)
+        {
+            //AU
+            UpgradeLevel = int.Parse(data[0]);
+            
+            //ALU
+            Count = int.Parse(data[2]);
+
+            //AAU
+            AttributeBonus = int.Parse(data[3]);
+
+            //au
+            Level = int.Parse(data[4]);
+        }
     }
 }
