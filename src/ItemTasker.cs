@@ -39,11 +39,16 @@ public class ItemTasker : Tasker
 
         if (Settings.EquipBetterItems)
         {
-            // One item per pass; the next pass compares against the new equipment.
-            foreach (var position in Bag.GetBetterItems(RefAccount).Take(1))
+            // One item per fighter and pass; the next pass compares against the new equipment.
+            // A companion's item goes by the equip command naming that companion.
+            EquippableFighter?[] fighters = Settings.EquipCompanion
+                ? [RefAccount, RefAccount.CompanionWarrior, RefAccount.CompanionMage, RefAccount.CompanionScout]
+                : [RefAccount];
+            foreach (var fighter in fighters.OfType<EquippableFighter>())
+            foreach (var position in Bag.GetBetterItems(fighter).Take(1))
             {
-                Info(string.Format(Resources.EquipBetterItem, Bag[position]?.Position.ToLocalizedString(), position));
-                Bag.Equip(position);
+                Info(string.Format(Resources.EquipBetterItem, Bag[position]?.Position.ToLocalizedString(), position, fighter.getName()));
+                RefAccount.Send(new EquipCommand(position, Bag[position]!, (fighter as Companion)?.GetClass() ?? ClassType.None));
             }
         }
 

@@ -15,6 +15,22 @@ public class ItemChoreTests
         Assert.Equal(["PlayerItemEquip:3/0"], game.Commands.Where(c => c.StartsWith("PlayerItemEquip")));
     }
 
+    [Theory]
+    [InlineData("1", "PlayerItemEquip:2/1,PlayerItemEquip:1/2")] // warrior companion, mage companion
+    [InlineData("0", "")]
+    public void BetterItemsGoToTheCompanions(string equipCompanion, string expected)
+    {
+        // slot 1 a mage robe (the mage companion wears a thinner one), slot 2 a helmet worse than Hero's
+        using var game = new Game(("PlayerItemEquip.txt", ""), ("backpack.txt", """
+            3/0/0/2/2/30/0/3/0/0/20/0/0/500/0/0/0/0/0
+            6/0/0/1/1/20/0/1/0/0/3/0/0/150/0/0/0/0/0
+            count=39
+            """));
+        var acc = game.Login("items-companion-" + equipCompanion, "EQUIPBETTERITEMS=1\nEQUIPCOMPANION=" + equipCompanion);
+        acc.Taskers.Item.DoItems();
+        Assert.Equal(expected, string.Join(",", game.Commands.Where(c => c.StartsWith("PlayerItemEquip"))));
+    }
+
     [Fact]
     public void FullBagSellsTheCheapestSellableItem()
     {
