@@ -2,7 +2,8 @@
 // ServerListUrl all point at it):
 //   HEAD/GET /<file>          a file of the data folder (status.json, dungeons.json, pets.json, guild_portal.json,
 //                             changelog.json, config.json = the game's server list) with its Last-Modified date
-//   GET /version/<n>/<binary> 404: status.json carries the program's own version, so there is no update
+//   GET /version/<n>/<binary> the file version/<n>/<binary> of the data folder, 404 when there is none (the shipped
+//                             data has none: status.json carries the program's own version, so there is no update)
 //   POST /report              stores the error report's body as a file in the reports folder and prints it
 //   POST /scrapbook_advice    the players of api/scrapbook.json on the requester's server whose items add album
 //                             entries the requester's raw scrapbook lacks, most new entries first
@@ -46,17 +47,15 @@ public static class ResourceServer
                 if (method == "POST" && path == "/scrapbook_advice")
                     return ScrapbookAdvice(dataDir, body);
 
-                if (path.StartsWith("/version/"))
-                    return (404, "text/plain", "no such version");
-
                 var name = path.TrimStart('/');
                 var resource = Path.Combine(dataDir, name);
-                if (method is not ("GET" or "HEAD") || name == "" || name.Contains('/') || name.Contains('\\') ||
-                    name.StartsWith('.') || !File.Exists(resource))
+                if (method is not ("GET" or "HEAD") || name == "" || name.Contains('/') && !path.StartsWith("/version/") ||
+                    name.Contains('\\') || name.StartsWith('.') || !File.Exists(resource))
                     return (404, "text/plain", "not found");
 
                 response.Headers[HttpResponseHeader.LastModified] = File.GetLastWriteTimeUtc(resource).ToString("R");
-                return (200, name.EndsWith(".json") ? "application/json" : "application/octet-stream", File.ReadAllText(resource));
+                return name.EndsWith(".json") ? (200, "application/json", File.ReadAllText(resource))
+                    : (200, "application/octet-stream", Encoding.Latin1.GetString(File.ReadAllBytes(resource)));
             }
         });
     }

@@ -5,7 +5,8 @@ namespace TorleLix.Stubs;
 
 /// <summary>
 ///     A small HTTP server on 127.0.0.1: each request goes to the handler on a worker thread (it may set
-///     headers on the response); the handler's status, content type and text are the reply. Disposing it stops the listener.
+///     headers on the response); the handler's status, content type and text (for application/octet-stream: one char a
+///     byte) are the reply. Disposing it stops the listener.
 /// </summary>
 public sealed class StandIn : IDisposable
 {
@@ -46,7 +47,7 @@ public sealed class StandIn : IDisposable
             reply = (500, "text/plain", e.Message);
         }
 
-        var bytes = Encoding.UTF8.GetBytes(reply.body);
+        var bytes = (reply.type == "application/octet-stream" ? Encoding.Latin1 : Encoding.UTF8).GetBytes(reply.body);
         context.Response.StatusCode = reply.status;
         context.Response.ContentType = reply.type;
         context.Response.ContentLength64 = bytes.Length;

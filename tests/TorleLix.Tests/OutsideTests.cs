@@ -34,6 +34,33 @@ public class OutsideTests
     }
 
     [Fact]
+    public async Task FailedUpdateDownloadIsNotStored()
+    {
+        var data = Directory.CreateTempSubdirectory("resources").FullName;
+        var status = Path.Combine(data, "status.json"); // announces 6.20; the stand-in has no file for it: 404
+        File.WriteAllText(status, File.ReadAllText(Path.Combine(Env.Repo, "stubs", "data", "resources", "status.json")).Replace(": 19,", ": 20,"));
+        File.SetLastWriteTimeUtc(status, DateTime.UtcNow.AddMinutes(1)); // newer than the cached copy
+        var url = GlobalSettings.Settings.UpdateUrl;
+        var port = Env.FreePort();
+        using var server = TorleLix.Stubs.ResourceServer.Start(port, data, new StringWriter());
+        GlobalSettings.Settings.UpdateUrl = "http://127.0.0.1:" + port;
+        var dir = Path.GetDirectoryName(Environment.ProcessPath)!; // under dotnet test: beside dotnet itself
+        try
+        {
+            Assert.False(await TorleLixUpdater.Instance.UpdateStatus(false));
+            Assert.Empty(Directory.GetFiles(dir, "update20.*"));
+        }
+        finally
+        {
+            foreach (var f in Directory.GetFiles(dir, "update20.*"))
+                File.Delete(f); // a stored one would run at the next start
+            GlobalSettings.Settings.UpdateUrl = url;
+            File.Delete(Path.Combine("resources", "status.json")); // the next check fetches the shipped one again
+            Directory.Delete(data, true);
+        }
+    }
+
+    [Fact]
     public void ErrorEntryIsReportedOnce()
     {
         GlobalSettings.Settings.SendErrorMessages = SendErrorMessage.YES;

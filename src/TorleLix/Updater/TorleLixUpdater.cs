@@ -498,6 +498,11 @@ namespace TorleLix.Updater
 					var origBinary = originalBinaryName(isGui);
 					var url = $"{S3_URL}/version/{channelVersion}/{origBinary}";
 					var download = await _httpClient.GetAsync(url);
+					if (!download.IsSuccessStatusCode)
+					{
+						Log.GeneralLog.Warn($"Couldn't download update 6.{channelVersion}: {(int)download.StatusCode}", source: LogSource.Core);
+						return false;
+					}
 					var newBinary = await download.Content.ReadAsByteArrayAsync();
 					var binaryPath = System.Environment.ProcessPath;
 					if (string.IsNullOrEmpty(binaryPath))
