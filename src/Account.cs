@@ -44,7 +44,7 @@ public class Account : GuildPlayer
         Tasks = new Tasks();
         PetCollection = new PetCollection(this);
         DungeonCollection = new DungeonCollection(this);
-        Calendar = new Calendar(this);
+        Calendar = new Calendar();
         Taskers = new AccountTaskers(this);
         Timers = new AccountTimers(this);
     }
@@ -157,8 +157,9 @@ public class Account : GuildPlayer
 
     /// <summary>
     /// Reads the own save: the Player part, the toilet, tavern quests and fortress, and the
-    /// account fields: 1 player id, 45 action, 47 busy until, 451 mount end, 456 ALU seconds,
-    /// 457 beers drunk, 459 next free dungeon, 460 next free arena, 461 next free pet dungeon,
+    /// account fields: 1 player id, 45 action, 47 busy until, 451 mount end, 452 lucky turns today,
+    /// 453 next free lucky turn, 456 ALU seconds, 457 beers drunk, 459 next free dungeon,
+    /// 460 next free arena, 461 next free pet dungeon,
     /// 462 calendar next open, 463 dice games left today, 464 next free dice game,
     /// 518 enchantment price (hundredths), 599-601 arena enemy ids.
     /// </summary>
@@ -172,6 +173,9 @@ public class Account : GuildPlayer
         CurrentAction = (ActionType)at(45);
         BusyUntil = Server.GetLocalTime(at(47));
         MountEnd = Server.GetLocalTime(at(451));
+        // 452 and 453: no index for the wheel's turns is known; these free ones are chosen.
+        WheelOfFortune.LuckyTurnsToday = (int)at(452);
+        WheelOfFortune.LuckyNextFreeTurn = Server.GetLocalTime(at(453));
         ALU = at(456) / 60.0;
         UsedBeer = (int)at(457);
         NextFreeDungeon = Server.GetLocalTime(at(459));

@@ -2,6 +2,5 @@ namespace TorleLix.Common;
 
 public class Achievement
 {
-    public AchievementType Type { get; set; }
     public bool Achieved { get; set; }
 }

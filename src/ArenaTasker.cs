@@ -278,13 +278,12 @@ public sealed class ArenaTasker : Tasker
         return bestOpponent;
     }
 
-    private (Player opponent, double winRate)? CalcWinRate(BattleFighter player, Player opponent, bool filterWorst)
+    private static (Player opponent, double winRate)? CalcWinRate(BattleFighter player, Player opponent, bool filterWorst)
     {
         var opponentFighter = new BattleFighter(new UpgradeableFighter(opponent));
         // 10000 simulated fights. The fraction becomes a percentage, e.g. 0.42 gives 42, which is
         // compared with MinArenaChance.
         var winRate = new Battle(player, opponentFighter).CalcWinrate(10000).winRate*100;
-        Info($"Simulated win chance against {opponent.Name}: {winRate.Pretty()}%");
         if (filterWorst && winRate < GlobalSettings.Settings.MinArenaChance)
         {
             return null;

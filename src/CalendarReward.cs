@@ -12,9 +12,7 @@ public sealed class CalendarReward
 }
 
 /// <summary>The rewards behind the calendar doors ("calenderinfo" type/tier pairs).</summary>
-public sealed class Calendar(Account account)
+public sealed class Calendar
 {
-    public Account Account { get; } = account;
-
     public List<CalendarReward> Rewards { get; } = [];
 }

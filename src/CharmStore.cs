@@ -5,10 +5,6 @@ namespace TorleLix.Common;
 /// <summary>The magic shop (reply key "storeitemsfidget").</summary>
 public sealed class CharmStore : Shop
 {
-    public CharmStore(Account acc) : base(acc)
-    {
-    }
-
     public CharmStore(Account acc, List<string> data) : base(acc, data)
     {
     }

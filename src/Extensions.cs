@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Globalization;
 using System.Net;
-using System.Numerics;
 using System.Text;
 using System.Text.Json.Nodes;
 using TorleLix.Properties;
@@ -34,11 +33,7 @@ public static class Extensions
 
     public static long ConvertToInt64(this string value) => SFTools.ConvertToInt64(value);
 
-    public static BigInteger ConvertToBigInt(this string value) => SFTools.ConvertToBigInt(value);
-
     public static List<string> MakeList(this string value, bool skipEmptyEntries = false) => SFTools.MakeList(value, skipEmptyEntries);
-
-    public static List<int> MakeIntList(this string value) => SFTools.MakeIntList(value);
 
     public static List<long> MakeLongList(this string value) => SFTools.MakeLongList(value);
 
@@ -67,7 +62,7 @@ public static class Extensions
     ///     The value under <paramref name="key"/> of a JSON object, converted to T; enums are read from
     ///     their numbers. A missing key or null gives <paramref name="defaultValue"/>.
     /// </summary>
-    public static T Get<T>(this JsonNode node, string key, T defaultValue)
+    public static T Get<T>(this JsonNode node, string key, T defaultValue = default)
     {
         var value = node[key];
         if (value is null)

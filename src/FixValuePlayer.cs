@@ -6,8 +6,6 @@ namespace TorleLix.Common;
 /// </summary>
 public class FixValuePlayer : IFighter
 {
-    public FixValuePlayer() { }
-
     /// <summary>
     /// Copies the values a fighter has now (guild member, raid monster or raid boss).
     /// </summary>

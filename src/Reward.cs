@@ -22,5 +22,4 @@ public enum RewardType
 public class Reward(long type, long amount)
 {
     public RewardType Type { get; } = Enum.IsDefined(typeof(RewardType), (int)type) ? (RewardType)(int)type : RewardType.Unknown;
-    public long Amount { get; } = amount;
 }

@@ -57,7 +57,7 @@ public abstract class SettingBase
             return;
         IniFile.Instance.SetValue(block, key, value);
         IniFile.Instance.RequestSave();
-        OnChanged?.Invoke(this, new SettingsChangedEventArgs(block, key, value));
+        OnChanged?.Invoke(this, new SettingsChangedEventArgs());
     }
 
     /// <summary>The stored values as "KEY=value" lines, with [SensitiveUserData] values masked.</summary>

@@ -11,10 +11,6 @@ public abstract class Tasker
 {
     private readonly LogSource logSource = LogSource.Account;
 
-    protected Tasker()
-    {
-    }
-
     protected Tasker(Account acc)
     {
         RefAccount = acc;
@@ -59,10 +55,5 @@ public abstract class Tasker
     protected void Error(string entry, LogSource? source = null, Exception? ex = null, bool suppressReporting = false)
     {
         Log.Error(entry, source ?? LogSource, ex, suppressReporting);
-    }
-
-    protected void Debug(string entry, LogSource? source = null, Exception? ex = null, bool suppressReporting = false)
-    {
-        Log.Debug(entry, source ?? LogSource, ex, suppressReporting);
     }
 }

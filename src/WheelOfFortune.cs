@@ -8,7 +8,6 @@ public class WheelOfFortune : GameElement, INotifyPropertyChanged
 {
     private int _luckyCoins;
     private int _luckyTurnsToday;
-    private DateTime _luckyTurnsDay;
 
 
     public WheelOfFortune(Account acc) : base(nameof(WheelOfFortune), acc, LogSource.WheelOfFurtune)
@@ -28,11 +27,9 @@ public class WheelOfFortune : GameElement, INotifyPropertyChanged
 
     public int LuckyTurnsToday
     {
-        // The count starts again on a new day.
-        get => _luckyTurnsDay == DateTime.Today ? _luckyTurnsToday : 0;
+        get => _luckyTurnsToday;
         set
         {
-            _luckyTurnsDay = DateTime.Today;
             if (value == _luckyTurnsToday) return;
             _luckyTurnsToday = value;
             // The account's summary string depends on the turn count and is refreshed as well.
@@ -88,16 +85,7 @@ public class WheelOfFortune : GameElement, INotifyPropertyChanged
         }
 
         if (LuckyTurnPossible() == false) return null;
-        var payment = NextLuckyPayment;
-        var response = Account.Send(new WheelOfFortuneCommand(payment));
-        if (!response.IsError)
-        {
-            // Nothing else counts the turns or tells when the free turn is due again (tomorrow).
-            LuckyTurnsToday++;
-            if (payment == FortunePaymentType.FreeTurn) LuckyNextFreeTurn = DateTime.Today.AddDays(1);
-        }
-
-        return response;
+        return Account.Send(new WheelOfFortuneCommand(NextLuckyPayment));
     }
 }
 

@@ -26,9 +26,9 @@ public class DungeonFightTests
             Assert.Contains(acc.Log.Entries, e => e.Entry.StartsWith("Predicted win chance"));
     }
 
-    private static FixValuePlayer Fighter(int level, long main, long con, long min, long max) => new()
+    private static Monster Fighter(int level, long main, long con, long min, long max) => new()
     {
-        Name = "F" + main, Class = ClassType.Warrior, Level = level, Armor = level * 10,
+        Name = "F" + main, ClassType = ClassType.Warrior, Level = level, Armor = level * 10,
         Strength = main, Dexterity = level, Intelligence = level, Stamina = con, Luck = level,
         MinDamage = min, MaxDamage = max, AverageWeaponDamage = (min + max) / 2.0, Life = con * 5 * (level + 1),
     };

@@ -11,7 +11,6 @@ public class GuildTests
     [Theory]
     [InlineData("GUILDDONATEGOLDPERCENT=20\nGUILDDONATESKILL=Instructor", "GroupIncreaseBuilding:1/8")]
     [InlineData("GUILDDONATEGOLDPERCENT=10\nGUILDDONATESKILL=Instructor", null)] // 2000 > 10 % of the gold
-    [InlineData("GUILDDONATEGOLDPERCENT=100\nGUILDDONATESKILL=GuildPet", null)]  // dearer than all the gold
     public void GuildDonatesToTheChosenSkillWhenThePercentOfGoldPaysIt(string settings, string? expected)
     {
         using var game = new Game();

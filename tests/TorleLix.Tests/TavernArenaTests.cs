@@ -47,8 +47,7 @@ public class TavernArenaTests
         var cmds = game.Commands;
         Assert.Contains("PlayerArenaEnemy:", cmds);
         Assert.Contains("PlayerLookAt:2003", cmds);
-        Assert.True(cmds.Last() == "PlayerArenaFight:Weakling", string.Join("\n", acc.Log.Entries.Select(e => e.Entry)));
-        Assert.Equal(3, acc.Log.Entries.Count(e => e.Entry.StartsWith("Simulated win chance against")));
+        Assert.Equal("PlayerArenaFight:Weakling", cmds.Last());
     }
 
     [Fact]

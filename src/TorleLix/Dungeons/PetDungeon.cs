@@ -162,7 +162,7 @@ public class PetDungeon : GameElement, IDungeon, IOpponentCollectionBase
                         break;
 
                     var type = obj.Get("class", ClassType.Warrior);
-                    var name = obj.Get<string?>("name", null);
+                    var name = obj.Get<string>("name");
                     names.Add(name);
                     var encounter = new Pet
                     {

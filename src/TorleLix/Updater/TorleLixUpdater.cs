@@ -353,7 +353,7 @@ namespace TorleLix.Updater
 				}
 				catch (Exception err)
 				{
-					Log.GeneralLog.writeLog($"Could not read or parse local {resource}", LogWeight.Error, LogSource.Core, err);
+					Log.GeneralLog.writeLog($"Could not read or parse local {resource}", LogWeight.Error, LogSource.Dungeon, err);
 				}
 			}
 			// Either the remote resource is newer, or the local one didn't work out. Try receiving
@@ -389,7 +389,7 @@ namespace TorleLix.Updater
 			}
 			catch (Exception err)
 			{
-				Log.GeneralLog.writeLog($"Could not write {resource}", LogWeight.Error, LogSource.Core, err);
+				Log.GeneralLog.writeLog($"Could not write {resource}", LogWeight.Error, LogSource.Dungeon, err);
 			}
 			return resourceValue;
 		}

@@ -703,10 +703,10 @@ public class SqliteDao : ISqliteDao
         Log.GeneralLog.writeLog("creating account", LogWeight.Trace, LogSource.Database);
         createAccount(serverUrl, guildName, accountName);
         Log.GeneralLog.writeLog("deleting old progress entries", LogWeight.Trace, LogSource.Database);
-        // Keeps entries newer than KeepStatisticsDays. With 30, the cutoff is
-        // datetime('now','localtime','-30 days'), local time like DATE_FROM.
+        // Keeps entries newer than KeepStatisticsDays. With 30, the cutoff is datetime('now','-30
+        // days').
         execute("DELETE FROM ACCOUNT_HISTORY WHERE ACCOUNT_ID=(SELECT ACCOUNT_ID FROM ACCOUNT WHERE ACCOUNT_NAME=:account and SERVER_ID=(select SERVER_ID from SERVER where SERVER_URL=:server))" +
-                " AND DATE_FROM<datetime('now','localtime','-' || :days || ' days')", new Dictionary<string, object>
+                " AND DATE_FROM<datetime('now','-' || :days || ' days')", new Dictionary<string, object>
                 {
                     { ":server", serverUrl },
                     { ":account", accountName },
