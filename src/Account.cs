@@ -160,7 +160,7 @@ public class Account : GuildPlayer
     /// account fields: 1 player id, 45 action, 47 busy until, 451 mount end, 452 lucky turns today,
     /// 453 next free lucky turn, 456 ALU seconds, 457 beers drunk, 459 next free dungeon,
     /// 460 next free arena, 461 next free pet dungeon,
-    /// 462 calendar next open, 463 dice games left today, 464 next free dice game,
+    /// 462 calendar next open, 463 dice games left today, 464 next free dice game, 475-479 daily quest,
     /// 518 enchantment price (hundredths), 599-601 arena enemy ids.
     /// </summary>
     public bool updatePlayerSave(List<string> data)
@@ -176,6 +176,8 @@ public class Account : GuildPlayer
         // 452 and 453: no index for the wheel's turns is known; these free ones are chosen.
         WheelOfFortune.LuckyTurnsToday = (int)at(452);
         WheelOfFortune.LuckyNextFreeTurn = Server.GetLocalTime(at(453));
+        // 475-479: no index for the daily quest is known; these free ones are chosen (type, target, date, counter, experience).
+        DailyQuest = new DailyQuest((DailyQuestType)at(475), (int)at(476), Server.GetLocalTime(at(477)), (int)at(478), (int)at(479));
         ALU = at(456) / 60.0;
         UsedBeer = (int)at(457);
         NextFreeDungeon = Server.GetLocalTime(at(459));

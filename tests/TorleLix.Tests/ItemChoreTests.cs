@@ -85,6 +85,19 @@ public class ItemChoreTests
         Assert.Equal(expected, game.Commands.Count(c => c == "OpenCalendar:"));
     }
 
+    [Theory]
+    [InlineData("10", 1)] // counter at its target: the reward is ready, and collecting it ends the quest
+    [InlineData("9", 0)]
+    public void DailyRewardIsCollectedWhenReady(string counter, int expected)
+    {
+        using var game = new Game();
+        File.AppendAllText(Path.Combine(game.Data, "save.txt"), $"\n478={counter}\n");
+        var acc = game.Login("daily-" + counter, "COLLECTDAILYREWARD=1");
+        acc.Taskers.Reward.DoRewards();
+        acc.Taskers.Reward.DoRewards();
+        Assert.Equal(expected, game.Commands.Count(c => c == "CollectDailyQuest:"));
+    }
+
     [Fact]
     public void CityguardCommandCancelsTheQuestAndCollectsAnEndedGuard()
     {
