@@ -123,13 +123,14 @@ public sealed class ArenaTasker : Tasker
     }
 
     /// <summary>
-    /// Calling this leaves rows or scrapbook mode for good, switching to Suggestions or to
-    /// Disabled.
+    /// With the favourites empty, calling this leaves rows or scrapbook mode for good, switching to
+    /// Suggestions or to Disabled.
     /// </summary>
     private Player? GetBestSuggested(bool filterWorst)
     {
         var mode = Settings.ArenaMode;
-        if (mode == ArenaMode.FavorizedRows || mode == ArenaMode.Scrapbook)
+        // An empty first entry counts as an empty favourites list, as in GetFavorite.
+        if ((mode == ArenaMode.FavorizedRows || mode == ArenaMode.Scrapbook) && Settings.ArenaFavoriteChars.FirstOrDefault() is null or "")
         {
             Settings.ArenaMode = Settings.ArenaDisableArenaWhenFavoritesEmpty
                                     ? ArenaMode.Disabled : ArenaMode.Suggestions;

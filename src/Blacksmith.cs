@@ -13,7 +13,7 @@ public class Blacksmith : GameElement
     /// </summary>
     public Blacksmith(Account acc) : base(nameof(Blacksmith), acc, LogSource.Account)
     {
-        (ValueDismantledSet, ValueDismantledToday) = DatabaseManager.GetDismantledItemCount(acc);
+        (ValueDismantledSet, valueDismantledToday) = DatabaseManager.GetDismantledItemCount(acc);
     }
 
     public int DismantleLeft { get; private set; }

@@ -1057,12 +1057,12 @@ public sealed class TavernTasker : Tasker
                                    ThenByDescending(qu => this.Settings.QuestTimeSecondary == TavernMode.XP ? qu.GoldRatio : qu.ExperienceRatio).
                                    First(),
             TavernMode.XP => questList.OrderByDescending(qu => qu.ExperienceRatio).
-                                   ThenBy(qu => this.Settings.QuestXPSecondary == TavernMode.Gold ? qu.GoldRatio : qu.AluSec, false).
-                                   ThenBy(qu => this.Settings.QuestXPSecondary == TavernMode.Gold ? qu.AluSec : qu.GoldRatio, false).
+                                   ThenBy(qu => this.Settings.QuestXPSecondary == TavernMode.Gold ? qu.GoldRatio : qu.AluSec, this.Settings.QuestXPSecondary == TavernMode.Gold).
+                                   ThenBy(qu => this.Settings.QuestXPSecondary == TavernMode.Gold ? qu.AluSec : qu.GoldRatio, this.Settings.QuestXPSecondary != TavernMode.Gold).
                                    First(),
             TavernMode.Gold => questList.OrderByDescending(qu => qu.GoldRatio).
-                                   ThenBy(qu => this.Settings.QuestGoldSecondary == TavernMode.XP ? qu.ExperienceRatio : qu.AluSec, false).
-                                   ThenBy(qu => this.Settings.QuestGoldSecondary == TavernMode.XP ? qu.AluSec : qu.ExperienceRatio, false).
+                                   ThenBy(qu => this.Settings.QuestGoldSecondary == TavernMode.XP ? qu.ExperienceRatio : qu.AluSec, this.Settings.QuestGoldSecondary == TavernMode.XP).
+                                   ThenBy(qu => this.Settings.QuestGoldSecondary == TavernMode.XP ? qu.AluSec : qu.ExperienceRatio, this.Settings.QuestGoldSecondary != TavernMode.XP).
                                    First(),
             _ => throw new SwitchExpressionException(type.Alternate),
         };

@@ -55,6 +55,18 @@ public class ItemChoreTests
         Assert.Matches("^PlayerItemSell:[34]/3$", sold);
     }
 
+    [Fact]
+    public void DismantledValueOfAnEarlierDayIsNotCountedToday()
+    {
+        using var game = new Game();
+        var db = TorleLix.Utilities.ISqliteDao.Instance; // writes wait in a queue until a flush
+        TorleLix.Utilities.DatabaseManager.SetDismantledItemCount(game.Login("dismantle-day"), DateTime.Today.AddDays(-1), 7);
+        db.Flush();
+        Env.NewAccount("dismantle-day", ""); // built again (a restart) before the count is read
+        db.Flush();
+        Assert.Equal(0, Env.NewAccount("dismantle-day", "").Blacksmith.ValueDismantledToday);
+    }
+
     [Theory]
     [InlineData("", "PlayerDummySwap:301/1,ExpeditionPickEncounter:1,PlayerDummySwap:301/1")]
     [InlineData("Error:no mannequin", "PlayerDummySwap:301/1,ExpeditionPickEncounter:1")] // not worn: no swap back

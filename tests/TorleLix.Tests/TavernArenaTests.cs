@@ -16,11 +16,12 @@ public class TavernArenaTests
     [InlineData("Time", "", 1)]
     [InlineData("Smart", "SMARTTYPE=XP,Gold", 3)]
     [InlineData("Smart", "SMARTTYPE=XP,Gold\nXPAVERAGE=5000", 2)] // best XP ratio below the average: the alternate (gold)
-    public void TavernStartsTheQuestItsModePicks(string mode, string extra, int expected)
+    [InlineData("Smart", "SMARTTYPE=XP,Gold\nXPAVERAGE=5000", 1, "283=30000/60000/9000\n")] // gold 60/min each: more XP wins
+    public void TavernStartsTheQuestItsModePicks(string mode, string extra, int expected, string save = "")
     {
         using var game = new Game();
-        File.AppendAllText(Path.Combine(game.Data, "save.txt"), Quests);
-        var acc = game.Login("tavern-" + mode + extra.Length, $"TAVERN=1\nTAVERNMODE={mode}\n{extra}");
+        File.AppendAllText(Path.Combine(game.Data, "save.txt"), Quests + save);
+        var acc = game.Login("tavern-" + mode + extra.Length + save.Length, $"TAVERN=1\nTAVERNMODE={mode}\n{extra}");
         acc.Taskers.Tavern.DoTavern();
         Assert.Equal(["PlayerAdventureStart:" + expected], game.Commands.Where(c => c.StartsWith("PlayerAdventureStart")));
         Assert.Equal(ActionType.Quest, acc.CurrentAction);
@@ -60,6 +61,9 @@ public class TavernArenaTests
         Assert.Equal(["Champion"], acc.Settings.ArenaFavoriteChars);
         acc.Taskers.Arena.DoArena(); // the next check waits 11-13 minutes
         Assert.Single(game.Commands, c => c.StartsWith("PlayerArenaFight"));
+        var xpFirst = game.Login("arena-rows-xpfirst", "ARENAMODE=FavorizedRows\nARENAFAVORITECHARS=Rival\nARENAXPFIRST=1");
+        xpFirst.Taskers.Arena.DoArena(); // arena XP 0: a suggested opponent first; the chosen mode stays
+        Assert.Equal(ArenaMode.FavorizedRows, xpFirst.Settings.ArenaMode);
     }
 
     // UserSettingsUpdate.txt offers 1: Dragon 20 min, 2: Phoenix 40 min with an egg; ExpeditionStart.txt
