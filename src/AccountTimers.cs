@@ -97,9 +97,10 @@ namespace TorleLix.Common {
                     if(t == GuildRaidTimer) {
                         interval = (until - DateTime.Now).TotalMilliseconds;
                     }
-                    // Each foreach iteration captures its own t. The triggerImmediately condition
-                    // is evaluated when the resume timer fires, not at pause time.
-                    timers.Add(() => StartTimer(t, (DateTime.Now.AddMilliseconds(t.Interval) < until), interval));
+                    // Each foreach iteration captures its own t. triggerImmediately is decided at
+                    // pause time: true when a tick would have fallen inside the pause.
+                    bool missedTick = DateTime.Now.AddMilliseconds(t.Interval) < until;
+                    timers.Add(() => StartTimer(t, missedTick, interval));
                 }
             }
 

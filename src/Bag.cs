@@ -7,6 +7,8 @@ public class Bag : GameElement
     public Bag(Account acc) : base("Bag", acc, LogSource.Account)
         => Items = new Item[SlotCount()];
     private Item[] Items { get; set; }
+    // Update replaces Items when the bag grows, so it locks this object instead.
+    private readonly Lock itemsLock = new();
     public Item this[BagPosition i] => Items.ElementAtOrDefault(i.RawIndex);
     public IEnumerable<BagPosition> RealFreeSlots
     {
@@ -49,7 +51,7 @@ public class Bag : GameElement
             list.Add(c?.Position is ItemType.None ? null : c);
         }
         bool z = false;
-        lock (Items)
+        lock (itemsLock)
         {
             if (list.Count > Items.Length)
             {
@@ -252,7 +254,7 @@ public class Bag : GameElement
                 Info(string.Format(Resources.HexeStattLaden, position), LogSource.Shop);
 
                 Witch.DropItem(Account, [position]);
-                return;
+                continue;
             }
 
             if (Random.Shared.Next() % 2 == 0)

@@ -46,6 +46,7 @@ public sealed class DiceGameTasker : Tasker {
         if (IsEpicEvent() && !acc.Bag.MakeFreeSlot().HasValue) {
             Warn("Must have an inventory slot to play dice game during epic event");
             NextDicegameCheck = DateTime.Now.AddHours(1);
+            return;
         }
 
         // Each PlayGame call plays one round, so a game takes two passes. The loop ends once a

@@ -73,10 +73,10 @@ public class FortressUnit
         // the check.
         if (count == -1)
             count = PossibleForQueue;
-        // The cost times count is computed in int arithmetic before it is compared with the long
-        // Saved value.
-        bool stone = TrainingCosts[CostType.Stone] * count <= Fortress.Resources[FortressItemType.Stone].Saved;
-        bool wood = TrainingCosts[CostType.Wood] * count <= Fortress.Resources[FortressItemType.Wood].Saved;
+        // The cost times count is computed in long arithmetic, so unread (int.MaxValue) or large
+        // costs cannot wrap below the Saved value.
+        bool stone = (long)TrainingCosts[CostType.Stone] * count <= Fortress.Resources[FortressItemType.Stone].Saved;
+        bool wood = (long)TrainingCosts[CostType.Wood] * count <= Fortress.Resources[FortressItemType.Wood].Saved;
         return stone && wood;
     }
 

@@ -15,8 +15,8 @@ public class IdleGameStrategy
     public IdleGameStrategy(IdleGameStrategyType pType, List<Tuple<IdleGameBuildingType, int>> pCustom)
     {
         IdleGameBuildOrders = new();
-        // Cheapest and HardstRush keep no order list and always buy the cheapest building.
-        if (pType is IdleGameStrategyType.Cheapest or IdleGameStrategyType.HardstRush)
+        // Cheapest and None keep no order list and always buy the cheapest building.
+        if (pType is IdleGameStrategyType.Cheapest or IdleGameStrategyType.None)
         {
             BuyCheapest = true;
             return;
