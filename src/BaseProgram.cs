@@ -201,25 +201,27 @@ public abstract class BaseProgram
                        PropertyChangedEventArgs value)
     {
         if (handler is not null)
-            InvokeEventInternal<PropertyChangedEventArgs>(handler.Invoke, sender, value);
+            InvokeEventInternal<PropertyChangedEventArgs>(handler, sender, value);
     }
     public static void InvokeEvent(EventHandler? handler, object sender, EventArgs value)
     {
         if (handler is not null)
-            InvokeEventInternal<EventArgs>(handler.Invoke, sender, value);
+            InvokeEventInternal<EventArgs>(handler, sender, value);
     }
     public static void InvokeEvent<T>(EventHandler<T>? handler, object? sender, T? value)
     {
         if (handler is not null)
-            InvokeEventInternal<T>(handler.Invoke, sender, value);
+            InvokeEventInternal<T>(handler, sender, value);
     }
-    private static void InvokeEventInternal<T>(Action<object?, T?>? handler, object? sender, T? value)
+    private static void InvokeEventInternal<T>(Delegate? handler, object? sender, T? value)
     {
         if (handler is null)
             return;
-        foreach (Action<object?, T?> del in handler.GetInvocationList().Cast<Action<object?, T?>>())
+        // Each subscriber is called on its own, so a subscriber that is a control is marshalled.
+        foreach (Delegate sub in handler.GetInvocationList())
         {
-            ISynchronizeInvoke? sync = del.Target as ISynchronizeInvoke;
+            var del = (Action<object?, T?>)sub.Method.CreateDelegate(typeof(Action<object?, T?>), sub.Target);
+            ISynchronizeInvoke? sync = sub.Target as ISynchronizeInvoke;
             if (sync is not null && sync.InvokeRequired)
             {
                 try

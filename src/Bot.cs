@@ -133,7 +133,8 @@ public class Bot
             if (IniFile.Instance.GetSection(a.Settings.Block) == null)
             {
                 a.logout();
-                Accounts.Remove(a);
+                deleteAccountInternal(a);
+                OnRemoveAccount?.Invoke(this, new GenericEventArgs<Account> { Value = a });
             }
 
         LoadSfAccountsFromIni();

@@ -438,7 +438,10 @@ namespace TorleLix.Common
                 return null;
             }
             Guild guild = null;
-            if (_guilds.TryGetValue(key, out Guild existingGuild))
+            Guild existingGuild;
+            lock (_guilds)
+                _guilds.TryGetValue(key, out existingGuild);
+            if (existingGuild != null)
             {
                 guild = existingGuild;
             }
@@ -518,18 +521,18 @@ namespace TorleLix.Common
         /// </summary>
         public void UpdateGildMember()
         {
-            lock (Member)
+            lock (_member)
             {
                 foreach (GuildPlayer player in Member)
                 {
                     if (!(player is Account))
                     {
-                        Response response = GetRandomAccount(false).Send(new CharacterCommand(player.Name));
-                        if (response.ErrorType == ResponseType.ERR_LOGIN_FAILED_OR_PLAYERNOTFOUND)
+                        Response response = GetRandomAccount(false)?.Send(new CharacterCommand(player.Name));
+                        if (response?.ErrorType == ResponseType.ERR_LOGIN_FAILED_OR_PLAYERNOTFOUND)
                         {
                             player.NotExisting = true;
                         }
-                        else if (!response.IsError)
+                        else if (response?.IsError == false)
                         {
                             player.UpdateWithOther(response.OtherPlayer);
                         }
@@ -904,12 +907,14 @@ namespace TorleLix.Common
         public void send(Account acc, string message)
         {
             // "/w name text" and "@name text" become whispers, with the name ending at the first
-            // space.
+            // space; a name without text sends nothing.
             if (message.StartsWith("/w ") || message.StartsWith('@'))
             {
                 int start = message.StartsWith('@') ? 1 : 3;
                 message = message.Substring(start);
                 int space = message.IndexOf(' ');
+                if (space < 0)
+                    return;
                 Player target = new Player(acc.Server)
                 {
                     Name = message.Substring(0, space)
@@ -1070,6 +1075,7 @@ namespace TorleLix.Common
             switch (response.ErrorType)
             {
                 case ResponseType.ERR_GUILD_ALREADY_UNDER_ATTACK:
+                case ResponseType.ERR_GUILD_ALREADY_UNDER_ATTACK_OLD:
                     return StartFightResult.ERR_GUILD_ALREADY_UNDER_ATTACK;
                 case ResponseType.ERR_GUILD_FIGHT_TOO_EXPENSIVE:
                 case ResponseType.ERR_TOO_EXPENSIVE_GOLD:

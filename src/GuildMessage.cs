@@ -110,7 +110,8 @@ public class GuildMessage : BaseClass
     public virtual string GuildName { get; protected set; }
 
     /// <summary>
-    /// Equality and GetHashCode both rest on the raw server text only.
+    /// Equality and GetHashCode both rest on the raw server text only; the explicit-field constructor
+    /// leaves it null.
     /// </summary>
     public override bool Equals(object obj)
     {
@@ -132,7 +133,7 @@ public class GuildMessage : BaseClass
 
     public override int GetHashCode()
     {
-        return _rawData.GetHashCode();
+        return _rawData?.GetHashCode() ?? 0;
     }
 
     /// <summary>
@@ -229,7 +230,7 @@ public class GuildMessageElementContainer
                 // Example: "12:34 Bob: hi" gives time "12:34", author "Bob" and text "hi"; the
                 // colon search starts at index 5 to skip the colon in the time.
                 gildenuhrzeit = gildenchat[..5];
-                if (gildenchat.Contains(':') == true)
+                if (gildenchat.IndexOf(':', 5) >= 0)
                 {
                     author = gildenchat.Substring(6, gildenchat.IndexOf(':', 5) - 6);
                     gildenchat = gildenchat[(gildenchat.IndexOf(':', 5) + 2)..].Trim();
@@ -237,8 +238,8 @@ public class GuildMessageElementContainer
                 }
                 else
                 {
-                    // With no colon there is no author; everything after the first six characters
-                    // is the text.
+                    // With no colon after the time there is no author; everything after the first six
+                    // characters is the text.
                     if (gildenchat.Length > 6) gildenchat = gildenchat[6..];
                 }
             }

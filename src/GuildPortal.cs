@@ -47,10 +47,10 @@ public class GuildPortal : BaseClass , IOpponentCollectionBase
     public int Progress { get; set; }
 
     /// <summary>
-    /// Progress is used as a zero-based index, so 0 gives the first monster; past the end, or with
-    /// an empty list, the result is null.
+    /// Progress counts from 1, so 1 gives the first monster; past the end, or with an empty list,
+    /// the result is null.
     /// </summary>
-    public IFighter CurrentMonster => Monster.ElementAtOrDefault(Progress);
+    public IFighter CurrentMonster => Monster.ElementAtOrDefault(Progress - 1);
 
     /// <summary>
     /// Returns null for empty input, null JSON or any parse error (which is logged); missing fields

@@ -161,7 +161,7 @@ namespace TorleLix.Common
                     if (response != null)
                     {
                         var s = Type == MessageType.LostFight ? TorleLix.Properties.Resources.verloren : TorleLix.Properties.Resources.gewonnen;
-                        string msg = string.Format(TorleLix.Properties.Resources.MailArenaattack, "enemy", s);
+                        string msg = string.Format(TorleLix.Properties.Resources.MailArenaattack, Sender.Name, s);
                         msg += "\n";
                         msg += "\n";
                         msg += response.Reward.getStandardRewardLogString(false, true);
@@ -264,7 +264,7 @@ namespace TorleLix.Common
 
         public override int GetHashCode()
         {
-            return (Subject + Message + Date + Sender.Name + Receiver.Name).GetHashCode();
+            return (Subject + Date + Sender.Name + Receiver.Name).GetHashCode();
         }
     }
 }

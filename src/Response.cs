@@ -211,7 +211,8 @@ public class Response
         if (hasMerged)
         {
             var containsChangedOnlyStats = NewData.ContainsKey("#ownplayersave");
-            string newSave = "";
+            // Stays null when the delta cannot be merged, and then the stored save is kept.
+            string? newSave = null;
             if (containsChangedOnlyStats)
             {
                 try
@@ -244,8 +245,11 @@ public class Response
 
             // LastPlayerSave must hold the merged result, because the next delta response is
             // applied on top of it.
-            Account.LastPlayerSave = newSave;
-            Account.updatePlayerSave(newSave.MakeList());
+            if (newSave != null)
+            {
+                Account.LastPlayerSave = newSave;
+                Account.updatePlayerSave(newSave.MakeList());
+            }
         }
 
         abr("questofferitems", items =>
@@ -610,7 +614,7 @@ public class Response
                 description =>
                 {
                     attackGuild.GuildInfo =
-                        SFTools.GetSFDecString(description.Contains('§') ? description.Split('§')[1] : description);
+                        SFTools.GetSFDecString(description.Contains('§') ? description.Split('§', 2)[1] : description);
                 }
             );
         });
@@ -878,8 +882,8 @@ public class Response
         // ignored.
         for (int i = 0; i < Math.Min(fights.Count, fightheaders.Count); i++)
         {
-            int? foeLifeOverride =
-                withCompanions && fightrounds.Count > 0 ? (int)fightrounds.Last().FoeNewLife : null;
+            long? foeLifeOverride =
+                withCompanions && fightrounds.Count > 0 ? fightrounds.Last().FoeNewLife : null;
             
             List<FightRound> new_rounds = GetFightRoundsFromFightString(fights[i], fightheaders[i], arena, foeLifeOverride, withCompanions);
             fightrounds.AddRange(new_rounds);

@@ -37,4 +37,35 @@ public class GuildTests
             acc.Timers.StopAll();
         }
     }
+
+    [Fact]
+    public void WhisperWithANameButNoTextSendsNothing()
+    {
+        using var game = new Game();
+        var acc = game.Login("guild-whisper");
+        acc.Guild!.send(acc, "@Buddy");
+        acc.Guild.send(acc, "/w Buddy");
+        acc.Guild.send(acc, "@Buddy hi");
+        Assert.Equal(["AccountLogin:Hero/secret", "PlayerWhisper:Buddy/hi"], game.Commands);
+    }
+
+    [Fact]
+    public void GuildPortalFightIsAgainstTheMonsterOfTheProgress()
+    {
+        // groupsave 7: portal progress 3 (the third monster) in the high 16 bits, instructor 15 in the low bits
+        var groupsave = File.ReadAllText(Path.Combine(Env.Repo, "stubs", "data", "game", "groupsave.txt"))
+                            .Replace("5=10/20/15/", $"5=10/20/{(3 << 16) + 15}/");
+        using var game = new Game(("groupsave.txt", groupsave));
+        var acc = game.Login("guild-portal");
+        var portal = acc.Send(new GuildPortalBattleCommand()).getResponse<GuildPortalResponse>()!;
+        Assert.Equal(3, portal.OldLevel);
+        Assert.Same(GuildPortal.Monster[2], portal.Rounds[0].Foe);
+    }
+
+    [Fact]
+    public void GuildMessageMadeFromItsFieldsCanBeHashed()
+    {
+        var message = new GuildMessage("Bob", "hi", "Stand-in Guild", "01.01.2025", "12:00");
+        Assert.Contains(message, new HashSet<GuildMessage> { message });
+    }
 }

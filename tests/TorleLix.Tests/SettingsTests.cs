@@ -73,4 +73,23 @@ public class SettingsTests
         Assert.DoesNotContain(Bot.CurrentBot.ThreadSafeAccounts, a => a.Identifier.StartsWith("SSO:") || IniFile.isSpecialBlock(a.Identifier));
         Assert.Contains(Bot.CurrentBot.ThreadSafeAccounts, a => a.Identifier == "settings-load");
     }
+
+    [Fact]
+    public void ReloadDropsTheAccountWhoseBlockIsGoneAndSaysSo()
+    {
+        var before = Bot.CurrentBot.ThreadSafeAccounts;
+        var acc = Env.NewAccount("settings-gone", "ADDRESS=127.0.0.1:3");
+        Bot.CurrentBot.addAccount(acc);
+        Account? removed = null;
+        EventHandler<GenericEventArgs<Account>> onRemove = (_, e) => removed = e.Value;
+        Bot.CurrentBot.OnRemoveAccount += onRemove;
+        IniFile.Instance.RemoveSection("settings-gone");
+        Bot.CurrentBot.load();
+        Bot.CurrentBot.OnRemoveAccount -= onRemove;
+        Assert.Same(acc, removed);
+        Assert.DoesNotContain(Bot.CurrentBot.ThreadSafeAccounts, a => a.Identifier == "settings-gone");
+        // blocks of other tests that the load added as accounts go again
+        foreach (var a in Bot.CurrentBot.ThreadSafeAccounts.Except(before))
+            Bot.CurrentBot.deleteAccount(a);
+    }
 }

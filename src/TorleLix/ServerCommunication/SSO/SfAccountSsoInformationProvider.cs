@@ -134,8 +134,8 @@ public class SfAccountSsoInformationProvider : ISsoInformationProvider
         var response = await SendApiRequest("json/client/characters", null, null, HttpMethod.Get).ConfigureAwait(false);
         var sfAccountClientCharactersResponse = JsonSerializer.Deserialize<SFAccountClientCharactersResponse>(
             response, SFSerializerContext.Default.SFAccountClientCharactersResponse);
-        // Assumes Data is present whenever the reply parses.
-        return sfAccountClientCharactersResponse?.Data.Characters;
+        // An error reply (e.g. an expired session) has no Data and gives null.
+        return sfAccountClientCharactersResponse?.Data?.Characters;
     }
 
     public ICommand? GetSsoLoginCommand(SFAccountLinkedCharacter sfAccountLinkedCharacter)
