@@ -109,10 +109,10 @@ public class DungeonCollection(Account acc) : GameElement("DungeonCollection", a
         string? localized_name = rawMonster.Get<string?>("name", null);
         // The name field is a resource key. Without a localized string, the key is used with
         // underscores turned into spaces, then a generic name.
-        string? name = Properties.Resources.ResourceManager.GetString(localized_name!);
+        string? name = localized_name is null ? null : Properties.Resources.ResourceManager.GetString(localized_name);
         if (string.IsNullOrEmpty(name))
         {
-            name = localized_name!.Replace("_", " ");
+            name = localized_name?.Replace("_", " ");
         }
         if (string.IsNullOrEmpty(name)) name = "Dungeon Monster";
         return new()
