@@ -265,14 +265,15 @@ public partial class FightSimulator : IFightSimulator
         var hVar = Math.Pow(hDev, 2);
 
         // a, b and c are the coefficients of the quadratic whose roots i1 and i2 are the points
-        // where the two density curves cross.
+        // where the two density curves cross. Equal spreads give a = 0: the curves cross once, at
+        // -c / b, and the other root lies at infinity, where its two terms below cancel.
         var a = 1 / hVar - 1 / lVar;
         var b = 2 * (lMean / lVar - hMean / hVar);
         var c = Math.Pow(hMean, 2) / hVar - Math.Pow(lMean, 2) / lVar + Math.Log(hVar / lVar);
 
         var intersection = Math.Sqrt(Math.Pow(b, 2d) - 4 * a * c);
-        var i1 =               (-b + intersection) / (2 * a);
-        var i2 =               (-b - intersection) / (2 * a);
+        var i1 = a == 0 ? double.PositiveInfinity : (-b + intersection) / (2 * a);
+        var i2 = a == 0 ? -c / b :                  (-b - intersection) / (2 * a);
 
         var p = 1 - 0.5 * Erf((i2 - lMean) / (Math.Sqrt(2) * lDev)) + 0.5 * Erf((i2 - hMean) / (Math.Sqrt(2) * hDev)) - 0.5*Erf((i1 - lMean) / (Math.Sqrt(2) * lDev)) + 0.5*Erf((i1 - hMean) / (Math.Sqrt(2) * hDev));
         return p;
