@@ -44,7 +44,7 @@ public class PetDungeon : GameElement, IDungeon, IOpponentCollectionBase
     ///     Returns a read-only view of the current monster list.
     /// </summary>
     internal static ReadOnlyDictionary<DungeonType, List<Pet>> MonsterList => MonsterGlobalInfos.Value.AsReadOnly();
-    public ReadOnlyCollection<Pet> Monster => MonsterList[Type].AsReadOnly();
+    public ReadOnlyCollection<Pet> Monster => MonsterList.GetValueOrDefault(Type, []).AsReadOnly();
 
     public DungeonType Type { get; }
 
@@ -208,12 +208,13 @@ public class PetDungeon : GameElement, IDungeon, IOpponentCollectionBase
 
     public void LogFight(FightResponse fr, Pet pet)
     {
-        if (CurrentMonster is not Pet foe)
-            return;
-
         // view of the last fight
         var prevLevel = fr.Reward.Won ? Progress - 1 : Progress;
-        if (fr.Reward.Won && Progress >= 26)
+        // Progress is read after the fight, so the fought monster is the one at prevLevel.
+        if (Monster.ElementAtOrDefault(prevLevel - 1) is not Pet foe)
+            return;
+
+        if (fr.Reward.Won && Completed)
         {
             InfoFmt(Resources.PetDungeonCompleted, Type.ToLocalizedString());
         }
