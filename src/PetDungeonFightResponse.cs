@@ -43,14 +43,14 @@ public class PetDungeonFightResponse : BaseResponse
         var pm = ((PetDungeonFightCommand)Command).Pet;
         // Zero life counts as not yet loaded, so the pet is refreshed before its life is printed.
         if (pm.Life == 0) pm.RefreshInfos();
-        sb.AppendLine($"{pm.Name} ({pm.getLife()}) <=> {p.Name} ({p.getLife()})");
+        sb.AppendLine($"{pm.Name} ({pm.getLife()}) <=> {p?.Name} ({p?.getLife()})");
         foreach (FightRound fr in Rounds)
         {
             sb.AppendLine($"{fr.YourNewLife} <=> {fr.FoeNewLife}");
         }
         FightRound x = Rounds.Last();
-        // Negative or zero-life cases skip the percentage, avoiding a division by zero.
-        if (x.FoeNewLife < 0 || p.getLife() == 0) sb.AppendLine(Properties.Resources.Restleben + $": {x.YourNewLife} <=> {x.FoeNewLife}");
+        // Negative, zero-life or unknown-foe cases skip the percentage, avoiding a division by zero.
+        if (x.FoeNewLife < 0 || p is null || p.getLife() == 0) sb.AppendLine(Properties.Resources.Restleben + $": {x.YourNewLife} <=> {x.FoeNewLife}");
         else
         {
             // Remaining foe life as a share of full life, e.g. 150 of 600 gives 25.
