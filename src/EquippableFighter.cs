@@ -46,7 +46,7 @@ public abstract class EquippableFighter :
                                     && getLuck() != 0
                                     && getMaxDamage() != 0
                                     && getMinDamage() != 0
-                                    && getStrength() != 0;
+                                    && getStamina() != 0;
 
     public bool IsSimulation { get; set; }
 
@@ -206,7 +206,8 @@ public abstract class EquippableFighter :
             getLuck() == o.getLuck() &&
             getArmor() == o.getArmor() &&
             getAverageWeaponDamage() == o.getAverageWeaponDamage() &&
-            ((IFighter)this).GetEnchantments() == ((IFighter)o).GetEnchantments();
+            ((IFighter)this).GetEnchantments() == ((IFighter)o).GetEnchantments() &&
+            getName() == o.getName();
     }
 
     public event PropertyChangedEventHandler PropertyChanged;
