@@ -169,7 +169,7 @@ public sealed class BattleFighter {
            && PortalDmgBonus.Equals(other.PortalDmgBonus)
            && MaxHp          == other.MaxHp
            && CurrentHp      == other.CurrentHp
-           && ClassEffect    == other.ClassEffect
+           && Equals(ClassEffect, other.ClassEffect)
            && GladiatorLvl   == other.GladiatorLvl
            && Equals(Equip, other.Equip)) {
            return DictionaryUtils.DictionaryEquals(Attributes, other.Attributes);

@@ -198,7 +198,7 @@ namespace TorleLix.Pets
         {
             // Starts from June 21. The birthday window begins on the first Saturday on or after
             // that date.
-            var now = new DateTime(DateTime.Now.Year, 06, 21);
+            var now = new DateTime(dT.Year, 06, 21);
 
             // adjust now to the next 'dayOfWeek' (saturday).
             now = now.AddDays(6 - (int)now.DayOfWeek);
@@ -214,7 +214,7 @@ namespace TorleLix.Pets
 
         public static bool IsEaster(DateTime dT)
         {
-            var easterDay = GetEasterSunday(DateTime.Now.Year);
+            var easterDay = GetEasterSunday(dT.Year);
 
             // Check if the date falls within the interval
             double daysDiff = (dT.Date - easterDay.Date).TotalDays;
@@ -227,7 +227,7 @@ namespace TorleLix.Pets
         {
             // Pentecost Sunday is always 49 days after Easter Sunday. With Easter on April 20,
             // 2025 it falls on June 8.
-            var pentecostSunday = GetEasterSunday(DateTime.Now.Year).AddDays(49);
+            var pentecostSunday = GetEasterSunday(dT.Year).AddDays(49);
 
             // Check if the date falls within the interval
             double daysDiff = (dT.Date - pentecostSunday.Date).TotalDays;
