@@ -81,5 +81,32 @@ public class DungeonFightTests
         // between table slices the spread is interpolated
         var mid = sim.getStandardDeviation(21, 12.5, 1, 0);
         Assert.InRange(mid, Math.Min(t[0, 2, 0, 20], t[0, 3, 0, 20]), Math.Max(t[0, 2, 0, 20], t[0, 3, 0, 20]));
+        // equal spreads, means 2 spreads apart: the curves cross once, halfway; overlap 2 * P(Z < -1)
+        Assert.Equal(0.3173, sim.getInterSectionPropability(10, 2, 14, 2), 3);
+    }
+
+    [Fact]
+    public void DungeonMonsterWithoutNameGetsTheGenericName()
+    {
+        var dungeons = DungeonCollection.ParseDungeonList("""{"Tower": {"levels": 1, "monsters": [{"id": 1, "level": 10}]}}""");
+        Assert.Equal("Dungeon Monster", dungeons![DungeonType.Tower].PossibleMonsters[0].Name);
+    }
+
+    [Fact]
+    public void FightersWithEqualStatsButOtherNamesDiffer()
+    {
+        var acc = Env.NewAccount("companions", "ADDRESS=127.0.0.1:1");
+        Assert.NotEqual<EquippableFighter>(new Companion(acc, ClassType.Mage), new Companion(acc, ClassType.Scout));
+    }
+
+    [Fact]
+    public void PetDungeonFightWithoutCurrentMonsterIsLogged()
+    {
+        // Fire pet 61 owned; all 20 Fire monsters explored, so the habitat has no current monster.
+        using var game = new Game(("pets.txt", "count=255\n62=5\n210=0/0/0/20/0\n"));
+        var acc = game.Login("pet-dungeon-done");
+        var round = new FightRound { YourNewLife = 100, FoeNewLife = 0 };
+        _ = new PetDungeonFightResponse(new BattleReward("1"), [round], acc, new PetDungeonFightCommand(21, acc.PetCollection.Pets[60]));
+        Assert.Contains(acc.Log.Entries, e => e.Entry.Contains("\n100 <=> 0"));
     }
 }
