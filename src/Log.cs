@@ -320,6 +320,9 @@ public class Log : BaseClass, ILogger
 		}
 		catch (Exception ex)
 		{
+			// Later entries go nowhere: a direct-to-disk log would otherwise open the file again for
+			// this error entry, fail and log it again without end.
+			_writer = new StreamWriter(Stream.Null);
 			writeLog(string.Format(TorleLix.Properties.Resources.WriteLogFileError, ex.Message),
 				LogWeight.Error,
 				LogSource.Core,

@@ -79,11 +79,14 @@ namespace TorleLix.Common
             get 
             {
                 String cached;
-                if (!weightCache.TryGetValue((int)Weight, out cached))
+                lock (weightCache)
                 {
-                    // Falls back to the enum name when no resource exists for it.
-                    cached = rm.GetString(Weight.ToString()) ?? Weight.ToString();
-                    weightCache.Add((int)Weight, cached);
+                    if (!weightCache.TryGetValue((int)Weight, out cached))
+                    {
+                        // Falls back to the enum name when no resource exists for it.
+                        cached = rm.GetString(Weight.ToString()) ?? Weight.ToString();
+                        weightCache.Add((int)Weight, cached);
+                    }
                 }
                 return cached;
             }
@@ -126,11 +129,14 @@ namespace TorleLix.Common
 
             var hashString = GetHash(sb);
 
-            // A quick check without the lock. It is repeated under the lock so two threads cannot
-            // both claim the same hash.
-            if (_sentErrors.Contains(hashString))
+            // A quick check, taken under the lock as another thread may be adding. It is repeated
+            // under the lock so two threads cannot both claim the same hash.
+            lock (_sentErrors)
             {
-                return;
+                if (_sentErrors.Contains(hashString))
+                {
+                    return;
+                }
             }
             lock (_sentErrors)
             {
