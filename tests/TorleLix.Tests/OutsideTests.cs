@@ -146,6 +146,7 @@ public class OutsideTests
     {
         const string url = "http://db.test";
         var dao = new SqliteDao();
+        dao.SaveGuildMessages(url, null, [new GuildMessage("Merlin", "no name yet", null, "01.01.2026", "11:00")]); // stored under ""
         dao.SaveGuildMessages(url, "Knights", [new GuildMessage("Arthur", "hold the gate", "Knights", "01.01.2026", "12:00")]);
         dao.SaveProgress(url, "Knights", "Hero", 1000, 42, 3, 5, 900, 1200, 7);
         dao.SetRuntimeInfo("TEST_KEY", "kept");
@@ -158,7 +159,53 @@ public class OutsideTests
         Assert.Equal("kept", reopened.GetRuntimeInfo("TEST_KEY"));
         Assert.NotEmpty(reopened.GetProgress(url, "Hero"));
         Assert.Empty(reopened.LoadGuildMessages(url, "Other guild"));
+        Assert.Equal("Merlin", Assert.Single(reopened.LoadGuildMessages(url, "")).Author);
         reopened.Close();
+    }
+
+    [Fact]
+    public async Task DatabaseKeepsWritesQueuedWhileBatchesRun()
+    {
+        var dao = ISqliteDao.Instance;
+        dao.Open();
+        var done = false;
+        var batches = Task.Run(() => { while (!Volatile.Read(ref done)) dao.Flush(); }); // as the timer does
+        Parallel.For(0, 20000, i => dao.SetRuntimeInfo("QUEUED_" + i, "v" + i));
+        Volatile.Write(ref done, true);
+        await batches;
+        dao.Flush();
+        Assert.All(Enumerable.Range(0, 20000), i => Assert.Equal("v" + i, dao.GetRuntimeInfo("QUEUED_" + i)));
+    }
+
+    [Fact]
+    public void FailedDatabaseUpgradeStepIsNotMarkedDone()
+    {
+        // a version-9 file with two names that differ only in case: step 10 (names ignore case) fails
+        var dir = Directory.CreateTempSubdirectory("db").FullName;
+        var file = Path.Combine(dir, "bot.dat");
+        using (var c = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + file + ";Pooling=False"))
+        {
+            c.Open();
+            using var cmd = c.CreateCommand();
+            cmd.CommandText = "CREATE TABLE ACCOUNT(ACCOUNT_ID INTEGER PRIMARY KEY, SERVER_ID INTEGER, ACCOUNT_NAME TEXT, GUILD_ID INTEGER, GEM_LEVEL INTEGER, GEM_COUNT INTEGER, GEM_MINE_LEVEL INTEGER, DUNGEON_ROTATION INTEGER, DISMANTLE_COUNT INTEGER, DISMANTLE_DATE INTEGER, LAST_BROWSED INTEGER, BROWSING_MONEY_LEFT INTEGER, UNIQUE(SERVER_ID,ACCOUNT_NAME));"
+                + "INSERT INTO ACCOUNT(SERVER_ID, ACCOUNT_NAME) VALUES(1, 'Hero'), (1, 'hero'); PRAGMA user_version = 9";
+            cmd.ExecuteNonQuery();
+        }
+        var root = BaseProgram.AppRoot;
+        BaseProgram.AppRoot = dir;
+        var dao = new SqliteDao();
+        BaseProgram.AppRoot = root;
+        Assert.ThrowsAny<Exception>(dao.Open);
+        dao.Flush(); // the failed step's rest (dropping ACCOUNT, renaming the copy) fails again here, not elsewhere
+        dao.Close();
+        using (var check = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + file + ";Pooling=False"))
+        {
+            check.Open();
+            using var version = check.CreateCommand();
+            version.CommandText = "PRAGMA user_version";
+            Assert.Equal(9L, version.ExecuteScalar()); // the next start tries step 10 again
+        }
+        Directory.Delete(dir, true);
     }
 
     [Fact]
@@ -170,6 +217,23 @@ public class OutsideTests
         ISqliteDao.Instance.Flush(); // the writes are queued
         // a restart builds the account anew: its blacksmith reads the count before any login
         Assert.Equal(3, Env.NewAccount("dismantle", "ADDRESS=127.0.0.1:1\nUSERNAME=Smith").Blacksmith.ValueDismantledToday);
+    }
+
+    [Fact]
+    public void DirectLogWhoseFileCannotBeOpenedStillLogs()
+    {
+        var taken = Path.Combine("logs", "unopenable.log");
+        Directory.CreateDirectory(taken); // a folder holds the log file's name
+        try
+        {
+            var log = new Log("unopenable", false, true);
+            Assert.NotNull(log.writeLog("still here", LogWeight.Warn, LogSource.Core, null, true));
+            Assert.Contains(log.Entries, e => e.Entry == "still here");
+        }
+        finally
+        {
+            Directory.Delete(taken);
+        }
     }
 
     [Fact]

@@ -142,12 +142,14 @@ namespace TorleLix.Utilities
         {
             // Memory is updated first, so later reads through this class see the new value at
             // once. The database write runs on its own thread, so this call returns before the
-            // value is stored.
+            // value is stored; it queues the newest value under a lock, so a thread that runs
+            // late does not store an older one.
             _runtimeData[name] = info;
 
             new System.Threading.Thread(() =>
             {
-                Dao.SetRuntimeInfo(name, info);
+                lock (_runtimeData)
+                    Dao.SetRuntimeInfo(name, _runtimeData[name]);
             }).Start();
         }
 

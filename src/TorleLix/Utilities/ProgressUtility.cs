@@ -18,8 +18,8 @@ namespace TorleLix.Utilities{
 		public static void SaveProgress(this Account a){
 			try{
 				DatabaseManager.SaveProgress(a);
-			}catch{
-				//ignored
+			}catch (Exception err){
+				Log.GeneralLog.writeLog("save progress failed", LogWeight.Error, LogSource.Account, err);
 			}
 		}
 

@@ -27,7 +27,7 @@ public class SqliteDao : ISqliteDao
     /// value.
     /// </summary>
     private static SqliteTransaction _transaction = null;
-    private static readonly Queue<SqliteCommand> _commandList = new();
+    private static readonly ConcurrentQueue<SqliteCommand> _commandList = new();
     private readonly string _filename;
     /// <summary>
     /// Set by Monitor.TryEnter through a ref from doWork. The next tick can then see that a timer
@@ -78,9 +78,9 @@ public class SqliteDao : ISqliteDao
     /// <summary>
     /// Runs queued commands in one transaction while holding a lock on _connection. TryEnter sets
     /// the caller's flag, and the finally block always resets it. If the lock is not free within 5
-    /// seconds, a SqliteException is thrown.
+    /// seconds, a SqliteException is thrown; a failed batch is rethrown when rethrow is set.
     /// </summary>
-    private void processTransactionsSync(ref bool _syncWorkLockAcquired, uint transCnt = 150)
+    private void processTransactionsSync(ref bool _syncWorkLockAcquired, uint transCnt = 150, bool rethrow = false)
     {
         // The lock object is kept, because a failed begin below replaces _connection.
         var lockedConnection = _connection;
@@ -112,8 +112,7 @@ public class SqliteDao : ISqliteDao
                     {
                         // Dequeued commands are not put back. If one fails, the rollback below
                         // discards it and every earlier command of this batch.
-                        var c = _commandList.Dequeue();
-                        if (c != null)
+                        if (_commandList.TryDequeue(out var c) && c != null)
                         {
                             c.Connection = _connection;
                             c.Transaction = _transaction;
@@ -133,6 +132,7 @@ public class SqliteDao : ISqliteDao
                 {
                     Rollback(_transaction);
                     Log.GeneralLog.writeLog("Sqlite commit failed - currently with " + _commandList.Count + " entries", LogWeight.Warn, LogSource.Database, ex);
+                    if (rethrow) throw;
                 }
             }
             else
@@ -140,11 +140,14 @@ public class SqliteDao : ISqliteDao
         }
         finally
         {
+            // Only the batch that holds the lock owns the shared transaction.
             if (_syncWorkLockAcquired)
+            {
+                _transaction = null;
                 System.Threading.Monitor.Exit(lockedConnection);
+            }
 
             _syncWorkLockAcquired = false;
-            _transaction = null;
         }
     }
 
@@ -412,6 +415,9 @@ public class SqliteDao : ISqliteDao
     {
         Open();
         var ret = new List<Dictionary<string, object>>();
+        // Under the batch's lock: beside a running batch a read would join its open transaction on a
+        // connection that is not safe for two threads.
+        lock (_connection)
         using (SqliteCommand cmd = _connection.CreateCommand())
         {
             cmd.CommandText = sql;
@@ -445,8 +451,8 @@ public class SqliteDao : ISqliteDao
 
     /// <summary>
     /// Opens if needed, then only enqueues the command. It runs later in a batch unless doWorkNow
-    /// flushes at once. Subqueries are evaluated when the command runs, so they see rows from
-    /// commands queued before it.
+    /// flushes at once; a failed flush is then rethrown (an upgrade step must not pass as done).
+    /// Subqueries are evaluated when the command runs, so they see rows from commands queued before it.
     /// </summary>
     private void execute(string sql, Dictionary<string, object> parameters, bool doWorkNow = false)
     {
@@ -462,12 +468,16 @@ public class SqliteDao : ISqliteDao
             }
             _commandList.Enqueue(cmd);
             if (doWorkNow)
-                this.Flush();
+            {
+                bool lockAq = false;
+                processTransactionsSync(ref lockAq, uint.MaxValue, true);
+            }
         }
         catch (Exception exc)
         {
             Rollback(_transaction);
             Log.GeneralLog.writeLog("sqlite execution failed", LogWeight.Warn, LogSource.Database, exc);
+            if (doWorkNow) throw;
         }
     }
 
@@ -609,6 +619,7 @@ public class SqliteDao : ISqliteDao
     /// </summary>
     public void SaveGuildMessages(string serverUrl, string guildName, IEnumerable<GuildMessage> messages)
     {
+        if (guildName == null) guildName = ""; // as createGuild stores it; a null parameter fails the batch
         createServer(serverUrl);
         createGuild(serverUrl, guildName);
 
