@@ -285,15 +285,14 @@ namespace TorleLix.Updater
             {
 				string url= res.FetchUrl();
 				using (var request = new HttpRequestMessage(HttpMethod.Head, url))
-				using (var response = new HttpClient().SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
+				using (var response = _httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).Result)
 				{
-					response.Wait();
-					if (response.Result.Content.Headers.TryGetValues("Last-Modified", out var modifiedSince)
+					if (response.Content.Headers.TryGetValues("Last-Modified", out var modifiedSince)
 						&& DateTime.TryParse(modifiedSince.FirstOrDefault(), out var modified))
 					{
 						return modified.ToUniversalTime();
 					}
-					if (response.Result.Content.Headers.TryGetValues("last-modified", out var modifiedSinceLower)
+					if (response.Content.Headers.TryGetValues("last-modified", out var modifiedSinceLower)
 						&& DateTime.TryParse(modifiedSinceLower.FirstOrDefault(), out var modifiedLower))
 					{
 						return modifiedLower.ToUniversalTime();
@@ -454,7 +453,7 @@ namespace TorleLix.Updater
             {
 				return false;
             }
-            if (statusResponse.Notice != null && statusResponse.Notice != "" && GlobalSettings.Settings.AppVersion != statusResponse.AppVersion){
+            if (statusResponse.Notice != null && statusResponse.Notice != "" && GlobalSettings.Settings.AppVersion != Math.Max(statusResponse.AppVersion, 2700000000000L)){
 				try{
 				    BaseProgram.Instance.ShowMessage(statusResponse.Notice, "Message of Administrator", false);
 				}catch (Exception){

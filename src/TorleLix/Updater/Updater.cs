@@ -48,13 +48,14 @@ namespace TorleLix.Updater
             try
             {
                 // The method is static and cannot reach the instance client, so it builds its own.
-                var client = new HttpClient();
+                using var client = new HttpClient();
 
                 client.DefaultRequestHeaders.Add("User-Agent", Const.UserAgent);
 
                 try
                 {
-                    var json = JsonSerializer.Serialize(report);
+                    // ErrorReport holds fields, which the serializer skips unless told to include them.
+                    var json = JsonSerializer.Serialize(report, new JsonSerializerOptions { IncludeFields = true });
                     // Only transport failures reach the inner catch; a non-success status returns
                     // normally and is not inspected.
                     await client.PostAsync($"{Const.DefaultAPIServer}/report", new StringContent(json, Encoding.UTF8, Const.RequestContentType));
@@ -248,7 +249,7 @@ namespace TorleLix.Updater
 
                 // Written only on HTTP failures, to a path relative to the working directory; the
                 // writer flushes when disposed as the method returns.
-                using var stream = File.OpenWrite("scrapbook_dump.txt");
+                using var stream = File.Create("scrapbook_dump.txt");
                 using var writer = new StreamWriter(stream);
 
                 await ReportException(e, new { server, query }, instanceName);
