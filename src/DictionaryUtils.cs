@@ -23,7 +23,7 @@ public class DictionaryUtils
                 return false;
             }
 
-            if (!val!.Equals(kv.Value))
+            if (!EqualityComparer<TVal>.Default.Equals(val, kv.Value))
             {
                 return false;
             }

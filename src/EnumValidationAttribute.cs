@@ -25,7 +25,7 @@ public class EnumValidationAttribute : BaseValidationAttribute
     public EnumValidationAttribute(Type enumType, int defaultValue, bool allowMultipleMentions)
     {
         if (!enumType.IsEnum)
-            throw new ArgumentException(Enum.GetUnderlyingType(enumType).Name + " is not an enum", nameof(enumType));
+            throw new ArgumentException(enumType.Name + " is not an enum", nameof(enumType));
 
         _enumtype = enumType;
         _allowMultipleMentions = allowMultipleMentions;
@@ -35,7 +35,7 @@ public class EnumValidationAttribute : BaseValidationAttribute
     public EnumValidationAttribute(Type enumType, int[] defaultValues, bool allowMultipleMentions)
     {
         if (!enumType.IsEnum)
-            throw new ArgumentException(Enum.GetUnderlyingType(enumType).Name + " is not an enum", nameof(enumType));
+            throw new ArgumentException(enumType.Name + " is not an enum", nameof(enumType));
 
         _enumtype = enumType;
         _allowMultipleMentions = allowMultipleMentions;
@@ -72,6 +72,7 @@ public class EnumValidationAttribute : BaseValidationAttribute
             if (string.IsNullOrWhiteSpace(value)) return false;
 
             var temp = value.Split(',');
+            if (!_allowMultipleMentions && temp.Length > 1) return false;
 
             foreach (var t in temp)
             {
