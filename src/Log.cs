@@ -244,7 +244,7 @@ public class Log : BaseClass, ILogger
 		{
 			settings = GlobalSettings.Settings.Anonymize().ToString();
 
-			if (this != GeneralLog)
+			if (GeneralLog != null && this != GeneralLog) // null while the General log itself is built
 			{
 				Settings set = Bot.CurrentBot.ThreadSafeAccounts
 					.Where(a => a.Settings.Block.Replace("/", "_") == Name)
