@@ -196,7 +196,8 @@ public class OutsideTests
         var dao = new SqliteDao();
         BaseProgram.AppRoot = root;
         Assert.ThrowsAny<Exception>(dao.Open);
-        dao.Flush(); // the failed step's rest (dropping ACCOUNT, renaming the copy) fails again here, not elsewhere
+        dao.Flush(); // as the timer's batches would: the rest of the failed step must not run
+        dao.Flush();
         dao.Close();
         using (var check = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + file + ";Pooling=False"))
         {

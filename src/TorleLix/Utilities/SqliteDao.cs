@@ -331,8 +331,10 @@ public class SqliteDao : ISqliteDao
         }
         catch (Exception exc)
         {
-            // Errors are rethrown, so Open fails with them.
+            // Errors are rethrown, so Open fails with them. The failed step's commands after the one
+            // that failed are dropped, so they cannot run later (and store its version) without it.
             Rollback(_transaction);
+            _commandList.Clear();
             Log.GeneralLog.writeLog("upgrade failed", LogWeight.Error, LogSource.Database, exc);
             throw;
         }
