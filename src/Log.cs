@@ -244,7 +244,7 @@ public class Log : BaseClass, ILogger
 		{
 			settings = GlobalSettings.Settings.Anonymize().ToString();
 
-			if (this != GeneralLog)
+			if (GeneralLog != null && this != GeneralLog) // null while the General log itself is built
 			{
 				Settings set = Bot.CurrentBot.ThreadSafeAccounts
 					.Where(a => a.Settings.Block.Replace("/", "_") == Name)
@@ -320,6 +320,9 @@ public class Log : BaseClass, ILogger
 		}
 		catch (Exception ex)
 		{
+			// Later entries go nowhere: a direct-to-disk log would otherwise open the file again for
+			// this error entry, fail and log it again without end.
+			_writer = new StreamWriter(Stream.Null);
 			writeLog(string.Format(TorleLix.Properties.Resources.WriteLogFileError, ex.Message),
 				LogWeight.Error,
 				LogSource.Core,
