@@ -3,7 +3,7 @@ using global::TorleLix.Properties;
 
 public static class ActionTypeExtensions
 {
-    public static string ToString(this ActionType value)
+    public static string ToLocalizedString(this ActionType value)
     {
         // Any other value, including an undefined one, maps to the "none" text.
         return value switch

@@ -36,8 +36,8 @@ public class Bag : GameElement
     public override string? ToString()
     {
         int space = Items.Length;
-        int cap = Items.Count(a => a is not null);
-        return $"{cap}/{space}";
+        int used = Items.Count(a => a is not null);
+        return $"{used}/{space}";
     }
     public bool Update(string backpack)
     {

@@ -17,7 +17,7 @@ public class CityguardTasker : Tasker
 
         if (RefAccount.CurrentAction != ActionType.None)
         {
-            Warn("Cannot start the city guard while busy with " + ActionTypeExtensions.ToString(RefAccount.CurrentAction));
+            Warn("Cannot start the city guard while busy with " + ActionTypeExtensions.ToLocalizedString(RefAccount.CurrentAction));
             return;
         }
 

@@ -112,8 +112,8 @@ public sealed class DiceGameTasker : Tasker {
             return false;
         }
 
-        var diceGame = DiceGame.CurrentDice;
-        if (diceGame == null) {
+        var currentDice = DiceGame.CurrentDice;
+        if (currentDice == null) {
             return PlayFirstRound();
         }
 
@@ -127,7 +127,7 @@ public sealed class DiceGameTasker : Tasker {
 
         SFTools.SleepRandomSeconds(2, 4);
 
-        var diceToKeep = GetDiceToKeep(diceGame);
+        var diceToKeep = GetDiceToKeep(currentDice);
 
         // Every die of the kept type stays, and all others are marked RollAgain.
         var dicesToSet = this.DiceGame.CurrentDice

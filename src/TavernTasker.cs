@@ -193,7 +193,7 @@ public sealed class TavernTasker : Tasker
 
         this.LogExpedition();
 
-        var maxHours = this.Tavern.MaxObtainableAlu();
+        var maxAlu = this.Tavern.MaxObtainableAlu();
         var available = this.Tavern.Expeditions.Available;
         var chosen = 0;
 
@@ -205,7 +205,7 @@ public sealed class TavernTasker : Tasker
             var next = available[index];
 
             // A challenger longer than the ALU still obtainable is never picked.
-            if (next.AluSec / 60.0 > maxHours)
+            if (next.AluSec / 60.0 > maxAlu)
             {
                 continue;
             }
@@ -267,10 +267,10 @@ public sealed class TavernTasker : Tasker
             }
         }
         // AluSec divided by 60 is the unit compared with CurrentALU, so 1200 becomes 20.
-        var hours = this.Tavern.Expeditions.Available[chosen].AluSec / 60.0;
+        var expeditionAlu = this.Tavern.Expeditions.Available[chosen].AluSec / 60.0;
 
-        if (!this.BuyBeerIfNecessary(hours)
-            || this.Tavern.CurrentALU < hours)
+        if (!this.BuyBeerIfNecessary(expeditionAlu)
+            || this.Tavern.CurrentALU < expeditionAlu)
         {
             return;
         }
@@ -987,10 +987,10 @@ public sealed class TavernTasker : Tasker
 
     private Quest? GetSmartQuest(SmartType type, List<Quest> questList)
     {
-        IEnumerable<Quest> s = [];
+        IEnumerable<Quest> ranked = [];
         int bestId = 0;
         var average = 0.0;
-        var rq = 0.0;
+        var bestRatio = 0.0;
 
         // ungültige smart Werte berichtigen (zB division by 0)
         if (double.IsNaN(this.Settings.XpAverage) || double.IsNaN(this.Settings.GoldAverage))
@@ -1016,28 +1016,28 @@ public sealed class TavernTasker : Tasker
                 // XpAverage 10 and SmartMod 1.1 need more than 11, so a best ratio of 10.5 falls
                 // back and logs 0.5 below, or 4.55 percent.
                 average = this.Settings.XpAverage * GlobalSettings.Settings.SmartMod;
-                s = questList.OrderByDescending(qu => qu.ExperienceRatio)
+                ranked = questList.OrderByDescending(qu => qu.ExperienceRatio)
                     .ThenBy(qu => this.Settings.QuestXPSecondary == TavernMode.Gold ? qu.GoldRatio : qu.AluSec, this.Settings.QuestXPSecondary == TavernMode.Gold)
                     .ThenBy(qu => this.Settings.QuestXPSecondary == TavernMode.Gold ? qu.AluSec : qu.GoldRatio, this.Settings.QuestXPSecondary != TavernMode.Gold);
-                bestId = s.First().Index;
-                rq = s.First().ExperienceRatio;
+                bestId = ranked.First().Index;
+                bestRatio = ranked.First().ExperienceRatio;
                 break;
 
             case TavernMode.Gold:
                 average = this.Settings.GoldAverage * GlobalSettings.Settings.SmartMod;
-                s = questList.OrderByDescending(qu => qu.GoldRatio)
+                ranked = questList.OrderByDescending(qu => qu.GoldRatio)
                     .ThenBy(qu => this.Settings.QuestGoldSecondary == TavernMode.XP ? qu.ExperienceRatio : qu.AluSec, this.Settings.QuestGoldSecondary == TavernMode.XP)
                     .ThenBy(qu => this.Settings.QuestGoldSecondary == TavernMode.XP ? qu.AluSec : qu.ExperienceRatio, this.Settings.QuestGoldSecondary != TavernMode.XP);
-                bestId = s.First().Index;
-                rq = s.First().GoldRatio;
+                bestId = ranked.First().Index;
+                bestRatio = ranked.First().GoldRatio;
                 break;
         }
 
-        if (rq > average)
+        if (bestRatio > average)
         {
             // A save is requested only when the smart pick is taken.
             IniFile.Instance.RequestSave();
-            return s.First();
+            return ranked.First();
         }
 
         this.InfoFmt(Resources.SmartFallback,
@@ -1045,8 +1045,8 @@ public sealed class TavernTasker : Tasker
             type.First.ToLocalizedString(),
             type.First.ToLocalizedString(),
             bestId,
-            Math.Round(average - rq, 2),
-            Math.Round(100.0 - (rq / average) * 100.0, 2));
+            Math.Round(average - bestRatio, 2),
+            Math.Round(100.0 - (bestRatio / average) * 100.0, 2));
 
         // The alternate mode sorts the full quest list again, independent of the first ranking.
         return type.Alternate switch
