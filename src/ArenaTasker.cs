@@ -89,19 +89,19 @@ public sealed class ArenaTasker : Tasker
         var max = Math.Max(10, GlobalSettings.Settings.ArenaMaxWaitTime);
         // Attack overwrites this with 11 to 13 minutes unless the reply is ERR_TOO_SOON.
         NextArenaCheck = now.AddMinutesRandom(min, max);
-        var w = Attack(opponent);
-        if (w.IsError)
+        var response = Attack(opponent);
+        if (response.IsError)
         {
-            Warn("Error fighting in the arena: " + w.ErrorString);
+            Warn("Error fighting in the arena: " + response.ErrorString);
             return;
         }
-        var m = w.FightResponse;
-        if (m == null)
+        var fight = response.FightResponse;
+        if (fight == null)
         {
             Warn("Arena response does not contain battle information");
             return;
         }
-        m.LogArena();
+        fight.LogArena();
         // The mode is read again because GetBestSuggested may have switched away from rows or
         // scrapbook mode. In that case nothing is removed.
         switch (Settings.ArenaMode)
@@ -111,7 +111,7 @@ public sealed class ArenaTasker : Tasker
                   // The opponent is removed if deletion is on. Failing that, it is removed only if
                   // win-only deletion is on and the fight was won.
                   if (!Settings.ArenaDeleteFavOpponents &&
-                      !(Settings.ArenaDeleteSuggestedOnlyAfterWin && m.Reward.Won))
+                      !(Settings.ArenaDeleteSuggestedOnlyAfterWin && fight.Reward.Won))
                       return;
 
                   // Removes every entry with this name, duplicates included.
@@ -185,19 +185,19 @@ public sealed class ArenaTasker : Tasker
 
     public Response Attack(Player foe)
     {
-        var w = account.Send(new AttackCommand(foe.Name));
-        if (w.ErrorType is ResponseType.ERR_LOGIN_FAILED_OR_PLAYERNOTFOUND)
+        var response = account.Send(new AttackCommand(foe.Name));
+        if (response.ErrorType is ResponseType.ERR_LOGIN_FAILED_OR_PLAYERNOTFOUND)
         {
             WarnFmt(Resources.GegnerNichtGefunden, foe.Name);
         }
         // ERR_TOO_SOON leaves the pacing unchanged. Any other reply, errors included, delays the
         // next check.
-        if (w.ErrorType is not ResponseType.ERR_TOO_SOON)
+        if (response.ErrorType is not ResponseType.ERR_TOO_SOON)
         {
             // all other responses are probably a fight, and now we have to wait
             NextArenaCheck = DateTime.Now.AddMinutesRandom(11, 13);
         }
-        return w;
+        return response;
     }
 
     private Player? GetFavorite(bool inOrder)

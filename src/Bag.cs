@@ -50,7 +50,7 @@ public class Bag : GameElement
             Item? c = Item.parseItem(b, ITEM_LENGTH * i, null);
             list.Add(c?.Position is ItemType.None ? null : c);
         }
-        bool z = false;
+        bool changed = false;
         lock (itemsLock)
         {
             if (list.Count > Items.Length)
@@ -68,12 +68,12 @@ public class Bag : GameElement
                     continue;
                 }
                 Items[i] = item;
-                z = true;
+                changed = true;
             }
         }
-        if (z)
+        if (changed)
             Account.NotifyPropertyChanged(nameof(Bag));
-        return z;
+        return changed;
     }
     public void Sell(SellType sellType)
     {
@@ -95,12 +95,12 @@ public class Bag : GameElement
                 o = i => IItemEvaluator.Instance.CheckItemBoost(Account, i.Item2, ItemType.None, true);
                 break;
         }
-        foreach (BagPosition z in GetSellableItems()
+        foreach (BagPosition position in GetSellableItems()
             .Where(f)
             .OrderBy(o)
             .Select(i => i.Item1))
         {
-            Sell(z);
+            Sell(position);
             if (!IsFull)
                 break;
         }

@@ -962,8 +962,8 @@ public sealed class TavernTasker : Tasker
         // ratio of 15 give (40 + 15) / 5 = 11.
         if (quests.Any(q => !q.RedQuest))
         {
-            this.Settings.XpAverage = Math.Round(quests.Where(ep_q => !ep_q.RedQuest).Select(ep_q => (this.Settings.XpAverage * this.Settings.QuestCount + ep_q.ExperienceRatio) / (this.Settings.QuestCount + 1)).Max(), 2);
-            this.Settings.GoldAverage = Math.Round(quests.Where(ep_q => !ep_q.RedQuest).Select(ep_q => (this.Settings.GoldAverage * this.Settings.QuestCount + ep_q.GoldRatio) / (this.Settings.QuestCount + 1)).Max(), 2);
+            this.Settings.XpAverage = Math.Round(quests.Where(q => !q.RedQuest).Select(q => (this.Settings.XpAverage * this.Settings.QuestCount + q.ExperienceRatio) / (this.Settings.QuestCount + 1)).Max(), 2);
+            this.Settings.GoldAverage = Math.Round(quests.Where(q => !q.RedQuest).Select(q => (this.Settings.GoldAverage * this.Settings.QuestCount + q.GoldRatio) / (this.Settings.QuestCount + 1)).Max(), 2);
             this.Settings.QuestCount++;
         }
 
