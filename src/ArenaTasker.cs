@@ -248,9 +248,8 @@ public sealed class ArenaTasker : Tasker
         var best = opponentList.FirstOrDefault(a => SkillsSum(a.Skills) <= maxAttrs);
         if (best != null)
         {
-            var nextBestPlayer = best;
-            var nextBestCharAdvice = advices.FirstOrDefault(a => a.PlayerName == nextBestPlayer.Name);
-            Info($"Fighting {nextBestPlayer.Name} for {nextBestCharAdvice.NewCount} new scrapbook items");
+            var nextBestCharAdvice = advices.FirstOrDefault(a => a.PlayerName == best.Name);
+            Info($"Fighting {best.Name} for {nextBestCharAdvice.NewCount} new scrapbook items");
         }
 
         return best;

@@ -25,7 +25,7 @@ public sealed class Equipment : IEnumerable<(ItemEquipPos Slot, Item Item)>
     public void Update(List<string> list, Action<string>? changeNotify = null)
     {
         var items = Enumerable.Range(0, 10)
-                    .Select(i => Item.parseItem(list, i * 19))
+                    .Select(i => Item.parseItem(list, i * Item.Length))
                     .ToArray();
 
         if (items[9] is { } shield and Weapon) shield.SetItemPosition(ItemType.Shield);

@@ -96,8 +96,7 @@ public sealed class ExpeditionsEvent(Account a) : BaseClass("Expeditions")
             var availableRewards = new List<Reward>();
             for (int i = 2; i < args.Count; i += 2)
             {
-                var r = new Reward(Convert.ToInt64(args[i - 1]), Convert.ToInt64(args[i]));
-                availableRewards.Add(r);
+                availableRewards.Add(new Reward(Convert.ToInt64(args[i - 1]), Convert.ToInt64(args[i])));
             }
 
             a.Rewards = availableRewards;

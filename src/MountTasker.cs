@@ -26,7 +26,7 @@ public class MountTasker : Tasker {
                 // Steps down to the next lower enum value. If that value is undefined, the loop
                 // ends with nothing leased.
                 wantedMount = Enum.IsDefined(typeof(Mount), (Mount)wantedMount - 1)
-                    ? (Mount?)((Mount)wantedMount - 1) : null;
+                    ? (Mount)wantedMount - 1 : null;
                 continue;
             }
             break;

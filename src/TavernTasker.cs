@@ -522,11 +522,10 @@ public sealed class TavernTasker : Tasker
             return null;
         }
 
-        var account = this.Account;
         // Together these two flags leave a change attempt only when ALU is at least 99.99, no beer
         // has been used and Level is not 1. In every other state the server setting is used as it
         // is.
-        var isFirstHour = account is { ALU: >= 99.99, Level: 1, UsedBeer: 0 };
+        var isFirstHour = this.Account is { ALU: >= 99.99, Level: 1, UsedBeer: 0 };
         var alreadyPlayed = this.Account.ALU < 99.99 || this.Account.UsedBeer > 0;
         var configSetting = this.Settings.TavernPreferExpedition ? AdventureSetting.Expedition : AdventureSetting.Quest;
 

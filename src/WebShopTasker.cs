@@ -139,8 +139,7 @@ public class WebShopTasker : Tasker
         // Catalog and checkout identify the character only by this cookie.
         if (charIdForCookie is not null)
         {
-            var cookie = charIdForCookie; // charid in cookie
-            request.Headers.Add("Cookie", "characterid="+cookie);
+            request.Headers.Add("Cookie", "characterid="+charIdForCookie);
         }
         
         // The request blocks synchronously, and any status other than 200 throws out of
