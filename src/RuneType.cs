@@ -1,6 +1,6 @@
 namespace TorleLix.Common;
 
-/// <summary>Rune kinds with the game's rune numbers (40-42 are also the monster rune numbers of Dungeon.2).</summary>
+/// <summary>Rune kinds with the game's rune numbers (40-42 are also the monster rune numbers of DungeonCollection).</summary>
 public enum RuneType
 {
     None = 0,
