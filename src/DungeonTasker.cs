@@ -8,8 +8,8 @@ namespace TorleLix.Common;
 /// </summary>
 public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
 {
-    private Account ya = acc;
-    private IReadOnlyDictionary<DungeonType, Dungeon> Dungeons => ya.DungeonCollection.Dungeons;
+    private Account account = acc;
+    private IReadOnlyDictionary<DungeonType, Dungeon> Dungeons => account.DungeonCollection.Dungeons;
 
     /// <summary>
     /// Each part has its own try block, so a failure in one still lets the later ones run.
@@ -52,17 +52,17 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         // True after 23:50 server time, or after 00:30 once the tavern adventures are finished.
         bool isAfterQuest()
         {
-            TimeSpan Time = ya.Server.CurrentTime.TimeOfDay;
+            TimeSpan Time = account.Server.CurrentTime.TimeOfDay;
             bool checkTime = Time > new TimeSpan(23, 50, 0); // no more fights today 
             bool checkIdleTime = Time > new TimeSpan(00, 30, 0); // only fight after 24:00 when all quests of the day are done (and Silvia idles start) here 00:30
 
-            bool tavernQuest = ya.Tavern.HasFinishedAdventures();
+            bool tavernQuest = account.Tavern.HasFinishedAdventures();
 
             return checkTime || (tavernQuest && checkIdleTime);
         }
 
         // The portal is only attempted from level 99.
-        if (!Settings.Portal || ya.Level < 99)
+        if (!Settings.Portal || account.Level < 99)
             return;
 
         if (!Dungeons.TryGetValue(DungeonType.Portal, out Dungeon? portal))
@@ -72,7 +72,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         if (now < NextPortalCheck)
             return;
 
-        DateTime nextPortal = ya.NextPortalAttempt();
+        DateTime nextPortal = account.NextPortalAttempt();
         if (!portal.IsOpen || nextPortal >= now)
             return;
         if (Settings.PortalAfterQuests && !isAfterQuest())
@@ -80,7 +80,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         Info("Fighting the dungeon portal");
 
         ICommand cmd = portal.GetDungeonEntryCommand(mush: false);
-        var resp = ya.Send(cmd);
+        var resp = account.Send(cmd);
         if (resp.IsError)
         {
             // This exact server text means the daily portal fight is already used, so the wait is
@@ -105,7 +105,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         {
             // If the server's next-attempt time did not move, wait 6 hours instead of 1 to avoid
             // repeating a fight that changed nothing.
-            if (ya.NextPortalAttempt() == nextPortal)
+            if (account.NextPortalAttempt() == nextPortal)
             {
                 Warn("Fighting the portal did not change the next portal attempts time", LogSource.Portal);
                 NextPortalCheck = now.AddHours(6);
@@ -124,7 +124,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         if (fight!.Reward.Won && Settings.DungeonSaveFightReport)
         {
             // Sent right after the fight, before any other request, and only for won fights.
-            resp = ya.Send(new StoreLastFightCommand());
+            resp = account.Send(new StoreLastFightCommand());
             if (resp.IsError)
                 Warn("Could not store portal dungeon fight");
         }
@@ -139,17 +139,17 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         if (now < NextPetDungeonCheck)
             return;
 
-        if (now < ya.NextFreePetDungeon)
+        if (now < account.NextFreePetDungeon)
             return;
 
         // Pet dungeons need level 75 and at least one pet.
-        if (ya.Level < 75 || ya.PetCollection.Pets.IsEmpty())
+        if (account.Level < 75 || account.PetCollection.Pets.IsEmpty())
             return;
         // Candidates are the top three pets of every known class, each paired with its element's
         // dungeon. OfType drops the null results.
         var bestPetDungeon = Enum.GetValues<PetClass>()
             .Where(a => a != PetClass.None)
-            .SelectMany(ya.PetCollection.TopThreePets)
+            .SelectMany(account.PetCollection.TopThreePets)
             .Select(CalcPetWinRate)
             .OfType<(Pet pet, PetDungeon dungeon, double win)>()
             .OrderByDescending(a => a.win)
@@ -177,7 +177,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         var cmd = new PetDungeonFightCommand(dungeon.Progress, pet);
         // Set before sending, so a failed attempt also waits about an hour.
         NextPetDungeonCheck = now.AddMinutesRandom(62, 65);
-        var resp = ya.Send(cmd);
+        var resp = account.Send(cmd);
         if (resp.IsError)
         {
             Error($"Could not enter {dungeon.Type}: {resp.ErrorString}");
@@ -188,12 +188,12 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
 
         // LogFight reads Progress and CurrentMonster after the fight, so the account is refreshed
         // first.
-        ya.update();
+        account.update();
         dungeon.LogFight(fight, pet);
 
         if (fight.Reward.Won && Settings.DungeonSaveFightReport)
         {
-            resp = ya.Send(new StoreLastFightCommand());
+            resp = account.Send(new StoreLastFightCommand());
             if (resp.IsError)
                 Warn("Could not store pet dungeon fight");
         }
@@ -207,7 +207,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
     {
         if (!pet.CanSimulateFight)
             return null;
-        PetDungeon? dungeon = ya.PetCollection.PetDungeons[pet.Element.GetDungeonType()];
+        PetDungeon? dungeon = account.PetCollection.PetDungeons[pet.Element.GetDungeonType()];
         if (dungeon is null || !dungeon.IsOpen)
             return null;
         IFighter? oppenent = dungeon.CurrentMonster;
@@ -226,12 +226,12 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         if (now < NextDungeonCheck)
             return;
 
-        if (now < ya.NextFreeDungeon)
+        if (now < account.NextFreeDungeon)
             return;
 
         // A free bag slot is required before entering. Without one, the next try is 15-17 minutes
         // later.
-        if (ya.Bag.MakeFreeSlot() is null)
+        if (account.Bag.MakeFreeSlot() is null)
         {
             Warn(Properties.Resources.inventarVollDungeon);
             WarnFmt(Properties.Resources.TryAgainIn, 15);
@@ -239,7 +239,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
             return;
         }
 
-        var resp = ya.Send(new OpenDungeonCommand());
+        var resp = account.Send(new OpenDungeonCommand());
         if (resp.IsError)
         {
             Error("Could not refresh dungeon times: " + resp.ErrorString);
@@ -249,7 +249,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         }
 
         // Checked again because the refresh above may have moved the next free dungeon time.
-        if (now < ya.NextFreeDungeon)
+        if (now < account.NextFreeDungeon)
             return;
 
         var winRates = Dungeons.Values
@@ -281,7 +281,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         ICommand cmd = dungeon.GetDungeonEntryCommand(mush: false);
         // Set before sending, so a failed entry also waits about an hour.
         NextDungeonCheck = now.AddMinutesRandom(62, 65);
-        resp = ya.Send(cmd);
+        resp = account.Send(cmd);
         if (resp.IsError)
         {
             Error($"Could not enter dungeon {dungeon.Type}: {resp.ErrorString}");
@@ -294,14 +294,14 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
 
         if (fight!.Reward.Won && Settings.DungeonSaveFightReport)
         {
-            resp = ya.Send(new StoreLastFightCommand());
+            resp = account.Send(new StoreLastFightCommand());
             if (resp.IsError)
                 Warn("Could not store dungeon fight");
         }
 
         // Refreshes dungeon state after the fight so the next check sees the new times and
         // progress.
-        ya.Send(new OpenDungeonCommand());
+        account.Send(new OpenDungeonCommand());
     }
     /// <summary>
     /// Portal, pet and closed dungeons are excluded. With player level 200 and a minimum difference
@@ -314,7 +314,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         if (dungeon.Type == DungeonType.Portal) return null;
         if (dungeon.Type.IsPetDungeon()) return null;
 
-        int level = ya.Level;
+        int level = account.Level;
         int monsterLevel = dungeon.CurrentMonster?.getLevel() ?? level;
 
         // Filter rarely faught monsters
@@ -342,7 +342,7 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
         if (simulationR.winRate >= 1)
         {
             int? dungeonMonsterLevel = dungeon.CurrentMonsterReal?.Level;
-            int playerLevel = ya.Level;
+            int playerLevel = account.Level;
 
             // A null level compares false, so only a known higher-level monster is demoted. The
             // rate 0 keeps the dungeon but ranks it below any real chance.
@@ -359,9 +359,9 @@ public sealed class DungeonTasker(Account acc) : Tasker(acc, LogSource.Dungeon)
     public void UnlockDungeons()
     {
         // legendary dungeon keys
-        foreach (var feature in ya.UnlockableFeatures.Where(kvp => kvp.Type is UnlockableFeatureType.LegendaryMariaKey or UnlockableFeatureType.LegendaryNiklasKey or UnlockableFeatureType.LegendaryKamilleKey).ToList())
+        foreach (var feature in account.UnlockableFeatures.Where(kvp => kvp.Type is UnlockableFeatureType.LegendaryMariaKey or UnlockableFeatureType.LegendaryNiklasKey or UnlockableFeatureType.LegendaryKamilleKey).ToList())
         {
-            ya.Send(new UnlockFeatureCommand(feature.Type, feature.SubType));
+            account.Send(new UnlockFeatureCommand(feature.Type, feature.SubType));
             Info(Properties.Resources.KeyUsedDungeon);
         }
     }

@@ -477,11 +477,11 @@ namespace TorleLix.Common
     /// </summary>
     public sealed class PetCollection : GameElement
     {
-        private Account aaa;
+        private Account account;
 
         public PetCollection(Account acc) : base("PetCollection", acc, LogSource.Pet)
         {
-            aaa = acc;
+            account = acc;
             PetDungeons = Enum.GetValues<PetClass>().Where(c => c != PetClass.None).Select(c => c.GetDungeonType()).ToDictionary(t => t, CreateEntry);
         }
 
@@ -511,7 +511,7 @@ namespace TorleLix.Common
             get
             {
                 var fruits = new EnumMap<PetClass, int>();
-                foreach (var (_, fruit) in aaa.Bag.GetItems<PetItem>(p => p.IsFood)) fruits[fruit.Element]++;
+                foreach (var (_, fruit) in account.Bag.GetItems<PetItem>(p => p.IsFood)) fruits[fruit.Element]++;
                 return fruits;
             }
         }
@@ -554,12 +554,12 @@ namespace TorleLix.Common
             FightsDone[PetClass.Water] = petData[227] == 1;
 
             EnemyID = (int)petData[231];
-            NextFreeFight = aaa.Server.GetLocalTime(petData[232]);
+            NextFreeFight = account.Server.GetLocalTime(petData[232]);
             Rank = (int)petData[233];
             Honor = (int)petData[234];
             EnemyPetCount = (int)petData[235];
             EnemyLevelTotal = (int)petData[236];
-            EnemyRerollDate = aaa.Server.GetLocalTime(petData[237]);
+            EnemyRerollDate = account.Server.GetLocalTime(petData[237]);
 
             LevelOfNextPetToExplore[PetClass.Shadow] = (int)petData[238];
             LevelOfNextPetToExplore[PetClass.Light] = (int)petData[239];
@@ -578,7 +578,7 @@ namespace TorleLix.Common
                 var petClass = PetClassExtensions.FromIndex(i);
                 var explored = ExploredPetCounts[petClass];
                 // Eggs (counted by petsExplored) are allocated to the lowest IDs without regard from which habitat they actually are, though counted per base 20 block
-                return new Pet(aaa, i, lvl, fed, IsFindable(i, explored, lvl), petClass);
+                return new Pet(account, i, lvl, fed, IsFindable(i, explored, lvl), petClass);
             }).ToArray();
 
             for (var element = 0; element < 5; element++)
@@ -614,7 +614,7 @@ namespace TorleLix.Common
                 // Enum plus int, so element 0 becomes Shadow (value 1).
                 var petclass = (PetClass)element + 1;
                 // Calculate change of gaining lootable items
-                aaa.PetBoni[petclass] = Math.Round((Math.Floor(count + count100 * 0.5 + count150 * 0.25 + count200 * 0.25) / 100.0), 2);
+                account.PetBoni[petclass] = Math.Round((Math.Floor(count + count100 * 0.5 + count150 * 0.25 + count200 * 0.25) / 100.0), 2);
                 NumberOfCollectedPets[petclass] = count;
             }
 
@@ -626,7 +626,7 @@ namespace TorleLix.Common
             }
 
             UpdatePetDungeons();
-            aaa.updatePetSkills(skills);
+            account.updatePetSkills(skills);
         }
 
         // Only update a single pet, facilitates usage of timers etc
@@ -643,7 +643,7 @@ namespace TorleLix.Common
             foreach (var (type, petDungeon) in PetDungeons)
             {
                 // Pet dungeons unlock at account level 75.
-                petDungeon.IsUnlocked = aaa.Level >= 75;
+                petDungeon.IsUnlocked = account.Level >= 75;
                 var petClass = type switch
                 {
                     DungeonType.PetEarth => PetClass.Earth,
@@ -663,7 +663,7 @@ namespace TorleLix.Common
 
         private Dungeons.PetDungeon CreateEntry(DungeonType type)
         {
-            return new Dungeons.PetDungeon(aaa, type);
+            return new Dungeons.PetDungeon(account, type);
         }
 
         internal static bool IsFindable(int i, int exploredPetsForPetClass, int level)

@@ -30,10 +30,10 @@ public class PetDungeon : GameElement, IDungeon, IOpponentCollectionBase
             return [];
         }
     });
-    private readonly Account pg;
+    private readonly Account account;
     public PetDungeon(Account acc, DungeonType type) : base("Dungeon", acc, LogSource.Pet)
     {
-        pg = acc;
+        account = acc;
         Type = type;
     }
 
@@ -124,7 +124,7 @@ public class PetDungeon : GameElement, IDungeon, IOpponentCollectionBase
             // store just logs a warning.
             if (Settings.DungeonSaveFightReport)
             {
-                if(pg.Send(new StoreLastFightCommand()).IsError)
+                if(account.Send(new StoreLastFightCommand()).IsError)
                     Warn("Could not store pet dungeon fight");
             }
         }
