@@ -25,15 +25,15 @@ namespace TorleLix.Common {
             Reward = reward;
             this.CalledDungeon = c.Name();
 
-            Dungeon progress = Account.DungeonCollection[CalledDungeon];
-            if (progress == null)
+            Dungeon dungeon = Account.DungeonCollection[CalledDungeon];
+            if (dungeon == null)
                 return;
-            NewLevel = progress.Progress;
+            NewLevel = dungeon.Progress;
             // Progress is read after the fight, and a win raised it by one. Example: progress 7
             // after a win gives 6 and 7.
             OldLevel = Reward.Won ? NewLevel - 1 : NewLevel;
 
-            if (progress.PreviousMonster is Monster m)
+            if (dungeon.PreviousMonster is Monster m)
                 foreach (FightRound f in Rounds)
                     f.Foe = m;
 

@@ -232,8 +232,8 @@ public abstract class EquippableFighter :
             return true;
         }
 
-        var class1 = GetClass();
-        return class1 switch
+        var fighterClass = GetClass();
+        return fighterClass switch
         {
             ClassType.All => true,
             ClassType.Warrior or ClassType.Paladin => item.Class is ClassType.Warrior,
@@ -245,7 +245,7 @@ public abstract class EquippableFighter :
             ClassType.PlagueDoctor => (item is Weapon ? ClassType.Warrior : ClassType.Mage) == item.Class,
             ClassType.DemonHunter => (item is Weapon ? ClassType.Scout : ClassType.Warrior) == item.Class && item is not Shield,
             ClassType.Druid or ClassType.Bard => (item is Weapon ? ClassType.Mage : ClassType.Scout) == item.Class,
-            _ => throw new SwitchExpressionException(class1)
+            _ => throw new SwitchExpressionException(fighterClass)
         };
     }
 

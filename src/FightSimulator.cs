@@ -703,13 +703,13 @@ public partial class FightSimulator : IFightSimulator
         {
             // decreaseLife needs FixValuePlayer fighters. A survivor left with 1 life or less
             // makes calculateLife throw FightSimException in its next duel.
-            var temp = simulate(attacker[0], defender[0], (DSkillJar.Empty, DSkillJar.Empty), (DSkillJar.Empty, DSkillJar.Empty), simType, true);
-            if (temp == 0.5)
+            var duelResult = simulate(attacker[0], defender[0], (DSkillJar.Empty, DSkillJar.Empty), (DSkillJar.Empty, DSkillJar.Empty), simType, true);
+            if (duelResult == 0.5)
             {
                 attacker.RemoveAt(0);
                 defender.RemoveAt(0);
             }
-            else if(temp > 0.5)
+            else if(duelResult > 0.5)
             {
                 defender.RemoveAt(0);
             }

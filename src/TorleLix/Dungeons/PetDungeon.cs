@@ -226,27 +226,27 @@ public class PetDungeon : GameElement, IDungeon, IOpponentCollectionBase
             InfoFmt(message, Type.ToLocalizedString(), prevLevel, Progress);
         }
 
-        var test = new StringBuilder();
+        var sb = new StringBuilder();
         // A life of zero would make the header show no real value, so the pet info is reloaded
         // first.
         if (pet.Life == 0) pet.RefreshInfos();
-        test.AppendLine($"{pet.Name} ({pet.getLife()}) <=> {foe.Name} ({foe.getLife()})");
-        foreach (var i in fr.Rounds) test.AppendLine($"{i.YourNewLife} <=> {i.FoeNewLife}");
+        sb.AppendLine($"{pet.Name} ({pet.getLife()}) <=> {foe.Name} ({foe.getLife()})");
+        foreach (var i in fr.Rounds) sb.AppendLine($"{i.YourNewLife} <=> {i.FoeNewLife}");
         var finalStats = fr.Rounds.Last();
         // If the foe is already below zero or its life is unknown, the percentage is left out,
         // which also avoids dividing by zero.
         if (finalStats.FoeNewLife < 0 || foe.getLife() == 0)
         {
-            test.AppendLine($"{Resources.Restleben}: {finalStats.YourNewLife} <=> {finalStats.FoeNewLife}");
+            sb.AppendLine($"{Resources.Restleben}: {finalStats.YourNewLife} <=> {finalStats.FoeNewLife}");
         }
         else
         {
             // For example, 250 life left of 1000 gives 25%.
             var restLeben = Math.Round((double)finalStats.FoeNewLife / foe.getLife() * 100, 2);
-            test.AppendLine($"{Resources.Restleben}: {finalStats.YourNewLife} <=> {finalStats.FoeNewLife} ({restLeben}%)");
+            sb.AppendLine($"{Resources.Restleben}: {finalStats.YourNewLife} <=> {finalStats.FoeNewLife} ({restLeben}%)");
         }
 
-        Info(test.ToString());
+        Info(sb.ToString());
     }
 
 }
