@@ -66,7 +66,7 @@ namespace TorleLix.Common
             {
                 // With FoeNewLife 250 and getLife() 1000 this gives 25. A third becomes 33.33
                 // after rounding.
-                double bossPercLife = ((double)lastround.FoeNewLife / (double)lastround.Foe.getLife()) * 100;
+                double bossPercLife = ((double)lastround.FoeNewLife / lastround.Foe.getLife()) * 100;
                 bossPercLife = Math.Round(bossPercLife, 2);
 
                 sb.AppendLine(Resources.Restleben + ": " + lastround.YourNewLife.Pretty() + " <=> " + lastround.FoeNewLife.Pretty() + " (" + bossPercLife + "%)");

@@ -102,7 +102,7 @@ public class FortressUnit
         // server reported an error.
         var response = Fortress.Account.Send(new FortressBuildUnitStartCommand(UnitType, count));
         Fortress.Account.Log.writeLog(string.Format(Resources.FortressTrainingUnits,
-                rm.GetString("Fortress" + Enum.GetName(((object)UnitType).GetType(), UnitType))), LogWeight.Info,
+                rm.GetString("Fortress" + Enum.GetName(UnitType.GetType(), UnitType))), LogWeight.Info,
             LogSource.Fortress);
 
         return !response.IsError;
@@ -114,7 +114,7 @@ public class FortressUnit
         // This logs the level held before the upgrade. Level is not changed here.
         Fortress.Account.Log.writeLog(
             string.Format(Resources.FortressUpgradeUnit,
-                rm.GetString("Fortress" + Enum.GetName(((object)UnitType).GetType(), UnitType)), Level), LogWeight.Info,
+                rm.GetString("Fortress" + Enum.GetName(UnitType.GetType(), UnitType)), Level), LogWeight.Info,
             LogSource.Fortress);
         return !response.IsError;
     }

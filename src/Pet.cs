@@ -275,11 +275,11 @@ namespace TorleLix.Common
             (Strength, Dexterity, Intelligence) = Class switch
             {
                 // => +10 % hit chance
-                ClassType.Mage => ((long)subStat, (long)subStat, (long)dmg),
+                ClassType.Mage => (subStat, subStat, dmg),
                 // => +10% crit chance
-                ClassType.Scout => ((long)subStat, (long)dmg, (long)subStat),
+                ClassType.Scout => (subStat, dmg, subStat),
                 // => +20% blocking
-                ClassType.Warrior => ((long)dmg, (long)subStat, (long)subStat),
+                ClassType.Warrior => (dmg, subStat, subStat),
                 _ => (Strength, Dexterity, Intelligence)
             };
             Skills.changeBaseValue(Skilltype.Strength, Strength);
@@ -322,7 +322,7 @@ namespace TorleLix.Common
             MaxDamageBase = (int)array[15]; // oddly, MaxDamage is defined as the AVERAGE damage on PB, while it's min/max on other pages...
             // A value of 0 derives the element from the index range. Any other value n maps to
             // PetClass n + 1.
-            Element = array[16] == 0 ? (PetClass)PetClassExtensions.FromIndex((int)array[0]) : (PetClass)((int)array[16] + 1);
+            Element = array[16] == 0 ? PetClassExtensions.FromIndex((int)array[0]) : (PetClass)((int)array[16] + 1);
             RecalcProperties();
         }
 

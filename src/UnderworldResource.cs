@@ -40,7 +40,7 @@ namespace TorleLix.Common
                 // Hours since the resource timestamp, measured on the server clock (local time
                 // shifted by TimeDiff) with 3 extra seconds added to the stamp. A clock behind the
                 // stamp is clamped to zero.
-                double hours = ((double)SFTools.TimeReturnDateUtcToUnix(DateTime.Now.Subtract(Underworld.Account.Server.TimeDiff)) - (double)(Underworld.RessourceTimeStamp + 3)) / 60 / 60;
+                double hours = ((double)SFTools.TimeReturnDateUtcToUnix(DateTime.Now.Subtract(Underworld.Account.Server.TimeDiff)) - (Underworld.RessourceTimeStamp + 3)) / 60 / 60;
                 if (hours < 0)
                     hours = 0;
                 // The estimate is capped at MaxInBuilding. Example: InBuilding 100, PerHour 400, 1.5 h
