@@ -91,13 +91,11 @@ public class DungeonCollection(Account acc) : GameElement("DungeonCollection", a
             EnumMap<Element, int> resistences = new();
             if (resistencesArray is not null)
             {
-                var arr = resistencesArray!;
-
                 // Resistances are positional in fire, cold, lightning order, and a null entry
                 // counts as 0.
-                resistences[Element.Fire] = (int?)arr[0] ?? default;
-                resistences[Element.Cold] = (int?)arr[1] ?? default;
-                resistences[Element.Lightning] = (int?)arr[2] ?? default;
+                resistences[Element.Fire] = (int?)resistencesArray[0] ?? default;
+                resistences[Element.Cold] = (int?)resistencesArray[1] ?? default;
+                resistences[Element.Lightning] = (int?)resistencesArray[2] ?? default;
             }
             runes = new MonsterRunes()
             {

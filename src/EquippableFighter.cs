@@ -309,9 +309,8 @@ public abstract class EquippableFighter :
 
         a *= getClassBonusFactor();
 
-        var tmp = a;
         {
-            a = tmp + (Skills?.getSkillList(false)[sk]?.BaseValue ?? 0);
+            a += Skills?.getSkillList(false)[sk]?.BaseValue ?? 0;
             var skillFlat = (long)Math.Round(a * PotionFactor, MidpointRounding.AwayFromZero);
             var skillMultiplier = (long)Math.Floor((a + skillFlat) * PetFactor);
             Skills.changeCalcedBoni(sk, skillFlat + (long)a, skillMultiplier);

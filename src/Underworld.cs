@@ -123,21 +123,20 @@ public sealed class Underworld : GameElement
             Units[type].Update(data.Slice(d, data.Count - d));
         }
 
-        Func<string, long, bool, long> convertToInt64 = SFTools.ConvertToInt64;
-        Resources[UnderworldResourceType.Souls].InBuilding = convertToInt64(data[459], 0L, false);
-        Resources[UnderworldResourceType.Souls].MaxInBuilding = convertToInt64(data[460], 0L, false);
-        Resources[UnderworldResourceType.Souls].MaxSave = convertToInt64(data[461], 0L, false);
-        Resources[UnderworldResourceType.Souls].MaxSaveNext = convertToInt64(data[462], 0L, false);
-        Resources[UnderworldResourceType.Souls].PerHour = convertToInt64(data[463], 0L, false);
+        Resources[UnderworldResourceType.Souls].InBuilding = SFTools.ConvertToInt64(data[459], 0L, false);
+        Resources[UnderworldResourceType.Souls].MaxInBuilding = SFTools.ConvertToInt64(data[460], 0L, false);
+        Resources[UnderworldResourceType.Souls].MaxSave = SFTools.ConvertToInt64(data[461], 0L, false);
+        Resources[UnderworldResourceType.Souls].MaxSaveNext = SFTools.ConvertToInt64(data[462], 0L, false);
+        Resources[UnderworldResourceType.Souls].PerHour = SFTools.ConvertToInt64(data[463], 0L, false);
         // Gold and ALU saved amounts are always reset to zero here, and so is the ALU hourly rate.
         Resources[UnderworldResourceType.Gold].Saved = 0L;
-        Resources[UnderworldResourceType.Gold].InBuilding = convertToInt64(data[464], 0L, false);
-        Resources[UnderworldResourceType.Gold].MaxInBuilding = convertToInt64(data[465], 0L, false);
-        Resources[UnderworldResourceType.Gold].PerHour = convertToInt64(data[466], 0L, false);
+        Resources[UnderworldResourceType.Gold].InBuilding = SFTools.ConvertToInt64(data[464], 0L, false);
+        Resources[UnderworldResourceType.Gold].MaxInBuilding = SFTools.ConvertToInt64(data[465], 0L, false);
+        Resources[UnderworldResourceType.Gold].PerHour = SFTools.ConvertToInt64(data[466], 0L, false);
 
         Resources[UnderworldResourceType.ALU].Saved = 0L;
-        Resources[UnderworldResourceType.ALU].InBuilding = convertToInt64(data[473], 0L, false);
-        Resources[UnderworldResourceType.ALU].MaxInBuilding = convertToInt64(data[474], 0L, false);
+        Resources[UnderworldResourceType.ALU].InBuilding = SFTools.ConvertToInt64(data[473], 0L, false);
+        Resources[UnderworldResourceType.ALU].MaxInBuilding = SFTools.ConvertToInt64(data[474], 0L, false);
         Resources[UnderworldResourceType.ALU].PerHour = 0L;
         RessourceTimeStamp = int.Parse(data[467]);
 
