@@ -79,11 +79,11 @@ public class DungeonCollection(Account acc) : GameElement("DungeonCollection", a
             int runeTyp = runeNode.Get<int>("typ", 0);
             // Rune types 40, 41 and 42 select fire, cold and lightning; any other value falls back
             // to fire.
-            Element type = runeTyp switch
+            Element type = (RuneType)runeTyp switch
             {
-                40 => Element.Fire,
-                41 => Element.Cold,
-                42 => Element.Lightning,
+                RuneType.FireDamage => Element.Fire,
+                RuneType.ColdDamage => Element.Cold,
+                RuneType.LightningDamage => Element.Lightning,
                 _ => Element.Fire
             };
             int damage = runeNode.Get<int>("damage", 0);
