@@ -6,7 +6,7 @@ namespace TorleLix.Common;
 /// <summary>
 /// Uses the type's own Equals and GetHashCode, so a null x or obj throws.
 /// </summary>
-public class Comparer<T> : IEqualityComparer<T>
+public class EqualsComparer<T> : IEqualityComparer<T>
 {
     public bool Equals(T x, T y)
     {
