@@ -18,8 +18,8 @@ public sealed class LocalizedEnum<T> where T : struct, Enum
 	/// </summary>
 	public override bool Equals(object obj)
 	{
-		return obj is LocalizedEnum<T> enumerator ?
-			_type.Equals(enumerator._type) :
+		return obj is LocalizedEnum<T> other ?
+			_type.Equals(other._type) :
 			obj is T type && _type.Equals(type);
 	}
 

@@ -304,14 +304,14 @@ public class Log : BaseClass, ILogger
 	{
 		try
 		{
-			var blockname = GetLogName();
+			var logFile = GetLogName();
 
 			if (_writer != null && _writer.BaseStream != null)
 			{
 				_writer.Close();
 			}
 			// Appends to an existing file. AutoFlush sends each write to disk immediately.
-			_writer = new StreamWriter(blockname, true, Encoding.Default, 1024) { AutoFlush = true };
+			_writer = new StreamWriter(logFile, true, Encoding.Default, 1024) { AutoFlush = true };
 			_writer.WriteLine(@"#####################################################");
 			_writer.WriteLine(@"#### " + TorleLix.Properties.Resources.LogFor + ": " + Name);
 			_writer.WriteLine(@"#### " + TorleLix.Properties.Resources.LogStart + $": {DateTime.Now}");
@@ -340,9 +340,9 @@ public class Log : BaseClass, ILogger
 			if (_writer?.BaseStream != null && _writer?.BaseStream.Length >= GlobalSettings.Settings.MaxLogBytesCount)
 			{
 				bool startNewFile = false;
-				var blockname = GetLogName();
-				var directory = Path.GetDirectoryName(blockname);
-				var name = Path.GetFileNameWithoutExtension(blockname) + "_";
+				var logFile = GetLogName();
+				var directory = Path.GetDirectoryName(logFile);
+				var name = Path.GetFileNameWithoutExtension(logFile) + "_";
 				lock (_writer)
 				{
 					if (GlobalSettings.Settings.MaxLogBytesCount > 0
@@ -352,12 +352,12 @@ public class Log : BaseClass, ILogger
 						_writer.Close();
 						_writer = null;
 						// "General.log" is renamed to "General_yyyyMMddHHmmss.log".
-						File.Move(blockname,
-							$"{Path.GetDirectoryName(blockname)}"
+						File.Move(logFile,
+							$"{Path.GetDirectoryName(logFile)}"
 							+ Path.DirectorySeparatorChar
 							+ name
 							+ DateTime.Now.ToString("yyyyMMddHHmmss")
-							+ Path.GetExtension(blockname));
+							+ Path.GetExtension(logFile));
 						startNewFile = true;
 					}
 				}

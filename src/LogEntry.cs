@@ -58,13 +58,13 @@ namespace TorleLix.Common
                 bool first = true;
                 // Splits on CRLF or LF, so an empty Entry still gives one empty child. Every line
                 // after the first gets OneIndent in front.
-                foreach (string b in Entry.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None))
+                foreach (string line in Entry.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None))
                 {
-                    LogEntry he = new LogEntry(Source, Weight, first ? b : OneIndent + b, Name, Exception, true, multiline: true);
+                    LogEntry child = new LogEntry(Source, Weight, first ? line : OneIndent + line, Name, Exception, true, multiline: true);
                     // Child i gets i extra ticks, so ordering by Time keeps the line order. For
                     // example, the third line is Time plus 2 ticks.
-                    he.addTicksToTime(children.Count);
-                    children.Add(he);
+                    child.addTicksToTime(children.Count);
+                    children.Add(child);
                     first = false;
                 }
                 MultiLines = children.ToArray();
@@ -120,14 +120,14 @@ namespace TorleLix.Common
         {
             // The dedup key is userData, then the exception details, then Entry, so two entries
             // with the same text share one key.
-            var sb = userData;
+            var reportText = userData;
             if (Exception != null)
             {
-                sb += Exception.getExceptionDetails();
+                reportText += Exception.getExceptionDetails();
             }
-            sb += Entry;
+            reportText += Entry;
 
-            var hashString = GetHash(sb);
+            var hashString = GetHash(reportText);
 
             // A quick check, taken under the lock as another thread may be adding. It is repeated
             // under the lock so two threads cannot both claim the same hash.
@@ -151,7 +151,7 @@ namespace TorleLix.Common
             try
             {
                 TorleLixUpdater.Instance
-                    .reportError(this, new[] { sb });
+                    .reportError(this, new[] { reportText });
                 // Sent becomes true only when reportError returns without throwing.
                 Sent = true;
             }

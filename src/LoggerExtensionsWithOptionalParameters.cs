@@ -9,9 +9,9 @@ namespace TorleLix.Common
         /// Makes the exception and suppress arguments optional and forwards all five arguments as
         /// given.
         /// </summary>
-        public static LogEntry writeLog(this ILogger logger, string entryLazy, LogWeight weight, LogSource source, System.Exception ex = null, bool suppress = false)
+        public static LogEntry writeLog(this ILogger logger, string entry, LogWeight weight, LogSource source, System.Exception ex = null, bool suppress = false)
         {
-            return logger.writeLog(entryLazy, weight, source, ex, suppress);
+            return logger.writeLog(entry, weight, source, ex, suppress);
         }
         public static void Warn(this ILogger logger, string logMsg, LogSource source, System.Exception ex = null, bool suppress = false)
         {
