@@ -64,9 +64,9 @@ namespace TorleLix.Utilities
             if (_dungeonData.TryGetValue(id, out var value))
                 return value;
 
-            int avg = Dao.GetLastEnteredDungeonPos(serverUrl, accountName);
-            _dungeonData[id] = avg;
-            return avg;
+            int stored = Dao.GetLastEnteredDungeonPos(serverUrl, accountName);
+            _dungeonData[id] = stored;
+            return stored;
         }
 
         /// <summary>
@@ -190,9 +190,9 @@ namespace TorleLix.Utilities
             if (_browseDateData.TryGetValue(id, out var value))
                 return value;
 
-            DateTime avg = Dao.GetLastBrowsedBottles(serverUrl, accountName);
-            _browseDateData[id] = avg;
-            return avg;
+            DateTime stored = Dao.GetLastBrowsedBottles(serverUrl, accountName);
+            _browseDateData[id] = stored;
+            return stored;
         }
 
 
@@ -215,9 +215,9 @@ namespace TorleLix.Utilities
                 return value;
             }
 
-            int avg = Dao.GetBrowsingMoney(serverUrl, accountName);
-            _browseGoldData[id] = avg;
-            return avg;
+            int stored = Dao.GetBrowsingMoney(serverUrl, accountName);
+            _browseGoldData[id] = stored;
+            return stored;
         }
 
         public void SetIdleCycle(string serverUrl, string accountName, DateTime sacrificeTime, System.Numerics.BigInteger runes)
