@@ -39,7 +39,7 @@ public static class DatabaseManager
         a.DungeonCollection.Dungeons.Values.Where(v => v.Progress >= 0).Sum(v => v.Progress),
         a.Skills.getSkillList(true).Sum(v => v.Value.BaseValue),
         a.Honor,
-        (int?)a.Fortress?.Honor);
+        a.Fortress?.Honor);
 
     public static AccountProgress[] GetProgress(Account a) => Dao.GetProgress(a.Server.Url, Name(a));
 

@@ -44,7 +44,7 @@ namespace TorleLix.Utilities{
 
 			//Return difference of the current progress to the base progress
             AccountProgress result = new AccountProgress{
-                StartTime = (DateTime)baseProgress.EndTime,
+                StartTime = baseProgress.EndTime,
                 EndTime = DateTime.Now,
                 AccountLevelGained = a.Level - baseProgress.AccountLevelGained,
                 AttributeLevelBought = a.Skills.getSkillList(true).Sum(v => v.Value.BaseValue) - baseProgress.AttributeLevelBought,

@@ -362,7 +362,7 @@ public class SqliteDao : ISqliteDao
 
     public void Open()
     {
-        if ((object)_connection != null && _connection.State == System.Data.ConnectionState.Open)
+        if (_connection != null && _connection.State == System.Data.ConnectionState.Open)
             return;
 
         for (int i = 0; i < 3; i++)
