@@ -416,8 +416,7 @@ public class Log : BaseClass, ILogger
 
 			if (entry.Exception != null)
 			{
-				var result = entry.Exception.getExceptionDetails();
-				sb.AppendLine(result);
+				sb.AppendLine(entry.Exception.getExceptionDetails());
 			}
 
 			lock (_writer)

@@ -417,7 +417,6 @@ namespace TorleLix.Updater
 			var operatingSystem = System.Environment.OSVersion.VersionString;
 			var cpuArch = Environment.Is64BitProcess ? "x64" : "x86";
 			var errorText = entry.Exception?.Message ?? "";
-			var client = _httpClient;
 			try
 			{
 				var errorReport = JsonSerializer.Serialize(
@@ -432,7 +431,7 @@ namespace TorleLix.Updater
 					},
 					SFSerializerContext.Default.ErrorReport);
 				var content = new StringContent(errorReport, Encoding.UTF8, "application/json");
-				client.PostAsync($"{API_URL}/report", content).ContinueWith(
+				_httpClient.PostAsync($"{API_URL}/report", content).ContinueWith(
 					(responseTask) =>
 					{
 						// the response is ignored

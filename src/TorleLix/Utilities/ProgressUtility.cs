@@ -43,7 +43,7 @@ namespace TorleLix.Utilities{
             }
 
 			//Return difference of the current progress to the base progress
-            AccountProgress result = new AccountProgress{
+            return new AccountProgress{
                 StartTime = baseProgress.EndTime,
                 EndTime = DateTime.Now,
                 AccountLevelGained = a.Level - baseProgress.AccountLevelGained,
@@ -54,7 +54,6 @@ namespace TorleLix.Utilities{
                 PetLevelGained = a.PetCollection?.Pets.Length > 0 ? a.PetCollection.Pets.Sum(v => v.Level) - baseProgress.PetLevelGained : 0,
                 Xp = a.Experience - baseProgress.Xp
             };
-            return result;
         }
 
 		/// <summary>
