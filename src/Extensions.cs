@@ -67,8 +67,8 @@ public static class Extensions
         var value = node[key];
         if (value is null)
             return defaultValue;
-        if (value is T node1)
-            return node1;
+        if (value is T typed)
+            return typed;
         var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
         if (type.IsEnum)
             return (T)Enum.ToObject(type, value.GetValue<long>());
