@@ -43,8 +43,8 @@ namespace TorleLix.Utilities{
             }
 
 			//Return difference of the current progress to the base progress
-            AccountProgress result = new AccountProgress{
-                StartTime = (DateTime)baseProgress.EndTime,
+            return new AccountProgress{
+                StartTime = baseProgress.EndTime,
                 EndTime = DateTime.Now,
                 AccountLevelGained = a.Level - baseProgress.AccountLevelGained,
                 AttributeLevelBought = a.Skills.getSkillList(true).Sum(v => v.Value.BaseValue) - baseProgress.AttributeLevelBought,
@@ -54,7 +54,6 @@ namespace TorleLix.Utilities{
                 PetLevelGained = a.PetCollection?.Pets.Length > 0 ? a.PetCollection.Pets.Sum(v => v.Level) - baseProgress.PetLevelGained : 0,
                 Xp = a.Experience - baseProgress.Xp
             };
-            return result;
         }
 
 		/// <summary>
