@@ -302,28 +302,28 @@ public class Bot
             stringBuilder.AppendLine($"<br/>→ {logs.First().Time:dd.MM.yyyy HH:mm:ss}");
             stringBuilder.AppendLine("<hr/>");
 
-            var stringBuilder2 = new StringBuilder();
+            var rowsBuilder = new StringBuilder();
 
             foreach (var entry in logs)
             {
-                stringBuilder2.AppendLine("<tr>");
+                rowsBuilder.AppendLine("<tr>");
 
-                stringBuilder2.AppendLine($"<td>{entry.Time:dd.MM.yyyy HH:mm:ss}</td>");
-                stringBuilder2.AppendLine($"<td>{entry.Weight}</td>");
-                stringBuilder2.AppendLine($"<td>{entry.Source}</td>");
-                stringBuilder2.AppendLine("<td>" + entry.Entry + "</td>");
+                rowsBuilder.AppendLine($"<td>{entry.Time:dd.MM.yyyy HH:mm:ss}</td>");
+                rowsBuilder.AppendLine($"<td>{entry.Weight}</td>");
+                rowsBuilder.AppendLine($"<td>{entry.Source}</td>");
+                rowsBuilder.AppendLine("<td>" + entry.Entry + "</td>");
 
                 if (entry.Exception != null)
-                    stringBuilder2.AppendLine("<td colspan=\"3\">" + entry.Exception.getExceptionDetails() + "</td>");
+                    rowsBuilder.AppendLine("<td colspan=\"3\">" + entry.Exception.getExceptionDetails() + "</td>");
 
-                stringBuilder2.AppendLine("</tr>");
+                rowsBuilder.AppendLine("</tr>");
 
                 // Entries are marked as sent while the body is built, before MailHelper.send is
                 // called.
                 entry.SentNotification = true;
             }
 
-            stringBuilder.AppendLine(MailHelper.buildTable(stringBuilder2.ToString()));
+            stringBuilder.AppendLine(MailHelper.buildTable(rowsBuilder.ToString()));
         }
 
         // A single mail covers all accounts, and nothing is sent when no account had pending
