@@ -156,8 +156,7 @@ namespace TorleLix.Common
                 case MessageType.LostFight:
                 case MessageType.WonFight:
                     // MailBox must be set before loading.
-                    var resp = MailBox.Account.Send(new ReliveFightCommand(Index));
-                    var response = resp.FightResponse;
+                    var response = MailBox.Account.Send(new ReliveFightCommand(Index)).FightResponse;
                     if (response != null)
                     {
                         var s = Type == MessageType.LostFight ? TorleLix.Properties.Resources.verloren : TorleLix.Properties.Resources.gewonnen;
@@ -172,16 +171,16 @@ namespace TorleLix.Common
                     break;
                 case MessageType.LostGuildFight:
                 case MessageType.WonGuildFight:
-                    var resp2 = MailBox.Account.Send(new ReliveGuildFightCommand(Index, Guild.GetOtherGuild(MailBox.Account.Server, Sender.Name))); var response2 = resp2.getResponse<GuildFightResponse>();
-                    if (response2 != null)
+                    var guildFightResponse = MailBox.Account.Send(new ReliveGuildFightCommand(Index, Guild.GetOtherGuild(MailBox.Account.Server, Sender.Name))).getResponse<GuildFightResponse>();
+                    if (guildFightResponse != null)
                     {
-                        Message = response2.Text;
+                        Message = guildFightResponse.Text;
                         return;
                     }
 
                     break;
                 default:
-                    var resp3 = MailBox.Account.Send(new ViewMailCommand(Index)); var text = resp3.viewMail;
+                    var text = MailBox.Account.Send(new ViewMailCommand(Index)).viewMail;
                     if (text != null)
                     {
                         Message = text;
