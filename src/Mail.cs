@@ -29,7 +29,7 @@ namespace TorleLix.Common
             // subject; other types stay as they are. For a message, 0 stays 0 and anything else
             // becomes 20 plus the type. For example, a log of type 0 with subject "1" becomes 7,
             // and message type 3 becomes 23. A non-numeric subject on log types 0 or 2 throws.
-            Type = (MessageType)(fightlog ? mailType == 0 ? 6 + Convert.ToInt32(Subject) : mailType == 2 ? 26 + Convert.ToInt32(Subject) : mailType : mailType == 0 ? mailType : 20 + mailType);
+            Type = (MessageType)(fightlog ? mailType == 0 ? (int)MessageType.LostFight + Convert.ToInt32(Subject) : mailType == 2 ? (int)MessageType.LostGuildFight + Convert.ToInt32(Subject) : mailType : mailType == 0 ? mailType : (int)MessageType.GuildBase + mailType);
             // For fight, guild and invite types the subject is replaced by localized text, so the
             // raw subject is not kept.
             switch (Type)
