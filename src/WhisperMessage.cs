@@ -56,10 +56,10 @@ public class WhisperMessage : GuildMessage
                 Message = "";
                 foreach (var e in guildChat.Split('/'))
                 {
-                    var s2 = e.Split('#');
-                    Time = s2[2].Split(' ')[0];
-                    Message += string.Format(Resources.FortressFightChat, s2[2].Split(' ')[1],
-                        s2[1] == "f+" ? Resources.verloren : Resources.gewonnen, Receiver) + Environment.NewLine;
+                    var fields = e.Split('#');
+                    Time = fields[2].Split(' ')[0];
+                    Message += string.Format(Resources.FortressFightChat, fields[2].Split(' ')[1],
+                        fields[1] == "f+" ? Resources.verloren : Resources.gewonnen, Receiver) + Environment.NewLine;
                 }
 
                 // Removes the newline left after the last report.
@@ -77,11 +77,11 @@ public class WhisperMessage : GuildMessage
     public override string Message
     {
         // Real whispers with a receiver get the prefix ">>> receiver: ".
-        get => !isRealWhisper? ago : (Receiver != null? ">>> " + Receiver + ": " : "") + ago;
-        protected set => ago = value;
+        get => !isRealWhisper? _message : (Receiver != null? ">>> " + Receiver + ": " : "") + _message;
+        protected set => _message = value;
     }
 
-    private string? ago;
+    private string? _message;
 
     public string? Receiver { get; private set; }
 
