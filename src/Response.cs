@@ -117,43 +117,43 @@ public class Response
     {
         BaseResponses = new();
 
-        abr("resources", res =>
+        ParseKey("resources", res =>
         {
             Account.updateResources(res, Command);
         });
 
-        abr("login count", login_count => { Account.Settings.LoginCount = int.Parse(login_count); });
-        abr("timestamp", timestamp => { ServerTime = SFTools.TimeReturnUnix2DateUtc(long.Parse(timestamp)); });
+        ParseKey("login count", login_count => { Account.Settings.LoginCount = int.Parse(login_count); });
+        ParseKey("timestamp", timestamp => { ServerTime = SFTools.TimeReturnUnix2DateUtc(long.Parse(timestamp)); });
         // Wages arrive in hundredths; for example, 12345 becomes 123.45.
-        abr("wagesperhour", wagesperhour => { Account.WagesPerHour = long.Parse(wagesperhour) / 100.0; });
-        abr("toilettfull", toilettfull =>  { if (int.Parse(toilettfull) == 1) Account.Toilet.UsedDate =Account.Server.CurrentTime.Date; });
-        abr("toiletstate", toiletstate =>
+        ParseKey("wagesperhour", wagesperhour => { Account.WagesPerHour = long.Parse(wagesperhour) / 100.0; });
+        ParseKey("toilettfull", toilettfull =>  { if (int.Parse(toilettfull) == 1) Account.Toilet.UsedDate =Account.Server.CurrentTime.Date; });
+        ParseKey("toiletstate", toiletstate =>
         {
             var vals = SFTools.MakeIntList(toiletstate);
-            // Only the third value is used. Fewer than three values throws, and abr catches and
+            // Only the third value is used. Fewer than three values throws, and ParseKey catches and
             // logs it.
             Account.Toilet.AvailableSacrifices = vals[2];
         });
-        abr("scrapbook", scrapbook =>
+        ParseKey("scrapbook", scrapbook =>
         {
             Account.Album ??= new Scrapbook(Account);
             Account.Album?.UpdateScrapbook(scrapbook);
         });
-        abr("cryptoid", cryptoid =>
+        ParseKey("cryptoid", cryptoid =>
         {
             // The stored id and key have their '|' characters removed before the save is
             // requested.
             Account.Settings.tempCryptoID = cryptoid.Replace("|","");
             IniFile.Instance.RequestSave();
         });
-        abr("cryptokey", cryptokey =>
+        ParseKey("cryptokey", cryptokey =>
         {
             Account.Settings.tempCryptoKey = cryptokey.Replace("|", "");
             IniFile.Instance.RequestSave();
         });
-        abr("skipallow", skipallow => { Account.Tavern.IsHappyHour = int.Parse(skipallow) != 0; });
-        abr("ownplayername", ownplayername => { Account.Name = ownplayername; });
-        abr("usersettings", usersettings =>
+        ParseKey("skipallow", skipallow => { Account.Tavern.IsHappyHour = int.Parse(skipallow) != 0; });
+        ParseKey("ownplayername", ownplayername => { Account.Name = ownplayername; });
+        ParseKey("usersettings", usersettings =>
         {
             var settings = usersettings.Split('/');
             // The setting is the fifth '/'-separated field. "a" means expeditions, and "0" or "b"
@@ -174,16 +174,16 @@ public class Response
 
             Account.Log.writeLog($"Weird expedition/quest setting: {stgsVal}", LogWeight.Error, LogSource.RequestResponse);
         });
-        abr("owndescription", owndescription => { Account.Description = SFTools.GetSFDecString(owndescription); });
-        abr("expeditionevent", Account.Tavern.Expeditions.updateTimes);
-        abr("expeditions", Account.Tavern.Expeditions.updateAvailable);
-        abr("expeditioncrossroad", Account.Tavern.Expeditions.updateCrossRoad);
-        abr("expeditionstate", Account.Tavern.Expeditions.updateState);
-        abr("expeditionmonster", Account.Tavern.Expeditions.updateMonster);
-        abr("expeditionhalftime", Account.Tavern.Expeditions.updateHalfTime);
-        abr("owngroupname", owngroupname => { Account.GuildName = owngroupname; });
-        abr("tavernspecial", tavernspecial => { Account.Event = EventUtils.fromNr(tavernspecial); });
-        abr("tavernspecialsub", tavernspecialsub =>
+        ParseKey("owndescription", owndescription => { Account.Description = SFTools.GetSFDecString(owndescription); });
+        ParseKey("expeditionevent", Account.Tavern.Expeditions.updateTimes);
+        ParseKey("expeditions", Account.Tavern.Expeditions.updateAvailable);
+        ParseKey("expeditioncrossroad", Account.Tavern.Expeditions.updateCrossRoad);
+        ParseKey("expeditionstate", Account.Tavern.Expeditions.updateState);
+        ParseKey("expeditionmonster", Account.Tavern.Expeditions.updateMonster);
+        ParseKey("expeditionhalftime", Account.Tavern.Expeditions.updateHalfTime);
+        ParseKey("owngroupname", owngroupname => { Account.GuildName = owngroupname; });
+        ParseKey("tavernspecial", tavernspecial => { Account.Event = EventUtils.fromNr(tavernspecial); });
+        ParseKey("tavernspecialsub", tavernspecialsub =>
         {
             if (!int.TryParse(tavernspecialsub, out var val))
                 return;
@@ -252,7 +252,7 @@ public class Response
             }
         }
 
-        abr("questofferitems", items =>
+        ParseKey("questofferitems", items =>
         {
             List<string> itemsList = SFTools.MakeList(items);
             var tavern = Account.Tavern;
@@ -265,7 +265,7 @@ public class Response
             }
         });
 
-        abr("ownplayersaveequipment", items =>
+        ParseKey("ownplayersaveequipment", items =>
         {
             
             List<string> itemsList = SFTools.MakeList(items);
@@ -302,7 +302,7 @@ public class Response
                 Account.NotifyPropertyChanged("");
             }
         });
-        abr("storeitemsfidget", items =>
+        ParseKey("storeitemsfidget", items =>
         {
             List<string> itemsList = SFTools.MakeList(items);
             // An existing store is updated. A missing one is created from the same data instead,
@@ -310,18 +310,18 @@ public class Response
             Account.CharmStore?.UpdateShopData(itemsList);
             Account.CharmStore ??= new CharmStore(Account, itemsList);
         });
-        abr("storeitemsshakes", items =>
+        ParseKey("storeitemsshakes", items =>
         {
             List<string> itemsList = SFTools.MakeList(items);
             Account.WeaponStore?.UpdateShopData(itemsList);
             Account.WeaponStore ??= new WeaponStore(Account, itemsList);
         });
-        abr("backpack",  bp =>
+        ParseKey("backpack",  bp =>
         {
             if (Account.Bag.Update(bp))
                 Account.NotifyPropertyChanged("");
         });
-        abr("owntower", owntower =>
+        ParseKey("owntower", owntower =>
         {
             var towerVals = SFTools.MakeList(owntower);
             // All three companions are created together, so a non-null warrior implies the mage
@@ -370,7 +370,7 @@ public class Response
         });
 
 
-        abr("companionequipment", companionequipment =>
+        ParseKey("companionequipment", companionequipment =>
         {
 
             if (Account.CompanionWarrior == null)
@@ -413,9 +413,9 @@ public class Response
                 }
             }
         });
-        abr("pendingrewards", Account.Mailbox.updateRewardMails);
-        abr("ownpetsstats", Account.PetCollection.UpdatePetStats);
-        abr("ownpets", Account.PetCollection.UpdateOwnPets);
+        ParseKey("pendingrewards", Account.Mailbox.updateRewardMails);
+        ParseKey("ownpetsstats", Account.PetCollection.UpdatePetStats);
+        ParseKey("ownpets", Account.PetCollection.UpdateOwnPets);
         // This Hellevator response uses the same fight keys as ProcessFightCommandResponses, which
         // still runs afterwards and also builds FightResponse for this command.
         if (Command is not null && NewData.TryGetValue("fightresult", out var fightResult) && ExtractList("fight",out var fightList) && ExtractList("fightheader", out var fightHeaderList) && Command is HellevatorFightCommand)
@@ -424,16 +424,16 @@ public class Response
                 Account.Hellevator.CurrentFloor, Command);
             BaseResponses.Add(wrap);
         }
-        abr("otherplayer", otherPlayer =>
+        ParseKey("otherplayer", otherPlayer =>
             {
                 var target = new OtherPlayer(otherPlayer, Account);
                 // These keys are only read when "otherplayer" is present. OtherPlayer is set only
                 // after they are applied.
-                abr("otherplayername", targetName => { target.Name = targetName; });
-                abr("otherdescription", targetDescription => { target.Description = SFTools.GetSFDecString(targetDescription); });
-                abr("otherplayergroupname", groupname => { target.GuildName = groupname; });
-                abr("soldieradvice", soldieradvice => { target.SoldierAdvice = int.Parse(soldieradvice); });
-                abr("otherplayersaveequipment", equip =>
+                ParseKey("otherplayername", targetName => { target.Name = targetName; });
+                ParseKey("otherdescription", targetDescription => { target.Description = SFTools.GetSFDecString(targetDescription); });
+                ParseKey("otherplayergroupname", groupname => { target.GuildName = groupname; });
+                ParseKey("soldieradvice", soldieradvice => { target.SoldierAdvice = int.Parse(soldieradvice); });
+                ParseKey("otherplayersaveequipment", equip =>
                 {
                     var eq = SFTools.MakeList(equip);
                     target.Equipment.Update(eq);
@@ -442,7 +442,7 @@ public class Response
             }
         );
 
-        abr("owngroupsave", owngroupsave =>
+        ParseKey("owngroupsave", owngroupsave =>
             {
                 GuildPlayer[] Member = [];
                 // Potions come as six values per member; the codes for the three slots are at i*6,
@@ -523,7 +523,7 @@ public class Response
                 else
                 {
                     // Without potion data, members get only their names.
-                    abr("owngroupmember",
+                    ParseKey("owngroupmember",
                         owngroupmember =>
                         {
                             Member = owngroupmember.Split(',').Select(p => new GuildPlayer(Account.Server) { Name = p })
@@ -539,10 +539,10 @@ public class Response
                     Account.Guild.UpdateGroupSave(Member, owngroupsave, Account.Server);
                 // "owngroupname" was already applied to Account.GuildName earlier. Here it also
                 // names the guild object.
-                abr("owngroupname",
+                ParseKey("owngroupname",
                     owngroupname => { Account.Guild.Name = owngroupname; Account.GuildName = owngroupname; });
-                abr("owngrouprank", owngrouprank => { Account.Guild.Rank = int.Parse(owngrouprank); });
-                abr("groupskillprice", groupskillprice =>
+                ParseKey("owngrouprank", owngrouprank => { Account.Guild.Rank = int.Parse(owngrouprank); });
+                ParseKey("groupskillprice", groupskillprice =>
                     {
                         string[] skillprices = groupskillprice.Split('/');
                         Account.Guild.GuildSkillPrice =
@@ -559,15 +559,15 @@ public class Response
                     },
                     () => { Account.Guild.GuildSkillPrice = null; }
                 );
-                abr("owngroupattack",
+                ParseKey("owngroupattack",
                     owngroupattack => { Account.Guild.AttackedGuild = Guild.GetOtherGuild(Account.Server, owngroupattack); },
                     () => { Account.Guild.AttackedGuild = null; }
                 );
-                abr("owngroupdefense",
+                ParseKey("owngroupdefense",
                     owngroupdefense => { Account.Guild.AttackingGuild = Guild.GetOtherGuild(Account.Server, owngroupdefense); },
                     () => { Account.Guild.AttackingGuild = null; }
                 );
-                abr("owngroupdescription",
+                ParseKey("owngroupdescription",
                     owngroupdescription =>
                     {
                         // The text is split only at the first '§'. Everything before it is the
@@ -589,17 +589,17 @@ public class Response
                 );
             }
         );
-        abr("chatwhisper", chatwhisper => { Account.Guild?.UpdateWhispers(chatwhisper, Account); });
-        abr("chathistory", chathistory => { Account.Guild?.UpdateGuildChat(chathistory); });
+        ParseKey("chatwhisper", chatwhisper => { Account.Guild?.UpdateWhispers(chatwhisper, Account); });
+        ParseKey("chathistory", chathistory => { Account.Guild?.UpdateGuildChat(chathistory); });
 
-        abr("othergroup", othergroup =>
+        ParseKey("othergroup", othergroup =>
         {
             // Without a guild name nothing is updated, even if the other keys are present.
             if (!NewData.TryGetValue("othergroupname", out var otherGroupName))
                 return;
             Guild attackGuild = Guild.GetOrInsertGuild(otherGroupName, Account.Server);
             GuildPlayer[] Member = [];
-            abr("othergroupmember",
+            ParseKey("othergroupmember",
                 othergroupmember =>
                 {
                     Member = othergroupmember.Split(',').Select(p => new GuildPlayer(Account.Server) { Name = p })
@@ -607,10 +607,10 @@ public class Response
                 });
             // The last argument tells UpdateGroupSave whether this is the account's own guild.
             attackGuild.UpdateGroupSave(Member, othergroup, Account.Server, otherGroupName == Account.GuildName);
-            abr("othergrouprank", othergrouprank => { attackGuild.Rank = int.Parse(othergrouprank); });
-            abr("othergroupfightcost",
+            ParseKey("othergrouprank", othergrouprank => { attackGuild.Rank = int.Parse(othergrouprank); });
+            ParseKey("othergroupfightcost",
                 othergroupfightcost => { attackGuild.FightPrice = long.Parse(othergroupfightcost) / 100.0; });
-            abr("othergroupdescription",
+            ParseKey("othergroupdescription",
                 description =>
                 {
                     attackGuild.GuildInfo =
@@ -618,7 +618,7 @@ public class Response
                 }
             );
         });
-        abr("Ranklistplayer",
+        ParseKey("Ranklistplayer",
             ranklistplayer =>
             {
                 // Entries are separated by ';' and have the fields rank, name, guild, level, honor
@@ -637,17 +637,17 @@ public class Response
             });
         // This capitalised key fills underworldRank on this response. The lower-case
         // "underworldrank" key sets Account.Underworld.Rank instead.
-        abr("Arenarank", arenarank => { underworldRank = int.Parse(arenarank); });
-        abr("unitprice", Account.Fortress.UpdateUnitPrice);
-        abr("upgradeprice", Account.Fortress.UpdateUnitUpgradePrice);
-        abr("unitlevel", Account.Fortress.UpdateUnitLevels);
-        abr("fortressprice", Account.Fortress.UpdateBuildingPrices);
-        abr("fortressGroupPrice", Account.Fortress.UpdateGroupBonusPrices);
-        abr("underworldupgradeprice", Account.Underworld.UpdateUnitUpgradePrice);
-        abr("underworldprice", Account.Underworld.UpdateBuildingUpgradePrice);
-        abr("underworldrank", underworldrank => { Account.Underworld.Rank = int.Parse(underworldrank); });
-        abr("gemstonebackpackslot", gemstonebackpackslot => { gemMineResult = int.Parse(gemstonebackpackslot); });
-        abr("ranklistgroup", ranklistgroup =>
+        ParseKey("Arenarank", arenarank => { underworldRank = int.Parse(arenarank); });
+        ParseKey("unitprice", Account.Fortress.UpdateUnitPrice);
+        ParseKey("upgradeprice", Account.Fortress.UpdateUnitUpgradePrice);
+        ParseKey("unitlevel", Account.Fortress.UpdateUnitLevels);
+        ParseKey("fortressprice", Account.Fortress.UpdateBuildingPrices);
+        ParseKey("fortressGroupPrice", Account.Fortress.UpdateGroupBonusPrices);
+        ParseKey("underworldupgradeprice", Account.Underworld.UpdateUnitUpgradePrice);
+        ParseKey("underworldprice", Account.Underworld.UpdateBuildingUpgradePrice);
+        ParseKey("underworldrank", underworldrank => { Account.Underworld.Rank = int.Parse(underworldrank); });
+        ParseKey("gemstonebackpackslot", gemstonebackpackslot => { gemMineResult = int.Parse(gemstonebackpackslot); });
+        ParseKey("ranklistgroup", ranklistgroup =>
         {
             HofGuilds = new List<GuildData>();
             foreach (var a in ranklistgroup.Split(';').Where(a => a != ""))
@@ -660,31 +660,31 @@ public class Response
                 });
             }
         });
-        abr("messagelist", messagelist => { Account.Mailbox.updateMessageList(messagelist); });
-        abr("combatloglist", messagelist => { Account.Mailbox.updateCombatLog(messagelist); });
+        ParseKey("messagelist", messagelist => { Account.Mailbox.updateMessageList(messagelist); });
+        ParseKey("combatloglist", messagelist => { Account.Mailbox.updateCombatLog(messagelist); });
         // Any positive payout counts as a win, for both gold and coin gambling.
-        abr("gamblegoldvalue", gamblegoldvalue => { wonGamble = int.Parse(gamblegoldvalue) > 0; });
-        abr("gamblecoinvalue", gamblecoinvalue => { wonGamble = int.Parse(gamblecoinvalue) > 0; });
-        abr("messagetext", messagetext => { viewMail = messagetext; });
-        abr("workreward", workreward =>
+        ParseKey("gamblegoldvalue", gamblegoldvalue => { wonGamble = int.Parse(gamblegoldvalue) > 0; });
+        ParseKey("gamblecoinvalue", gamblecoinvalue => { wonGamble = int.Parse(gamblecoinvalue) > 0; });
+        ParseKey("messagetext", messagetext => { viewMail = messagetext; });
+        ParseKey("workreward", workreward =>
         {
             // The reward arrives in hundredths, so 250000 logs as 2500 gold.
             var gold = Convert.ToInt64(workreward) / 100.0;
             Account.Log.writeLog($"Finished City Guard. Got: {gold.Pretty()} gold", LogWeight.Info, LogSource.CityGuard);
             Account.update();
         });
-        abr("dragongoldbonus", dragongoldbonus =>
+        ParseKey("dragongoldbonus", dragongoldbonus =>
         {
             var dragongold = Convert.ToInt32(dragongoldbonus) / 100.0;
         });
-        abr("sfhomeid", sfhomeid => { Account.SfHomeId = SFTools.GetSFDecString(sfhomeid); });
-        abr("witch", response => Account.Server.Witch.Update(response));
-        abr("dummieequipment",  dummy =>
+        ParseKey("sfhomeid", sfhomeid => { Account.SfHomeId = SFTools.GetSFDecString(sfhomeid); });
+        ParseKey("witch", response => Account.Server.Witch.Update(response));
+        ParseKey("dummieequipment",  dummy =>
         {
             Account.Manequin ??= new Equipment();
             Account.Manequin.Update(dummy.MakeList());
         });
-        abr("wheelresult", wheelresult =>
+        ParseKey("wheelresult", wheelresult =>
         {
             var resDat = SFTools.MakeList(wheelresult);
 
@@ -700,7 +700,7 @@ public class Response
                 $"Turned wheel of fortune: {WheelOfFortuneData.getResponseTypeText(resType, (int)multVal)}: {multVal.Pretty()}",
                 LogWeight.Info, LogSource.WheelOfFurtune);
         });
-        abr("dailyreward", (dailyreward) =>
+        ParseKey("dailyreward", (dailyreward) =>
         {
             Account.Log.writeLog("Collected daily reward", LogWeight.Info, LogSource.Tavern);
             // A daily reward is read with no server and is always marked as won.
@@ -708,11 +708,11 @@ public class Response
             var description = entry.getStandardRewardLogString(true, false);
             Account.Log.writeLog(description, LogWeight.Info, LogSource.Tavern);
         });
-        abr("idle", Account.IdleGame.Update);
-        abr("calenderreward", (calenderreward) =>
+        ParseKey("idle", Account.IdleGame.Update);
+        ParseKey("calenderreward", (calenderreward) =>
         {
         });
-        abr("calenderinfo", calenderinfo =>
+        ParseKey("calenderinfo", calenderinfo =>
         {
             
             var vals = SFTools.MakeIntList(calenderinfo);
@@ -734,15 +734,15 @@ public class Response
                 });
             }
         });
-        abr("dailytaskrewardpreview", rewards =>
+        ParseKey("dailytaskrewardpreview", rewards =>
         {
             Account.Tasks.Daily.Rewards = Tasks.parseRewards(rewards);
         });
-        abr("eventtaskrewardpreview", rewards =>
+        ParseKey("eventtaskrewardpreview", rewards =>
         {
             Account.Tasks.Events.Rewards = Tasks.parseRewards(rewards);
         });
-        abr("eventtasklist", tasks =>
+        ParseKey("eventtasklist", tasks =>
         {
             var vals = SFTools.MakeLongList(tasks);
             Account.Tasks.Events.Tasks.Clear();
@@ -754,7 +754,7 @@ public class Response
                 Account.Tasks.Events.Tasks.Add(new GameTask(rewards));
             }
         });
-        abr("dailytasklist", tasks =>
+        ParseKey("dailytasklist", tasks =>
         {
             var vals = SFTools.MakeLongList(tasks);
             Account.Tasks.Daily.Tasks.Clear();
@@ -767,7 +767,7 @@ public class Response
                 Account.Tasks.Daily.Tasks.Add(new GameTask(rewards));
             }
         });
-        abr("eventtaskinfo", eventInfo =>
+        ParseKey("eventtaskinfo", eventInfo =>
         {
             var vals = SFTools.MakeIntList(eventInfo);
             var events = Account.Tasks.Events;
@@ -783,8 +783,8 @@ public class Response
         });
 
 
-        abr("dicestatus", Account.DiceGame.Update);
-        abr("dicereward", dicereward =>
+        ParseKey("dicestatus", Account.DiceGame.Update);
+        ParseKey("dicereward", dicereward =>
         {
             var vals = SFTools.MakeList(dicereward);
             
@@ -799,11 +799,11 @@ public class Response
             
             DiceReward = new DiceReward(type, val);
         });
-        abr("gtsave", Account.Hellevator.updateGtsave);
-        abr("gttime", Account.Hellevator.updateGttime);
-        abr("gtbracketlist", Account.Hellevator.updateGtbracket);
-        abr("gtrank", Account.Hellevator.updateGtrank);
-        abr("unlockfeature", unlockfeature =>
+        ParseKey("gtsave", Account.Hellevator.updateGtsave);
+        ParseKey("gttime", Account.Hellevator.updateGttime);
+        ParseKey("gtbracketlist", Account.Hellevator.updateGtbracket);
+        ParseKey("gtrank", Account.Hellevator.updateGtrank);
+        ParseKey("unlockfeature", unlockfeature =>
         {
             var ulfvals = SFTools.MakeList(unlockfeature);
             Account.UnlockableFeatures.Clear();
@@ -815,17 +815,17 @@ public class Response
                 Account.UnlockableFeatures.Add(ulf);
             } 
         });
-        abr("dungeonprogresslight", dungeonprogresslight =>
+        ParseKey("dungeonprogresslight", dungeonprogresslight =>
         {
             if (Account.DungeonCollection.UpdateDungeonProgress(dungeonprogresslight, DungeonSideType.Light))
                 Account.NotifyPropertyChanged(nameof(Account.DungeonCollection));
         });
-        abr("dungeonprogressshadow", dungeonprogressshadow =>
+        ParseKey("dungeonprogressshadow", dungeonprogressshadow =>
         {
             if (Account.DungeonCollection.UpdateDungeonProgress(dungeonprogressshadow, DungeonSideType.Shadow))
                 Account.NotifyPropertyChanged(nameof(Account.DungeonCollection));
         });
-        abr("portalprogress", portalprogress =>
+        ParseKey("portalprogress", portalprogress =>
         {
             var vals = SFTools.MakeList(portalprogress);
             var lastDay = int.Parse(vals[2]);
@@ -849,7 +849,7 @@ public class Response
                 Account.NotifyPropertyChanged(nameof(Account.DungeonCollection));
             }
         });
-        abr("smith", Account.Blacksmith.update);
+        ParseKey("smith", Account.Blacksmith.update);
         if (Command is not null)
             ProcessFightCommandResponses();
         // Every collected response, including those added during fight processing, gets this
@@ -1125,7 +1125,7 @@ public class Response
     /// call order, so later ones see state set by earlier ones.
     /// </summary>
     private
-        void abr(string respKey, Action<string> parseFunc, Action? nonFunc = null
+        void ParseKey(string respKey, Action<string> parseFunc, Action? missingFunc = null
         )
     {
         if (NewData.TryGetValue(respKey, out var result))
@@ -1140,11 +1140,11 @@ public class Response
                     .send("");
             }
         }
-        else if (nonFunc != null)
+        else if (missingFunc != null)
         {
             try
             {
-                nonFunc();
+                missingFunc();
             }
             catch (Exception e)
             {
