@@ -9,10 +9,10 @@ namespace TorleLix.Common;
 [Serializable]
 public abstract class BaseClass
 {
-    protected readonly string MainThreadName;
+    protected readonly string ClassName;
     protected BaseClass(string className)
     {
-        MainThreadName = className;
+        ClassName = className;
     }
 }
 /// <summary>
