@@ -12,11 +12,11 @@ public class OtherPlayer : Player
             return;
         var data = raw.Split('/').ToList();
         updatePlayerSave(data, acc);
-        Payment_ID = data.Count > 1 && long.TryParse(data[1], out var id) ? id : 0;
+        PlayerID = data.Count > 1 && long.TryParse(data[1], out var id) ? id : 0;
     }
 
     /// <summary>The player id of this character.</summary>
-    public long Payment_ID { get; set; }
+    public long PlayerID { get; set; }
 
     /// <summary>The "soldieradvice" of its profile.</summary>
     public int SoldierAdvice { get; set; }

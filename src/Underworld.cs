@@ -163,8 +163,8 @@ public sealed class Underworld : GameElement
 
         GuildPlayer guildPlayer = new(Account.Server);
         guildPlayer.UpdateWithOther(enemy);
-        // Copying from the enemy comes first. PlayerID is then set from Payment_ID.
-        guildPlayer.PlayerID = enemy.Payment_ID;
+        // Copying from the enemy comes first. PlayerID is then set from the enemy's PlayerID.
+        guildPlayer.PlayerID = enemy.PlayerID;
 
         InfoFmt(Properties.Resources.UnderworldStartFight, guildPlayer.Name);
         var response = Account.Send(new UnderworldStartPVPCommand(guildPlayer));
