@@ -854,9 +854,9 @@ public class Player : EquippableFighter {
     protected Potion ParsePotion(int dataIndex, int timeIndex, List<string> data) {
         var potionType = Potion.GetPotionType(data[dataIndex]);
         var potionSize = Potion.GetPotionSize(data[dataIndex]);
-        var remainingSecondsString = Convert.ToInt64(data[timeIndex]); var remainingSeconds = this.Server.GetLocalTime(remainingSecondsString, 0);
+        var expiryTimestamp = Convert.ToInt64(data[timeIndex]); var expires = this.Server.GetLocalTime(expiryTimestamp, 0);
 
-        var potion = new Potion(potionType, potionSize, remainingSeconds);
+        var potion = new Potion(potionType, potionSize, expires);
 
         if (potion.PotionType == PotionType.None) {
             return null;
@@ -957,10 +957,10 @@ public class Player : EquippableFighter {
         };
         MedalWork = workMedalCount;
         var merchantMedals = int.Parse(data[4]);
-        var merchantMedalCountAndTimeToGo = merchantMedals / 6;
-        MedalMerchant = merchantMedalCountAndTimeToGo;
+        var merchantMedalCount = merchantMedals / 6;
+        MedalMerchant = merchantMedalCount;
         var honor = Honor;
-        var wantedHonor = honor switch {
+        var honorMedalCount = honor switch {
             >= 50000 => 12,
             >= 40000 => 11,
             >= 35000 => 10,
@@ -975,7 +975,7 @@ public class Player : EquippableFighter {
             >= 1000 => 1,
             _ => 0
         };
-        MedalHonor = wantedHonor;
+        MedalHonor = honorMedalCount;
         MedalFriendship = int.Parse(data[5]);
     }
 
