@@ -186,9 +186,9 @@ namespace TorleLix.Common {
                     StartTimer(FortressTimer, false, Account.Settings.GatherFortressTime.TotalMilliseconds + Random.Shared.Next(lowerBound, upperBound));
                 }
 
-                bool getFruitsA = Account.Taskers.Fortress.isNowNoFortressTime() || Account.Settings.GatherFortressItems == FortressItemType.None;
+                bool noGathering = Account.Taskers.Fortress.isNowNoFortressTime() || Account.Settings.GatherFortressItems == FortressItemType.None;
 
-                if (getFruitsA) { 
+                if (noGathering) { 
                     StopTimer(FortressTimer);
                     return;
                 }
@@ -198,7 +198,7 @@ namespace TorleLix.Common {
                 // Each set flag except zero is handled. First throws if no building produces that
                 // item, and this catch does not handle that.
                 foreach (FortressItemType fit in Account.Settings.GatherFortressItems.GetFlags()
-                    .OfType<FortressItemType>().Where(f => (int)f != 0)) {
+                    .OfType<FortressItemType>().Where(f => f != FortressItemType.None)) {
                     FortressBuilding building = Account.Fortress.Buildings.Values.First(b => b.ItemType == fit);
                     // Gathers only from built buildings that are not being expanded, and only
                     // while ExpandFinishedAlready is false.
