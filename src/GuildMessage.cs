@@ -66,24 +66,24 @@ public class GuildMessage : BaseClass
         gildenchat = gildenchat.Replace("##", "#").Replace("#}", ";").Replace("#{", "/").GetSFDecString();
         // Date is still unassigned here, so the container starts with a null date unless a server
         // restart entry sets one.
-        GuildMessageElementContainer factory = new GuildMessageElementContainer(gildenchat, Date);
+        GuildMessageElementContainer container = new GuildMessageElementContainer(gildenchat, Date);
         try
         {
             // A parse failure is logged and swallowed; the fields keep whatever was set before the
             // exception.
-            factory.prepare();
+            container.prepare();
         }
         catch (Exception e)
         {
-            Exception ex = new Exception("Fehler bei Gildennachricht \"" + factory.gildenchat + "\"", e);
+            Exception ex = new Exception("Fehler bei Gildennachricht \"" + container.gildenchat + "\"", e);
             Log.GeneralLog.writeLog(ex);
         }
         // Time must be set before formatDate, which pads it and may derive the date from it.
-        Time = factory.gildenuhrzeit;
-        Author = factory.author;
+        Time = container.gildenuhrzeit;
+        Author = container.author;
         // formatDate assigns Date itself and also returns the final value.
-        Date = formatDate(factory);
-        Message = factory.gildenchat;
+        Date = formatDate(container);
+        Message = container.gildenchat;
         // Without a guild the name is empty.
         GuildName = g != null ? g.Name : "";
     }
