@@ -294,7 +294,7 @@ namespace TorleLix.Common
             // type, time, saved flag. Integer division drops a trailing partial entry, and an
             // empty index ends parsing.
             string[] messages = combatloglist.Split(',', ';');
-            for (var i = 0; i <= Convert.ToInt32(messages.Length / 6) - 1; i++)
+            for (var i = 0; i <= messages.Length / 6 - 1; i++)
             {
                 if (messages[i * 6] == "")
                 {

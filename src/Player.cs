@@ -98,7 +98,7 @@ public class Player : EquippableFighter {
     }
     #endregion
 
-    public string ExperienceInPercent => ((float)Experience / (float)ExperienceForNextLevel * 100).ToString("0.00") + " %";
+    public string ExperienceInPercent => ((float)Experience / ExperienceForNextLevel * 100).ToString("0.00") + " %";
 
     public string ExperienceStr {
         // Returns an empty string when both values are 0. Otherwise the percentage is rounded to
@@ -304,7 +304,7 @@ public class Player : EquippableFighter {
             NotifyPropertyChanged(nameof(Class));
         }
     }
-    public string ClassString => ((Enum)Class).ToLocalizedString();
+    public string ClassString => Class.ToLocalizedString();
     #endregion
 
     #region Level

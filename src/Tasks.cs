@@ -48,7 +48,7 @@ public struct GameTask(List<long> data)
     /// four entries.
     /// </summary>
     public TaskType Type { get; set; } = Enum.IsDefined(typeof(TaskType), (int)data[0])
-        ? (TaskType)(int)data[0]
+        ? (TaskType)data[0]
         : TaskType.Unknown;
 
     public long Current { get; set; } = data[1];
