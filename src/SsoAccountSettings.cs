@@ -96,8 +96,7 @@ public class SsoAccountSettings : SettingBase
     {
         // Writes each property's current getter value back through its setter so it is stored in
         // the block; properties with index parameters are skipped.
-        PropertyInfo[] u = typeof(SsoAccountSettings).GetProperties();
-        foreach (PropertyInfo p in u)
+        foreach (PropertyInfo p in typeof(SsoAccountSettings).GetProperties())
         {
             if (p.CanWrite && p.GetGetMethod()!.GetParameters().Length == 0)
                 p.GetSetMethod()!.Invoke(this, [p.GetGetMethod()!.Invoke(this, [])]);
