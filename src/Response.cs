@@ -207,8 +207,8 @@ public class Response
 
         // The server sends either a full save ("ownplayersave") or a delta ("#ownplayersave")
         // against LastPlayerSave. When both keys are present, the delta is the one used.
-        var hasMerged = NewData.ContainsKey("ownplayersave") || NewData.ContainsKey("#ownplayersave");
-        if (hasMerged)
+        var hasPlayerSave = NewData.ContainsKey("ownplayersave") || NewData.ContainsKey("#ownplayersave");
+        if (hasPlayerSave)
         {
             var containsChangedOnlyStats = NewData.ContainsKey("#ownplayersave");
             // Stays null when the delta cannot be merged, and then the stored save is kept.
@@ -863,7 +863,7 @@ public class Response
 
         // Both the pets and the player save feed the fighter values, so a recalculation is needed
         // after either one.
-        if (NewData.ContainsKey("ownpets") || hasMerged)
+        if (NewData.ContainsKey("ownpets") || hasPlayerSave)
         {
             Account.RecalcFighter();
         }
