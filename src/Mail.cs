@@ -29,7 +29,7 @@ namespace TorleLix.Common
             // subject; other types stay as they are. For a message, 0 stays 0 and anything else
             // becomes 20 plus the type. For example, a log of type 0 with subject "1" becomes 7,
             // and message type 3 becomes 23. A non-numeric subject on log types 0 or 2 throws.
-            Type = (MessageType)(fightlog ? mailType == 0 ? 6 + Convert.ToInt32(Subject) : mailType == 2 ? 26 + Convert.ToInt32(Subject) : mailType : mailType == 0 ? mailType : 20 + mailType);
+            Type = (MessageType)(fightlog ? mailType == 0 ? (int)MessageType.LostFight + Convert.ToInt32(Subject) : mailType == 2 ? (int)MessageType.LostGuildFight + Convert.ToInt32(Subject) : mailType : mailType == 0 ? mailType : (int)MessageType.GuildBase + mailType);
             // For fight, guild and invite types the subject is replaced by localized text, so the
             // raw subject is not kept.
             switch (Type)
@@ -156,8 +156,7 @@ namespace TorleLix.Common
                 case MessageType.LostFight:
                 case MessageType.WonFight:
                     // MailBox must be set before loading.
-                    var resp = MailBox.Account.Send(new ReliveFightCommand(Index));
-                    var response = resp.FightResponse;
+                    var response = MailBox.Account.Send(new ReliveFightCommand(Index)).FightResponse;
                     if (response != null)
                     {
                         var s = Type == MessageType.LostFight ? TorleLix.Properties.Resources.verloren : TorleLix.Properties.Resources.gewonnen;
@@ -172,16 +171,16 @@ namespace TorleLix.Common
                     break;
                 case MessageType.LostGuildFight:
                 case MessageType.WonGuildFight:
-                    var resp2 = MailBox.Account.Send(new ReliveGuildFightCommand(Index, Guild.GetOtherGuild(MailBox.Account.Server, Sender.Name))); var response2 = resp2.getResponse<GuildFightResponse>();
-                    if (response2 != null)
+                    var guildFightResponse = MailBox.Account.Send(new ReliveGuildFightCommand(Index, Guild.GetOtherGuild(MailBox.Account.Server, Sender.Name))).getResponse<GuildFightResponse>();
+                    if (guildFightResponse != null)
                     {
-                        Message = response2.Text;
+                        Message = guildFightResponse.Text;
                         return;
                     }
 
                     break;
                 default:
-                    var resp3 = MailBox.Account.Send(new ViewMailCommand(Index)); var text = resp3.viewMail;
+                    var text = MailBox.Account.Send(new ViewMailCommand(Index)).viewMail;
                     if (text != null)
                     {
                         Message = text;
