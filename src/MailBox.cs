@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -46,14 +47,14 @@ namespace TorleLix.Common
             List<Mail> allMails = new List<Mail>();
             // Returns a copy, so callers may delete mails while enumerating it.
             allMails.AddRange(from m in AllMails where m.Receiver.Equals(Account) select m);
-            return new ReadOnlyList<Mail>(allMails);
+            return new ReadOnlyCollection<Mail>(allMails);
         }
 
         public IEnumerable<Mail> getSentMails()
         {
             List<Mail> allMails = new List<Mail>();
             allMails.AddRange(from m in AllMails where m.Sender.Equals(Account) select m);
-            return new ReadOnlyList<Mail>(allMails);
+            return new ReadOnlyCollection<Mail>(allMails);
         }
 
         public bool send(Player receiver, String subject, String message)
